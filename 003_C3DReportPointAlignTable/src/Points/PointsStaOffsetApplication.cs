@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using System.Windows;
+using C3DReportPointAlignTable.Extensions;
 
 
 [assembly: ExtensionApplication(typeof(C3DReportPointAlignTable.Points.PointsStaOffsetApplication))]
@@ -105,6 +106,7 @@ namespace C3DReportPointAlignTable.Points
             db.ObjectModified += OnObjectModified;
             db.ObjectErased += OnObjectErased;
             db.ObjectAppended += OnObjectAppended;
+            db.BeginSave += OnBeginSave;
             doc.CommandEnded += OnCommandEnded;
             LinkManager = new PointAlignTableLinkedObjectManager();
             EntitiesToUpdate = new ObjectIdCollection();
@@ -308,6 +310,59 @@ namespace C3DReportPointAlignTable.Points
         }
 
         #endregion
+
+        #region Commands
+
+        /// <summary>
+        /// Opens the point/alignment table window on a new table, and places the table when the
+        /// window closes with Place Table.
+        /// </summary>
+        [CommandMethod("CreatePointAlignmentTable")]
+        public static void CreatePointAlignmentTable()
+        {
+            RunReportWindow(ObjectId.Null);
+        }
+
+        /// <summary>
+        /// Picks a point/alignment table and opens the window on what it was made from; Update
+        /// rewrites it in place.
+        /// </summary>
+        [CommandMethod("EditPointAlignmentTable")]
+        public static void EditPointAlignmentTable()
+        {
+            Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+            ObjectId tblObjId = ed.GetAutoCADTable();
+            if (!tblObjId.IsNull)
+            {
+                RunReportWindow(tblObjId);
+            }
+        }
+
+        private static void RunReportWindow(ObjectId tblObjId)
+        {
+            Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            Database db = doc.Database;
+            CheckLinkManager(doc);
+            using (doc.LockDocument())
+            using (Transaction trans = db.TransactionManager.StartTransaction())
+            {
+                PointsStaOffsetData cmdData = new PointsStaOffsetData(trans, db, tblObjId, true);
+                if (ShowReportWindow(cmdData, !tblObjId.IsNull))
+                {
+                    double scale = 1;
+                    cmdData.UpdateTable(tblObjId.IsNull, out scale);
+                }
+                trans.Commit();
+            }
+        }
+
+        private static bool ShowReportWindow(PointsStaOffsetData cmdData, bool updateTable)
+        {
+            return ShowModalWindow(new ReportWindow_PointsStaOffset(cmdData, updateTable));
+        }
+
+        #endregion
+
         /// <summary>
         /// The cast assumes the dialog set DialogResult. If the window closes with it still null,
         /// the cast throws.

@@ -1,4 +1,5 @@
 using C3DReportPointAlignTable.Utilities;
+using C3DReportPointAlignTable.WPFControls;
 using System;
 using System.Collections.Generic;
 using System.Data;

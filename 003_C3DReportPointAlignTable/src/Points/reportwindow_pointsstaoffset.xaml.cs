@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using C3DReportPointAlignTable.Extensions;
 using C3DReportPointAlignTable.Utilities;
+using C3DReportPointAlignTable.WPFControls;
 
 using ApplicationServices = Autodesk.AutoCAD.ApplicationServices;
 

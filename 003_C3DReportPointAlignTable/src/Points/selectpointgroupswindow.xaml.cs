@@ -1,5 +1,6 @@
 using ApplicationServices = Autodesk.AutoCAD.ApplicationServices;
 using C3DReportPointAlignTable.Utilities;
+using C3DReportPointAlignTable.WPFControls;
 
 namespace C3DReportPointAlignTable.Points
 {

@@ -10,7 +10,7 @@ namespace C3DReportPointAlignTable.Utilities
     /// Helpers for storing settings and object links in dictionaries in the NOD and in object
     /// extension dictionaries.
     /// </summary>
-    public class NODHelper
+    public static class NODHelper
     {
         /// <summary>
         /// This method returns the ObjectId of the application's DBDictionary within the AECC dictionary of the NOD.
@@ -74,7 +74,7 @@ namespace C3DReportPointAlignTable.Utilities
         /// <summary>
         /// This method gets the application extension dictionary (C3DReportPointAlignTableNOD) from a display object.
         /// </summary>
-        public static DBDictionary GetApplicationExtensionDictionary(DBObject obj, Transaction tr)
+        public static DBDictionary GetApplicationExtensionDictionary(this DBObject obj, Transaction tr)
         {
             ObjectId extDictionaryId = obj.ExtensionDictionary;
             if (extDictionaryId.Equals(ObjectId.Null))

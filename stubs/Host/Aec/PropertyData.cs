@@ -1,0 +1,190 @@
+// Stand-in for the CAD host: the property-set API (Autodesk.Aec.PropertyData and its
+// DatabaseServices): property-set definitions in a drawing dictionary, and property sets holding an
+// object's values by property name.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.Linq;
+using Autodesk.Aec.DatabaseServices;
+using Autodesk.AutoCAD.DatabaseServices;
+
+namespace Autodesk.Aec
+{
+    public enum BuiltInType { Unitless, Distance, Area, Volume, Angular, Slope }
+}
+
+namespace Autodesk.Aec.DatabaseServices
+{
+    public class UnitsValue
+    {
+        public BuiltInType Type { get; set; } = BuiltInType.Unitless;
+    }
+
+    /// <summary>A drawing dictionary of named records (the base of the property-set definition dictionary).</summary>
+    public abstract class DictionaryWithDefaults : IDisposable
+    {
+        private readonly Database _db;
+        private readonly string _key;
+
+        protected DictionaryWithDefaults(Database db, string key)
+        {
+            _db = db;
+            _key = key;
+        }
+
+        internal DBDictionary Dictionary
+        {
+            get
+            {
+                var nod = (DBDictionary)_db.NamedObjectsDictionaryId.Target;
+                if (!nod.Contains(_key)) nod.SetAt(_key, new DBDictionary());
+                return (DBDictionary)nod.GetAt(_key).Target;
+            }
+        }
+
+        public ObjectIdCollection Records => new ObjectIdCollection(Dictionary.Select(e => e.Value).ToArray());
+
+        public void Dispose() { }
+    }
+}
+
+namespace Autodesk.Aec.PropertyData
+{
+    public enum DataType { Text, Integer, Real, TrueFalse, AutoIncrement, AlphaIncrement, List, Graphic }
+}
+
+namespace Autodesk.Aec.PropertyData.DatabaseServices
+{
+    using DataType = Autodesk.Aec.PropertyData.DataType;
+
+    public class DictionaryPropertySetDefinitions : DictionaryWithDefaults
+    {
+        internal const string Key = "AEC_PROPERTY_SET_DEFS";
+        public DictionaryPropertySetDefinitions(Database db) : base(db, Key) { }
+    }
+
+    public class PropertyDefinition
+    {
+        public string Name { get; set; } = "";
+        public DataType DataType { get; set; } = DataType.Text;
+        public UnitsValue UnitType { get; set; } = new UnitsValue();
+    }
+
+    public class PropertyDefinitionCollection : IEnumerable<PropertyDefinition>
+    {
+        internal readonly List<PropertyDefinition> Items = new List<PropertyDefinition>();
+        public int Count => Items.Count;
+        public IEnumerator<PropertyDefinition> GetEnumerator() { return Items.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    /// <summary>Drawing file: name, appliesToAll, filter=ClassA,ClassB and def=Name:DataType[:Unit] per property.</summary>
+    public class PropertySetDefinition : DBObject
+    {
+        public string Name { get; set; } = "";
+        public bool AppliesToAll { get; set; }
+        public StringCollection AppliesToFilter { get; } = new StringCollection();
+        public PropertyDefinitionCollection Definitions { get; } = new PropertyDefinitionCollection();
+
+        internal override string DefaultKey => Name;
+        internal override DBObject DefaultOwner(Database db) { return new DictionaryPropertySetDefinitions(db).Dictionary; }
+
+        internal override void WriteFields(DrawingRecord record)
+        {
+            record.Set("name", Name);
+            record.Set("appliesToAll", AppliesToAll.ToString());
+            record.Set("filter", string.Join(",", AppliesToFilter.Cast<string>()));
+            foreach (PropertyDefinition d in Definitions) record.Add("def", d.Name + ":" + d.DataType + ":" + d.UnitType.Type);
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            Name = record.Get("name");
+            AppliesToAll = record.GetBool("appliesToAll");
+            AppliesToFilter.AddRange(record.Get("filter").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
+            foreach (string[] d in record.GetAll("def").Select(s => s.Split(':')))
+            {
+                Definitions.Items.Add(new PropertyDefinition
+                {
+                    Name = d[0],
+                    DataType = d.Length > 1 ? (DataType)Enum.Parse(typeof(DataType), d[1], true) : DataType.Text,
+                    UnitType = new UnitsValue { Type = d.Length > 2 ? (BuiltInType)Enum.Parse(typeof(BuiltInType), d[2], true) : BuiltInType.Unitless },
+                });
+            }
+        }
+    }
+
+    /// <summary>
+    /// One object's values for one definition, typed by the definition when read. Drawing file:
+    /// object=, definition= and v.Name=value.
+    /// </summary>
+    public class PropertySet : DBObject
+    {
+        internal readonly Dictionary<string, string> Values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public ObjectId PropertySetDefinition { get; internal set; }
+        internal ObjectId OwnerObject { get; set; }
+
+        private PropertySetDefinition Definition => (PropertySetDefinition)PropertySetDefinition.Target;
+
+        public int PropertyNameToId(string name)
+        {
+            int index = Definition.Definitions.Items.FindIndex(d => d.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
+            if (index < 0) throw new AutoCAD.Runtime.Exception(AutoCAD.Runtime.ErrorStatus.KeyNotFound, name);
+            return index;
+        }
+
+        public object GetAt(int id)
+        {
+            PropertyDefinition def = Definition.Definitions.Items[id];
+            return Values.TryGetValue(def.Name, out string value) ? Parse(def.DataType, value) : null;
+        }
+
+        internal override string DefaultKey => Handle.ToString();
+        internal override DBObject DefaultOwner(Database db)
+        {
+            var nod = (DBDictionary)db.NamedObjectsDictionaryId.Target;
+            if (!nod.Contains("AEC_PROPERTY_SETS")) nod.SetAt("AEC_PROPERTY_SETS", new DBDictionary());
+            return nod.GetAt("AEC_PROPERTY_SETS").Target;
+        }
+
+        internal override void WriteFields(DrawingRecord record)
+        {
+            record.SetId("object", OwnerObject);
+            record.SetId("definition", PropertySetDefinition);
+            foreach (var v in Values) record.Set("v." + v.Key, v.Value);
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            OwnerObject = record.GetId("object");
+            PropertySetDefinition = record.GetId("definition");
+            foreach (var f in record.Fields.Where(f => f.Key.StartsWith("v."))) Values[f.Key.Substring(2)] = f.Value;
+        }
+
+        private static object Parse(DataType type, string text)
+        {
+            switch (type)
+            {
+                case DataType.Real: return double.Parse(text, CultureInfo.InvariantCulture);
+                case DataType.Integer:
+                case DataType.AutoIncrement: return int.Parse(text, CultureInfo.InvariantCulture);
+                case DataType.TrueFalse: return bool.Parse(text);
+                default: return text;
+            }
+        }
+    }
+
+    public static class PropertyDataServices
+    {
+        public static ObjectIdCollection GetPropertySets(DBObject dbObj)
+        {
+            var nod = (DBDictionary)dbObj.Database.NamedObjectsDictionaryId.Target;
+            if (!nod.Contains("AEC_PROPERTY_SETS")) return new ObjectIdCollection();
+            var sets = (DBDictionary)nod.GetAt("AEC_PROPERTY_SETS").Target;
+            return new ObjectIdCollection(sets.Select(e => e.Value).Where(id => ((PropertySet)id.Target).OwnerObject == dbObj.ObjectId).ToArray());
+        }
+    }
+}

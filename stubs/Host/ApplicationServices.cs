@@ -1,0 +1,124 @@
+// Stand-in for the CAD host: Autodesk.AutoCAD.ApplicationServices (the application, its document
+// collection and documents with their command and document events). Opening a drawing reads the
+// plain-text drawing file; ExecuteCommand is the host's command loop for one command.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
+    public delegate void CommandEventHandler(object sender, CommandEventArgs e);
+
+    public class DocumentCollectionEventArgs : EventArgs
+    {
+        public DocumentCollectionEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class CommandEventArgs : EventArgs
+    {
+        public CommandEventArgs(string globalCommandName) { GlobalCommandName = globalCommandName; }
+        public string GlobalCommandName { get; }
+    }
+
+    public sealed class DocumentLock : IDisposable
+    {
+        public void Dispose() { }
+    }
+
+    public class Document
+    {
+        internal Document(Database database, string name)
+        {
+            Database = database;
+            Name = name;
+            Editor = new Editor(this);
+        }
+
+        public Database Database { get; }
+        public Editor Editor { get; }
+        public string Name { get; }
+
+        public event CommandEventHandler CommandWillStart;
+        public event CommandEventHandler CommandEnded;
+        public event CommandEventHandler CommandCancelled;
+
+        public DocumentLock LockDocument() { return new DocumentLock(); }
+
+        /// <summary>
+        /// Host side: runs one command as the host does, raising CommandWillStart, then CommandEnded,
+        /// or CommandCancelled when the command throws (the exception is passed on).
+        /// </summary>
+        public void ExecuteCommand(string globalCommandName, Action command)
+        {
+            string name = globalCommandName.ToUpperInvariant();
+            CommandWillStart?.Invoke(this, new CommandEventArgs(name));
+            try
+            {
+                command();
+            }
+            catch
+            {
+                CommandCancelled?.Invoke(this, new CommandEventArgs(name));
+                throw;
+            }
+            CommandEnded?.Invoke(this, new CommandEventArgs(name));
+        }
+    }
+
+    public class DocumentCollection : IEnumerable
+    {
+        private readonly List<Document> _documents = new List<Document>();
+
+        public Document MdiActiveDocument { get; private set; }
+        public int Count => _documents.Count;
+
+        public event DocumentCollectionEventHandler DocumentCreated;
+        public event DocumentCollectionEventHandler DocumentActivated;
+        public event DocumentCollectionEventHandler DocumentToBeDeactivated;
+
+        /// <summary>
+        /// Host side: reads the drawing file (a missing file gives an empty drawing), makes it the
+        /// active document and raises DocumentToBeDeactivated (for the one before), DocumentCreated
+        /// and DocumentActivated.
+        /// </summary>
+        public Document Open(string fileName)
+        {
+            var db = new Database(true, false);
+            db.ReadDwgFile(fileName, FileOpenMode.OpenForReadAndAllShare, false, "");
+            var doc = new Document(db, Path.GetFullPath(fileName));
+            if (MdiActiveDocument != null) DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(MdiActiveDocument));
+            _documents.Add(doc);
+            MdiActiveDocument = doc;
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            return doc;
+        }
+
+        public IEnumerator GetEnumerator() { return _documents.GetEnumerator(); }
+    }
+
+    /// <summary>The application (the GUI half of the host's API).</summary>
+    public static class Application
+    {
+        public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
+
+        /// <summary>Stands in for the host's help viewer: names the topic on the console.</summary>
+        public static void InvokeHelp(string helpFile, string topic) { Console.WriteLine("[help] " + topic); }
+    }
+}
+
+namespace Autodesk.AutoCAD.ApplicationServices.Core
+{
+    /// <summary>The application (the core half of the host's API).</summary>
+    public static class Application
+    {
+        public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
+
+        public static bool? ShowModalWindow(System.Windows.Window formToShow) { return formToShow.ShowDialog(); }
+    }
+}

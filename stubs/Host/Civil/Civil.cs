@@ -1,0 +1,378 @@
+// Stand-in for the CAD host: Autodesk.Civil.ApplicationServices (the civil application and its
+// per-drawing document) and the civil objects of Autodesk.Civil.DatabaseServices that the plug-ins
+// call: cogo points with user-defined properties, point groups and alignments. Alignments are given by
+// their vertices; station and offset are computed from them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.Runtime;
+using Autodesk.Civil.DatabaseServices;
+using Autodesk.Civil.Settings;
+
+namespace Autodesk.Civil.ApplicationServices
+{
+    public static class CivilApplication
+    {
+        public static CivilDocument ActiveDocument => CivilDocument.GetCivilDocument(AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database);
+    }
+
+    /// <summary>The civil side of one drawing.</summary>
+    public class CivilDocument
+    {
+        private static readonly ConditionalWeakTable<Database, CivilDocument> Documents = new ConditionalWeakTable<Database, CivilDocument>();
+        private readonly Database _db;
+
+        private CivilDocument(Database db) { _db = db; }
+
+        public static CivilDocument GetCivilDocument(Database db)
+        {
+            return db == null ? null : Documents.GetValue(db, d => new CivilDocument(d));
+        }
+
+        public SettingsRoot Settings { get; } = new SettingsRoot();
+        public CogoPointCollection CogoPoints => new CogoPointCollection(_db);
+        public PointGroupCollection PointGroups => new PointGroupCollection(_db);
+        public UDPCollection PointUDPs => new UDPCollection(CivilDictionary(_db, CivilKeys.PointUdps).Cast<DBDictionaryEntry>().Select(e => (UDP)e.Value.Target));
+
+        public ObjectIdCollection GetAlignmentIds() { return ModelSpaceIds<Alignment>(_db); }
+
+        internal static ObjectIdCollection ModelSpaceIds<T>(Database db) where T : Entity
+        {
+            return new ObjectIdCollection(db.ModelSpace.Entities.Where(e => e is T && !e.IsErased).Select(e => e.ObjectId).ToArray());
+        }
+
+        /// <summary>The named-object dictionary entry that holds one kind of civil object, made on first use.</summary>
+        internal static DBDictionary CivilDictionary(Database db, string key)
+        {
+            var nod = (DBDictionary)db.NamedObjectsDictionaryId.Target;
+            if (nod.Contains(key)) return (DBDictionary)nod.GetAt(key).Target;
+            var dict = new DBDictionary();
+            nod.SetAt(key, dict);
+            return dict;
+        }
+    }
+
+    internal static class CivilKeys
+    {
+        public const string PointGroups = "AECC_POINT_GROUPS";
+        public const string PointUdps = "AECC_POINT_UDPS";
+    }
+}
+
+namespace Autodesk.Civil.DatabaseServices
+{
+    using Autodesk.Civil.ApplicationServices;
+
+    #region Cogo points
+
+    public class CogoPoint : Entity
+    {
+        internal readonly Dictionary<string, string> UdpValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public Point3d Location { get; set; }
+        public double Easting { get => Location.X; set => Location = new Point3d(value, Location.Y, Location.Z); }
+        public double Northing { get => Location.Y; set => Location = new Point3d(Location.X, value, Location.Z); }
+        public double Elevation { get => Location.Z; set => Location = new Point3d(Location.X, Location.Y, value); }
+        public uint PointNumber { get; set; }
+        public string PointName { get; set; } = "";
+        public string RawDescription { get; set; } = "";
+        public string FullDescription => RawDescription;
+
+        public string GetUDPValue(UDPString udp) { return Udp(udp) ?? udp.DefaultValue; }
+        public bool GetUDPValue(UDPBoolean udp) { return bool.Parse(Udp(udp) ?? udp.DefaultValue.ToString()); }
+        public double GetUDPValue(UDPDouble udp) { return double.Parse(Udp(udp) ?? udp.DefaultValue.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture); }
+        public int GetUDPValue(UDPInteger udp) { return int.Parse(Udp(udp) ?? udp.DefaultValue.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture); }
+        public string GetUDPValue(UDPEnumeration udp) { return Udp(udp) ?? udp.DefaultValue; }
+
+        private string Udp(UDP udp) { return UdpValues.TryGetValue(udp.Name, out string value) ? value : null; }
+
+        internal override void WriteFields(DrawingRecord record)
+        {
+            record.Set("number", PointNumber.ToString(CultureInfo.InvariantCulture));
+            record.Set("name", PointName);
+            record.SetPoint("location", Location);
+            record.Set("raw", RawDescription);
+            foreach (var udp in UdpValues) record.Set("udp." + udp.Key, udp.Value);
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            PointNumber = uint.Parse(record.Get("number", "0"), CultureInfo.InvariantCulture);
+            PointName = record.Get("name");
+            Location = record.GetPoint("location");
+            RawDescription = record.Get("raw");
+            foreach (var f in record.Fields.Where(f => f.Key.StartsWith("udp."))) UdpValues[f.Key.Substring(4)] = f.Value;
+        }
+    }
+
+    public class CogoPointCollection : IEnumerable<ObjectId>
+    {
+        private readonly Database _db;
+        internal CogoPointCollection(Database db) { _db = db; }
+
+        public int Count => CivilDocument.ModelSpaceIds<CogoPoint>(_db).Count;
+
+        public ObjectId GetPointByPointNumber(uint pointNumber)
+        {
+            ObjectId id = this.FirstOrDefault(i => ((CogoPoint)i.Target).PointNumber == pointNumber);
+            if (id.IsNull) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.KeyNotFound, "No point number " + pointNumber);
+            return id;
+        }
+
+        public IEnumerator<ObjectId> GetEnumerator() { return CivilDocument.ModelSpaceIds<CogoPoint>(_db).GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    #endregion
+
+    #region User-defined properties
+
+    /// <summary>A user-defined point property; the drawing file line names its type (UDPString, UDPDouble ...).</summary>
+    public abstract class UDP : DBObject
+    {
+        public string Name { get; set; } = "";
+        public string Description { get; set; } = "";
+
+        internal override string DefaultKey => Name;
+        internal override DBObject DefaultOwner(Database db) { return CivilDocument.CivilDictionary(db, CivilKeys.PointUdps); }
+
+        internal override void WriteFields(DrawingRecord record)
+        {
+            record.Set("name", Name);
+            record.Set("description", Description);
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            Name = record.Get("name");
+            Description = record.Get("description");
+        }
+    }
+
+    public class UDPString : UDP { public string DefaultValue { get; set; } = ""; }
+    public class UDPBoolean : UDP { public bool DefaultValue { get; set; } }
+    public class UDPInteger : UDP { public int DefaultValue { get; set; } }
+    public class UDPEnumeration : UDP { public string DefaultValue { get; set; } = ""; }
+
+    public class UDPDouble : UDP
+    {
+        public double DefaultValue { get; set; }
+        public AttributeTypeInfoDoubleDataType DataType { get; set; } = AttributeTypeInfoDoubleDataType.None;
+
+        internal override void WriteFields(DrawingRecord record)
+        {
+            base.WriteFields(record);
+            record.Set("datatype", DataType.ToString());
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            base.ReadFields(record);
+            DataType = (AttributeTypeInfoDoubleDataType)Enum.Parse(typeof(AttributeTypeInfoDoubleDataType), record.Get("datatype", "None"), true);
+        }
+    }
+
+    public enum AttributeTypeInfoDoubleDataType
+    {
+        None, Angle, Area, Azimuth, Coordinate, Dimension, Direction, Distance, Elevation,
+        GradeSlope, Lat, Long, Percent, Rotation, StationAny, Volume
+    }
+
+    public class UDPCollection : IEnumerable<UDP>
+    {
+        private readonly List<UDP> _udps;
+        internal UDPCollection(IEnumerable<UDP> udps) { _udps = udps.ToList(); }
+        public int Count => _udps.Count;
+        public IEnumerator<UDP> GetEnumerator() { return _udps.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    #endregion
+
+    #region Point groups
+
+    /// <summary>
+    /// A named set of points, chosen by point numbers ("1-5,9") and raw descriptions ("TREE*,POLE");
+    /// "*" in numbers takes every point.
+    /// </summary>
+    public class PointGroup : DBObject
+    {
+        public string Name { get; set; } = "";
+        public string Description { get; set; } = "";
+        public string IncludeNumbers { get; set; } = "";
+        public string IncludeRawDescriptions { get; set; } = "";
+
+        public uint[] GetPointNumbers()
+        {
+            return new CogoPointCollection(Database).Select(id => (CogoPoint)id.Target).Where(Includes).Select(p => p.PointNumber).OrderBy(n => n).ToArray();
+        }
+
+        private bool Includes(CogoPoint point)
+        {
+            foreach (string part in IncludeNumbers.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()))
+            {
+                if (part == "*") return true;
+                string[] range = part.Split('-');
+                uint from = uint.Parse(range[0], CultureInfo.InvariantCulture);
+                uint to = range.Length > 1 ? uint.Parse(range[1], CultureInfo.InvariantCulture) : from;
+                if (point.PointNumber >= from && point.PointNumber <= to) return true;
+            }
+            return IncludeRawDescriptions.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Any(p => Regex.IsMatch(point.RawDescription, "^" + Regex.Escape(p.Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$", RegexOptions.IgnoreCase));
+        }
+
+        internal override string DefaultKey => Name;
+        internal override DBObject DefaultOwner(Database db) { return CivilDocument.CivilDictionary(db, CivilKeys.PointGroups); }
+
+        internal override void WriteFields(DrawingRecord record)
+        {
+            record.Set("name", Name);
+            record.Set("description", Description);
+            record.Set("numbers", IncludeNumbers);
+            record.Set("descriptions", IncludeRawDescriptions);
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            Name = record.Get("name");
+            Description = record.Get("description");
+            IncludeNumbers = record.Get("numbers");
+            IncludeRawDescriptions = record.Get("descriptions");
+        }
+    }
+
+    public class PointGroupCollection : IEnumerable<ObjectId>
+    {
+        private readonly Database _db;
+        internal PointGroupCollection(Database db) { _db = db; }
+
+        public IEnumerator<ObjectId> GetEnumerator()
+        {
+            return CivilDocument.CivilDictionary(_db, CivilKeys.PointGroups).Select(e => e.Value).ToList().GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    #endregion
+
+    #region Alignments
+
+    public enum AlignmentType { Centerline, Offset, CurbReturn, Rail, Miscellaneous }
+
+    public class DesignSpeed
+    {
+        internal DesignSpeed(double station, double value) { Station = station; Value = value; }
+        public double Station { get; }
+        public double Value { get; }
+    }
+
+    public class DesignSpeedCollection : IEnumerable<DesignSpeed>
+    {
+        internal readonly List<DesignSpeed> Speeds = new List<DesignSpeed>();
+
+        /// <summary>The design speed in force at the station: the last one starting at or before it.</summary>
+        public DesignSpeed GetDesignSpeed(double station)
+        {
+            DesignSpeed speed = Speeds.Where(s => s.Station <= station).OrderBy(s => s.Station).LastOrDefault();
+            if (speed == null) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotApplicable, "No design speed at station " + station);
+            return speed;
+        }
+
+        public IEnumerator<DesignSpeed> GetEnumerator() { return Speeds.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+    }
+
+    /// <summary>A horizontal alignment made of the tangents between its vertices.</summary>
+    public class Alignment : Entity
+    {
+        public string Name { get; set; } = "";
+        public AlignmentType AlignmentType { get; set; } = AlignmentType.Centerline;
+        public List<Point3d> Vertices { get; } = new List<Point3d>();
+        public double StartingStation { get; set; }
+        public double ReferencePointStation => StartingStation;
+        public double Length => Enumerable.Range(1, Math.Max(0, Vertices.Count - 1)).Sum(i => Plan(Vertices[i - 1], Vertices[i]));
+        public double EndingStation => StartingStation + Length;
+        public DesignSpeedCollection DesignSpeeds { get; } = new DesignSpeedCollection();
+
+        /// <summary>
+        /// Station and offset (right positive) of a plan point: from the nearest tangent it lies
+        /// beside, or the nearest vertex whose corner it lies outside of. A point before the start or
+        /// past the end throws PointNotOnEntity.
+        /// </summary>
+        public void StationOffset(double easting, double northing, ref double station, ref double offset)
+        {
+            double best = double.MaxValue, along = 0, previousT = double.NaN, previousLength = 0;
+            for (int i = 1; i < Vertices.Count; i++)
+            {
+                Point3d a = Vertices[i - 1], b = Vertices[i];
+                double len = Plan(a, b);
+                double dx = (b.X - a.X) / len, dy = (b.Y - a.Y) / len;
+                double t = (easting - a.X) * dx + (northing - a.Y) * dy;
+                double cross = dx * (northing - a.Y) - dy * (easting - a.X);
+                bool besideTangent = t >= 0 && t <= len;
+                bool outsideCorner = t < 0 && previousT > previousLength;
+                double dist = besideTangent ? Math.Abs(cross) : Math.Sqrt((easting - a.X) * (easting - a.X) + (northing - a.Y) * (northing - a.Y));
+                if ((besideTangent || outsideCorner) && dist < best)
+                {
+                    best = dist;
+                    station = StartingStation + along + (besideTangent ? t : 0);
+                    offset = cross > 0 ? -dist : dist;
+                }
+                along += len;
+                previousT = t;
+                previousLength = len;
+            }
+            if (best == double.MaxValue) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.PointNotOnEntity);
+        }
+
+        /// <summary>Tangents only: the radius is 0 everywhere.</summary>
+        public double GetInstantaneousRadius(double station) { return 0.0; }
+
+        /// <summary>No superelevation is held: every cross slope is 0.</summary>
+        public double GetCrossSlopeAtStation(double station, SuperelevationCrossSegmentType segmentType, bool allowNonExistSuperelevation) { return 0.0; }
+
+        /// <summary>Station text, e.g. 1+023.45 in a metric drawing (0+50.00 in feet).</summary>
+        public string GetStationStringWithEquations(double station)
+        {
+            bool metric = CivilApplication.ActiveDocument?.Settings.DrawingSettings.UnitZoneSettings.DrawingUnits != DrawingUnitType.Feet;
+            double unit = metric ? 1000 : 100;
+            double rounded = Math.Round(Math.Abs(station), 2);
+            double whole = Math.Floor(rounded / unit);
+            string rest = (rounded - whole * unit).ToString(metric ? "000.00" : "00.00", CultureInfo.InvariantCulture);
+            return (station < 0 ? "-" : "") + whole.ToString(CultureInfo.InvariantCulture) + "+" + rest;
+        }
+
+        private static double Plan(Point3d a, Point3d b) { return Math.Sqrt((b.X - a.X) * (b.X - a.X) + (b.Y - a.Y) * (b.Y - a.Y)); }
+
+        internal override void WriteFields(DrawingRecord record)
+        {
+            record.Set("name", Name);
+            record.Set("type", AlignmentType.ToString());
+            record.SetDouble("start", StartingStation);
+            record.Set("vertices", string.Join(";", Vertices.Select(DrawingRecord.FormatPoint)));
+            record.Set("speeds", string.Join(";", DesignSpeeds.Select(s => DrawingRecord.Format(s.Station) + ":" + DrawingRecord.Format(s.Value))));
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            Name = record.Get("name");
+            AlignmentType = (AlignmentType)Enum.Parse(typeof(AlignmentType), record.Get("type", "Centerline"), true);
+            StartingStation = record.GetDouble("start");
+            Vertices.AddRange(record.Get("vertices").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(DrawingRecord.ParsePoint));
+            foreach (string s in record.Get("speeds").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] v = s.Split(':');
+                DesignSpeeds.Speeds.Add(new DesignSpeed(double.Parse(v[0], CultureInfo.InvariantCulture), double.Parse(v[1], CultureInfo.InvariantCulture)));
+            }
+        }
+    }
+
+    #endregion
+}

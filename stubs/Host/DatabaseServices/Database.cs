@@ -1,0 +1,276 @@
+// Stand-in for the CAD host: Autodesk.AutoCAD.DatabaseServices drawing database, transactions and
+// database events, held in memory and read from / written to the plain-text drawing file (DrawingFile.cs).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public delegate void ObjectEventHandler(object sender, ObjectEventArgs e);
+    public delegate void ObjectErasedEventHandler(object sender, ObjectErasedEventArgs e);
+    public delegate void DatabaseIOEventHandler(object sender, DatabaseIOEventArgs e);
+
+    public class ObjectEventArgs : EventArgs
+    {
+        public ObjectEventArgs(DBObject obj) { DBObject = obj; }
+        public DBObject DBObject { get; }
+    }
+
+    public class ObjectErasedEventArgs : ObjectEventArgs
+    {
+        public ObjectErasedEventArgs(DBObject obj, bool erased) : base(obj) { Erased = erased; }
+        public bool Erased { get; }
+    }
+
+    public class DatabaseIOEventArgs : EventArgs
+    {
+        public DatabaseIOEventArgs(string fileName) { FileName = fileName; }
+        public string FileName { get; }
+    }
+
+    public enum DwgVersion
+    {
+        Current = 0
+    }
+
+    public enum FileOpenMode
+    {
+        OpenForReadAndAllShare = 0
+    }
+
+    public class AnnotationScale
+    {
+        public string Name { get; set; } = "1:1";
+
+        /// <summary>Paper units per drawing unit, e.g. 0.002 for 1:500.</summary>
+        public double Scale { get; set; } = 1.0;
+    }
+
+    /// <summary>
+    /// The drawing: objects by handle, the named-object dictionary, the block table with model and
+    /// paper space, and the table style dictionary.
+    /// </summary>
+    public class Database : IDisposable
+    {
+        private readonly SortedDictionary<long, DBObject> _objects = new SortedDictionary<long, DBObject>();
+        private long _nextHandle = 1;
+
+        public Database() : this(true, false) { }
+
+        public Database(bool buildDefaultDrawing, bool noDocument)
+        {
+            TransactionManager = new TransactionManager(this);
+            var nod = new DBDictionary();
+            AddObject(nod, null);
+            NamedObjectsDictionaryId = nod.ObjectId;
+            var blockTable = new BlockTable();
+            AddObject(blockTable, null);
+            BlockTableId = blockTable.ObjectId;
+            blockTable.Add(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
+            blockTable.Add(new BlockTableRecord { Name = BlockTableRecord.PaperSpace });
+            var styles = new DBDictionary();
+            nod.SetAt("ACAD_TABLESTYLE", styles);
+            TableStyleDictionaryId = styles.ObjectId;
+            Tablestyle = styles.SetAt("Standard", new TableStyle { Name = "Standard" });
+        }
+
+        #region Properties
+
+        public TransactionManager TransactionManager { get; }
+        public ObjectId NamedObjectsDictionaryId { get; }
+        public ObjectId BlockTableId { get; }
+        public ObjectId TableStyleDictionaryId { get; }
+        public ObjectId Tablestyle { get; set; }
+        public ObjectId CurrentSpaceId => ModelSpace.ObjectId;
+        public ObjectId PaperSpaceVportId => ObjectId.Null;
+        public bool TileMode { get; set; } = true;
+        public AnnotationScale Cannoscale { get; set; } = new AnnotationScale();
+        public string Filename { get; private set; } = "";
+
+        internal BlockTableRecord ModelSpace => ((BlockTable)BlockTableId.Target).Records[BlockTableRecord.ModelSpace];
+        internal IEnumerable<DBObject> Objects => _objects.Values;
+
+        #endregion
+
+        #region Events
+
+        public event ObjectEventHandler ObjectAppended;
+        public event ObjectEventHandler ObjectModified;
+        public event ObjectErasedEventHandler ObjectErased;
+        public event DatabaseIOEventHandler BeginSave;
+
+        internal void RaiseModified(DBObject obj) { ObjectModified?.Invoke(this, new ObjectEventArgs(obj)); }
+        internal void RaiseErased(DBObject obj, bool erased) { ObjectErased?.Invoke(this, new ObjectErasedEventArgs(obj, erased)); }
+
+        #endregion
+
+        #region Objects
+
+        /// <summary>Makes the object database-resident, with the next free handle unless it has one.</summary>
+        internal ObjectId AddObject(DBObject obj, DBObject owner, long handle = 0)
+        {
+            if (obj.Database != null) return obj.ObjectId;
+            if (handle == 0) handle = _nextHandle;
+            if (_objects.ContainsKey(handle)) throw new Runtime.Exception(ErrorStatus.DuplicateKey, "Handle " + handle.ToString("X") + " is in use");
+            _nextHandle = Math.Max(_nextHandle, handle + 1);
+            obj.Handle = new Handle(handle);
+            obj.Database = this;
+            obj.OwnerId = owner == null ? ObjectId.Null : owner.ObjectId;
+            _objects.Add(handle, obj);
+            TransactionManager.TopTransaction?.NoteAdded(obj);
+            obj.OnAddedToDatabase();
+            ObjectAppended?.Invoke(this, new ObjectEventArgs(obj));
+            return obj.ObjectId;
+        }
+
+        /// <summary>Takes an object out of the drawing without an erase event (transaction abort).</summary>
+        internal void RemoveObject(DBObject obj)
+        {
+            obj.IsErased = true;
+            obj.DetachFromOwner();
+            if (obj.OwnerId.Target != null && obj.OwnerId.Target.ExtensionDictionary == obj.ObjectId) obj.OwnerId.Target.ExtensionDictionary = ObjectId.Null;
+        }
+
+        public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)
+        {
+            return _objects.TryGetValue(objHandle.Value, out DBObject obj) ? obj.ObjectId : ObjectId.Null;
+        }
+
+        #endregion
+
+        #region Files
+
+        /// <summary>Reads a drawing file (see DrawingFile) into this database.</summary>
+        public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
+        {
+            Filename = Path.GetFullPath(fileName);
+            if (File.Exists(fileName))
+            {
+                DrawingFile.Read(this, File.ReadAllLines(fileName));
+            }
+        }
+
+        /// <summary>Raises BeginSave, then writes every object of the drawing, one a line.</summary>
+        public void SaveAs(string fileName, DwgVersion version)
+        {
+            BeginSave?.Invoke(this, new DatabaseIOEventArgs(fileName));
+            File.WriteAllLines(fileName, DrawingFile.Write(this));
+            Filename = Path.GetFullPath(fileName);
+        }
+
+        internal DBObject GetByHandle(long handle)
+        {
+            return _objects.TryGetValue(handle, out DBObject obj) ? obj : null;
+        }
+
+        internal void Register(DBObject obj, long handle)
+        {
+            AddObject(obj, null, handle);
+        }
+
+        #endregion
+
+        public void Dispose() { }
+    }
+
+    public class TransactionManager
+    {
+        private readonly Database _db;
+        private readonly Stack<Transaction> _stack = new Stack<Transaction>();
+
+        internal TransactionManager(Database db) { _db = db; }
+
+        public Transaction TopTransaction => _stack.Count == 0 ? null : _stack.Peek();
+        public int NumberOfActiveTransactions => _stack.Count;
+
+        public Transaction StartTransaction()
+        {
+            var tr = new Transaction(_db, this);
+            _stack.Push(tr);
+            return tr;
+        }
+
+        internal void End(Transaction tr)
+        {
+            if (_stack.Count > 0 && _stack.Peek() == tr) _stack.Pop();
+        }
+    }
+
+    /// <summary>
+    /// Opens objects; on commit raises ObjectModified for each object opened for write. An abort
+    /// (dispose without commit) takes the objects added in it back out; other changes stay.
+    /// </summary>
+    public class Transaction : IDisposable
+    {
+        private readonly Database _db;
+        private readonly TransactionManager _manager;
+        private readonly List<DBObject> _openedForWrite = new List<DBObject>();
+        private readonly List<DBObject> _added = new List<DBObject>();
+        private bool _ended;
+
+        internal Transaction(Database db, TransactionManager manager) { _db = db; _manager = manager; }
+
+        public DBObject GetObject(ObjectId id, OpenMode mode) { return GetObject(id, mode, false); }
+
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
+        {
+            if (id.IsNull) throw new Runtime.Exception(ErrorStatus.NullObjectId);
+            DBObject obj = id.Target;
+            if (obj.IsErased && !openErased) throw new Runtime.Exception(ErrorStatus.WasErased);
+            if (mode == OpenMode.ForWrite) NoteWrite(obj);
+            return obj;
+        }
+
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
+        {
+            return GetObject(id, mode, openErased);
+        }
+
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
+
+        internal void NoteWrite(DBObject obj)
+        {
+            obj.IsWriteEnabled = true;
+            if (!_openedForWrite.Contains(obj) && !_added.Contains(obj)) _openedForWrite.Add(obj);
+        }
+
+        internal void NoteAdded(DBObject obj)
+        {
+            obj.IsWriteEnabled = true;
+            _added.Add(obj);
+        }
+
+        public void Commit()
+        {
+            if (_ended) return;
+            _ended = true;
+            _manager.End(this);
+            Close();
+            foreach (DBObject obj in _openedForWrite.Where(o => !o.IsErased).ToList())
+            {
+                _db.RaiseModified(obj);
+            }
+        }
+
+        public void Abort()
+        {
+            if (_ended) return;
+            _ended = true;
+            _manager.End(this);
+            Close();
+            foreach (DBObject obj in _added)
+            {
+                _db.RemoveObject(obj);
+            }
+        }
+
+        private void Close()
+        {
+            foreach (DBObject obj in _openedForWrite.Concat(_added)) obj.IsWriteEnabled = false;
+        }
+
+        public void Dispose() { Abort(); }
+    }
+}

@@ -1,0 +1,203 @@
+// Stand-in for the CAD host: Autodesk.AutoCAD.EditorInput (the command line). Each prompt prints its
+// message and reads its answer from standard input: objects by their hexadecimal handle (a selection
+// takes several on one line), points as x,y[,z]. An empty line answers None where the prompt allows
+// it; end of input or *Cancel* cancels.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+
+namespace Autodesk.AutoCAD.EditorInput
+{
+    public enum PromptStatus
+    {
+        None = 5000,
+        Error = -5001,
+        Cancel = -5002,
+        OK = 5100,
+        Keyword = -5005
+    }
+
+    public abstract class PromptOptions
+    {
+        protected PromptOptions(string message) { Message = message; }
+        public string Message { get; set; }
+    }
+
+    public class PromptEntityOptions : PromptOptions
+    {
+        internal readonly List<KeyValuePair<Type, bool>> AllowedClasses = new List<KeyValuePair<Type, bool>>();
+        internal string RejectMessage = "";
+
+        public PromptEntityOptions(string message) : base(message) { }
+        public bool AllowNone { get; set; }
+        public bool AllowObjectOnLockedLayer { get; set; }
+        public void SetRejectMessage(string message) { RejectMessage = message; }
+        public void AddAllowedClass(Type type, bool exactMatch) { AllowedClasses.Add(new KeyValuePair<Type, bool>(type, exactMatch)); }
+    }
+
+    public class PromptPointOptions : PromptOptions
+    {
+        public PromptPointOptions(string message) : base(message) { }
+        public bool AllowNone { get; set; }
+    }
+
+    public class PromptSelectionOptions
+    {
+        public string MessageForAdding { get; set; } = "\nSelect objects: ";
+        public string MessageForRemoval { get; set; } = "\nRemove objects: ";
+    }
+
+    public class SelectionFilter
+    {
+        public SelectionFilter(TypedValue[] value) { Value = value; }
+        public TypedValue[] Value { get; }
+    }
+
+    public class SelectionSet
+    {
+        private readonly ObjectId[] _ids;
+        internal SelectionSet(ObjectId[] ids) { _ids = ids; }
+        public int Count => _ids.Length;
+        public ObjectId[] GetObjectIds() { return _ids.ToArray(); }
+    }
+
+    public abstract class PromptResult
+    {
+        protected PromptResult(PromptStatus status, string stringResult) { Status = status; StringResult = stringResult; }
+        public PromptStatus Status { get; }
+        public string StringResult { get; }
+    }
+
+    public class PromptEntityResult : PromptResult
+    {
+        internal PromptEntityResult(PromptStatus status, ObjectId id) : base(status, "") { ObjectId = id; }
+        public ObjectId ObjectId { get; }
+    }
+
+    public class PromptPointResult : PromptResult
+    {
+        internal PromptPointResult(PromptStatus status, Point3d value) : base(status, "") { Value = value; }
+        public Point3d Value { get; }
+    }
+
+    public class PromptSelectionResult : PromptResult
+    {
+        internal PromptSelectionResult(PromptStatus status, SelectionSet value) : base(status, "") { Value = value; }
+        public SelectionSet Value { get; }
+    }
+
+    public class Editor
+    {
+        private readonly Document _document;
+
+        internal Editor(Document document) { _document = document; }
+
+        public Document Document => _document;
+        public ObjectId CurrentViewportObjectId => ObjectId.Null;
+
+        public void WriteMessage(string message, params object[] parameter)
+        {
+            Console.Write(parameter == null || parameter.Length == 0 ? message : string.Format(message, parameter));
+        }
+
+        public PromptEntityResult GetEntity(PromptEntityOptions options)
+        {
+            while (true)
+            {
+                string answer = Ask(options.Message);
+                if (answer == null) return new PromptEntityResult(PromptStatus.Cancel, ObjectId.Null);
+                if (answer.Length == 0)
+                {
+                    if (options.AllowNone) return new PromptEntityResult(PromptStatus.None, ObjectId.Null);
+                    continue;
+                }
+                ObjectId id = FindObject(answer);
+                if (id.IsNull || !(id.Target is Entity))
+                {
+                    WriteMessage("\n*Invalid selection*");
+                    continue;
+                }
+                Type type = id.Target.GetType();
+                if (options.AllowedClasses.Count > 0 && !options.AllowedClasses.Any(c => c.Value ? c.Key == type : c.Key.IsAssignableFrom(type)))
+                {
+                    WriteMessage(options.RejectMessage);
+                    continue;
+                }
+                return new PromptEntityResult(PromptStatus.OK, id);
+            }
+        }
+
+        public PromptSelectionResult GetSelection(PromptSelectionOptions options, SelectionFilter filter)
+        {
+            string answer = Ask(options.MessageForAdding);
+            if (answer == null) return new PromptSelectionResult(PromptStatus.Cancel, null);
+            ObjectId[] ids = answer.Split(new[] { ' ', ',', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(FindObject)
+                .Where(id => !id.IsNull && id.Target is Entity && Passes((Entity)id.Target, filter))
+                .Distinct()
+                .ToArray();
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+        }
+
+        public PromptPointResult GetPoint(PromptPointOptions options)
+        {
+            while (true)
+            {
+                string answer = Ask(options.Message);
+                if (answer == null) return new PromptPointResult(PromptStatus.Cancel, Point3d.Origin);
+                if (answer.Length == 0)
+                {
+                    if (options.AllowNone) return new PromptPointResult(PromptStatus.None, Point3d.Origin);
+                    continue;
+                }
+                double[] v = answer.Split(',').Select(s => double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+                if (v.Length < 2 || v.Length > 3 || v.Any(double.IsNaN))
+                {
+                    WriteMessage("\nPoint or option keyword required.");
+                    continue;
+                }
+                return new PromptPointResult(PromptStatus.OK, new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0));
+            }
+        }
+
+        #region Stand-in internals
+
+        /// <summary>Prints the prompt and reads one line; null at end of input or on *Cancel*.</summary>
+        private static string Ask(string message)
+        {
+            Console.Write(message);
+            string line = Console.In.ReadLine();
+            Console.WriteLine(line ?? "");
+            if (line == null || line.Trim().Equals("*Cancel*", StringComparison.OrdinalIgnoreCase)) return null;
+            return line.Trim();
+        }
+
+        private ObjectId FindObject(string handleText)
+        {
+            if (!long.TryParse(handleText, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long handle)) return ObjectId.Null;
+            ObjectId id = _document.Database.GetObjectId(false, new Handle(handle), 0);
+            return id.IsErased ? ObjectId.Null : id;
+        }
+
+        /// <summary>Applies the filter's entity-type (0) and layer (8) codes; names may hold * and ? and be comma separated.</summary>
+        private static bool Passes(Entity entity, SelectionFilter filter)
+        {
+            if (filter == null) return true;
+            foreach (TypedValue tv in filter.Value)
+            {
+                string actual = tv.TypeCode == 0 ? entity.GetType().Name.ToUpperInvariant() : tv.TypeCode == 8 ? entity.Layer : null;
+                if (actual == null) continue;
+                bool any = Convert.ToString(tv.Value).Split(',').Any(pattern =>
+                    System.Text.RegularExpressions.Regex.IsMatch(actual, "^" + System.Text.RegularExpressions.Regex.Escape(pattern.Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase));
+                if (!any) return false;
+            }
+            return true;
+        }
+
+        #endregion
+    }
+}

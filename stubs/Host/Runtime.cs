@@ -1,0 +1,88 @@
+// Stand-in for the CAD host: Autodesk.AutoCAD.Runtime (plug-in entry points, command attributes,
+// the host's exception and runtime classes).
+using System;
+
+namespace Autodesk.AutoCAD.Runtime
+{
+    public interface IExtensionApplication
+    {
+        void Initialize();
+        void Terminate();
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class ExtensionApplicationAttribute : Attribute
+    {
+        public ExtensionApplicationAttribute(Type type) { Type = type; }
+        public Type Type { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class CommandClassAttribute : Attribute
+    {
+        public CommandClassAttribute(Type type) { Type = type; }
+        public Type Type { get; }
+    }
+
+    [Flags]
+    public enum CommandFlags
+    {
+        Modal = 0,
+        Transparent = 1,
+        UsePickSet = 2,
+        Redraw = 4,
+        Session = 0x200000
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class CommandMethodAttribute : Attribute
+    {
+        public CommandMethodAttribute(string globalName) : this(globalName, CommandFlags.Modal) { }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; Flags = flags; }
+        public string GlobalName { get; }
+        public CommandFlags Flags { get; }
+    }
+
+    public enum ErrorStatus
+    {
+        OK = 0,
+        NullObjectId,
+        WasErased,
+        WasOpenForUndo,
+        KeyNotFound,
+        DuplicateKey,
+        InvalidInput,
+        NoActiveTransactions,
+        NotInDatabase,
+        WrongObjectType,
+        PointNotOnEntity,
+        NotApplicable
+    }
+
+    /// <summary>The host's exception, carrying an error status.</summary>
+    public class Exception : System.Exception
+    {
+        public Exception(ErrorStatus errorStatus) : base(errorStatus.ToString()) { ErrorStatus = errorStatus; }
+        public Exception(ErrorStatus errorStatus, string message) : base(message) { ErrorStatus = errorStatus; }
+        public ErrorStatus ErrorStatus { get; }
+    }
+
+    public class RXObject : IDisposable
+    {
+        public static RXClass GetClass(Type type) { return RXClass.GetClass(type); }
+        public virtual void Dispose() { }
+    }
+
+    /// <summary>Runtime class of a host object: Name is the type name, DxfName its upper-case form.</summary>
+    public class RXClass : RXObject
+    {
+        private RXClass(Type type) { ManagedType = type; }
+        public Type ManagedType { get; }
+        public string Name => ManagedType.Name;
+        public string DxfName => ManagedType.Name.ToUpperInvariant();
+        public new static RXClass GetClass(Type type) { return type == null ? null : new RXClass(type); }
+        public bool IsDerivedFrom(RXClass other) { return other != null && other.ManagedType.IsAssignableFrom(ManagedType); }
+        public override bool Equals(object obj) { return obj is RXClass c && c.ManagedType == ManagedType; }
+        public override int GetHashCode() { return ManagedType.GetHashCode(); }
+    }
+}
