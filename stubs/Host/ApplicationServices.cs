@@ -109,6 +109,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         /// <summary>Stands in for the host's help viewer: names the topic on the console.</summary>
         public static void InvokeHelp(string helpFile, string topic) { Console.WriteLine("[help] " + topic); }
+
+        /// <summary>The host application's COM object.</summary>
+        public static object AcadApplication { get; } = new Interop.AcadApplication();
     }
 }
 
@@ -120,5 +123,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
 
         public static bool? ShowModalWindow(System.Windows.Window formToShow) { return formToShow.ShowDialog(); }
+
+        /// <summary>Nothing is drawn here, so there is nothing to redraw.</summary>
+        public static void UpdateScreen() { }
     }
 }

@@ -93,11 +93,17 @@ namespace Autodesk.AutoCAD.EditorInput
     public class Editor
     {
         private readonly Document _document;
+        private ViewTableRecord _view = new ViewTableRecord { CenterPoint = new Point2d(0, 0), Width = 100, Height = 100 };
 
         internal Editor(Document document) { _document = document; }
 
         public Document Document => _document;
         public ObjectId CurrentViewportObjectId => ObjectId.Null;
+
+        /// <summary>The view shown (a square 100 drawing units wide at start); a copy is handed out.</summary>
+        public ViewTableRecord GetCurrentView() { return new ViewTableRecord { CenterPoint = _view.CenterPoint, Width = _view.Width, Height = _view.Height }; }
+
+        public void SetCurrentView(ViewTableRecord value) { _view = new ViewTableRecord { CenterPoint = value.CenterPoint, Width = value.Width, Height = value.Height }; }
 
         public void WriteMessage(string message, params object[] parameter)
         {

@@ -30,5 +30,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public double Z { get; }
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
+        public static Vector3d ZAxis => new Vector3d(0, 0, 1);
     }
 }

@@ -3,3 +3,4 @@
 namespace Autodesk.AutoCAD.Colors { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.PlottingServices { internal static class NamespacePlaceholder { } }
 namespace Autodesk.Aec.Geometry { internal static class NamespacePlaceholder { } }
+namespace Autodesk.Civil.DatabaseServices.Styles { internal static class NamespacePlaceholder { } }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using Autodesk.AutoCAD.ApplicationServices;
+using Exception = System.Exception;
 
 namespace BreakingReports
 {
@@ -98,6 +99,18 @@ namespace BreakingReports
             get
             {
                 return (Autodesk.AECC.Interop.UiLand.IAeccDocument)AeccApp.ActiveDocument;
+            }
+        }
+
+        /// <summary>
+        /// Gets the active Autodesk.AECC.Interop.Land.IAeccDatabase
+        /// </summary>
+        public static Autodesk.AECC.Interop.Land.IAeccDatabase AeccDb
+        {
+            // Goes through AeccDoc, so it is null when there is no active document.
+            get
+            {
+                return (Autodesk.AECC.Interop.Land.IAeccDatabase)AeccDoc?.Database;
             }
         }
         #endregion Properties

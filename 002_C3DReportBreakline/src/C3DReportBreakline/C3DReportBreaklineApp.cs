@@ -4,6 +4,7 @@ using C3DReportBreakline.BreaklinesUI;
 using System;
 using System.Windows.Interop;
 
+[assembly: ExtensionApplication(typeof(C3DReportBreakline.C3DReportBreaklineApp))]
 namespace C3DReportBreakline
 {
     /// <summary>
@@ -23,6 +24,19 @@ namespace C3DReportBreakline
         public void Terminate()
         {
         }
+
+        #region Commands
+
+        /// <summary>
+        /// Picks a surface and shows the palette of the places where two of its breaklines cross.
+        /// </summary>
+        [CommandMethod("SurfaceCrossingBreaklineReport")]
+        public void SurfaceCrossingBreaklineReportCommand()
+        {
+            BreaklinePaletteSetItem.BreaklinePaletteSetItemCommand();
+        }
+
+        #endregion
 
         private static void DocumentManager_DocumentCreated(object sender, Autodesk.AutoCAD.ApplicationServices.DocumentCollectionEventArgs e)
         {

@@ -42,6 +42,8 @@ namespace Autodesk.Civil.ApplicationServices
 
         public ObjectIdCollection GetAlignmentIds() { return ModelSpaceIds<Alignment>(_db); }
 
+        public ObjectIdCollection GetSurfaceIds() { return ModelSpaceIds<Surface>(_db); }
+
         internal static ObjectIdCollection ModelSpaceIds<T>(Database db) where T : Entity
         {
             return new ObjectIdCollection(db.ModelSpace.Entities.Where(e => e is T && !e.IsErased).Select(e => e.ObjectId).ToArray());

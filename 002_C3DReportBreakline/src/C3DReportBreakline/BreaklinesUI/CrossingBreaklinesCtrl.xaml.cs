@@ -44,6 +44,14 @@ namespace C3DReportBreakline.BreaklinesUI
 
         }
 
+        /// <summary>
+        /// The rows' IsSelected is bound to the crossings, so the view model pans once they are set.
+        /// </summary>
+        private void DataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as Models.CrossingBreaklinesMainVM)?.SelectionChanged.Execute(null);
+        }
+
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             // Opens the help topic for this dialog by its topic identifier, with no owner window

@@ -6,6 +6,9 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.Civil.ApplicationServices;
 using C3DReportBreakline.Extensions;
 using C3DReportBreakline.Utils;
+using C3DReportPointAlignTable.Extensions;
+using C3DReportPointAlignTable.WPFControls;
+using BaseViewModel = C3DReportPointAlignTable.Utilities.BaseViewModel;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -169,6 +172,75 @@ namespace C3DReportBreakline.Models
             ElevDifferenceThreshold = 0;
             CrossingMarkers = new DBObjectCollection();
         }
+
+        #region Crossings
+
+        /// <summary>
+        /// Fills AllCrossingDatas with every place where two breaklines of the surface cross in plan:
+        /// both names, the easting and northing, and the first breakline's elevation there less the
+        /// second's, each interpolated along its own segment. The texts take the precision of the
+        /// surface settings' coordinates and elevations. The old crossings and their markers go.
+        /// </summary>
+        public void LoadCrossingDatas(Autodesk.Civil.DatabaseServices.TinSurface surface)
+        {
+            ClearCrossingMarkers();
+            CrossingMarkers.Clear();
+            AllCrossingDatas.Clear();
+
+            var surfSettings = CivilApplication.ActiveDocument.Settings.GetSettings<Autodesk.Civil.Settings.SettingsSurface>();
+            string coordFormat = "F" + surfSettings.Coordinate.Precision.Value.ToString();
+            string elevFormat = "F" + surfSettings.Elevation.Precision.Value.ToString();
+            var breaklines = surface.Breaklines;
+            for (int i = 0; i < breaklines.Count; i++)
+            {
+                for (int j = i + 1; j < breaklines.Count; j++)
+                {
+                    foreach (double[] crossing in GetCrossings(breaklines[i].Vertices, breaklines[j].Vertices))
+                    {
+                        AllCrossingDatas.Add(new CrossingDataVM(this)
+                        {
+                            Breakline1Name = breaklines[i].Name,
+                            Breakline2Name = breaklines[j].Name,
+                            Easting = crossing[0].ToString(coordFormat),
+                            Northing = crossing[1].ToString(coordFormat),
+                            ElevationDifference = (crossing[2] - crossing[3]).ToString(elevFormat)
+                        });
+                    }
+                }
+            }
+            // Applies the threshold to the new crossings.
+            ElevDifferenceThreshold = ElevDifferenceThreshold;
+        }
+
+        /// <summary>
+        /// The plan crossings of two 3D polylines as { easting, northing, elevation on the first,
+        /// elevation on the second }. A segment holds its start and, only when it is the last, its
+        /// end, so a crossing at a vertex counts once; parallel segments have none.
+        /// </summary>
+        private static IEnumerable<double[]> GetCrossings(IList<Point3d> line1, IList<Point3d> line2)
+        {
+            for (int a = 1; a < line1.Count; a++)
+            {
+                for (int b = 1; b < line2.Count; b++)
+                {
+                    Point3d p = line1[a - 1], q = line1[a], r = line2[b - 1], s = line2[b];
+                    double dx1 = q.X - p.X, dy1 = q.Y - p.Y, dx2 = s.X - r.X, dy2 = s.Y - r.Y;
+                    double denom = dx1 * dy2 - dy1 * dx2;
+                    if (denom == 0)
+                        continue;
+
+                    // Fractions along each segment: p + t (q - p) = r + u (s - r).
+                    double t = ((r.X - p.X) * dy2 - (r.Y - p.Y) * dx2) / denom;
+                    double u = ((r.X - p.X) * dy1 - (r.Y - p.Y) * dx1) / denom;
+                    if (t < 0 || u < 0 || t > 1 || u > 1 || (t == 1 && a < line1.Count - 1) || (u == 1 && b < line2.Count - 1))
+                        continue;
+
+                    yield return new[] { p.X + t * dx1, p.Y + t * dy1, p.Z + t * (q.Z - p.Z), r.Z + u * (s.Z - r.Z) };
+                }
+            }
+        }
+
+        #endregion
 
         public void ClearCrossingMarkers()
         {

@@ -5,6 +5,8 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.Civil.ApplicationServices;
 using C3DReportBreakline.Extensions;
+using C3DReportPointAlignTable.Extensions;
+using C3DReportPointAlignTable.Utilities;
 using System;
 
 namespace C3DReportBreakline.Models
@@ -143,10 +145,11 @@ namespace C3DReportBreakline.Models
         }
         private void RemoveMarker()
         {
-            // The circle is disposed but not erased from the transient manager here.
+            // The circle is erased from the display before it is disposed.
             if (Marker != null && ((CrossingBreaklinesMainVM)_parent).CrossingMarkers.Contains(Marker))
             {
                 ((CrossingBreaklinesMainVM)_parent).CrossingMarkers.Remove(Marker);
+                TransientManager.CurrentTransientManager.EraseTransient(Marker, new IntegerCollection());
                 Marker.Dispose();
                 Marker = null;
             }
