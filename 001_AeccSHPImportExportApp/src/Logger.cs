@@ -154,7 +154,7 @@ public static class Logger
             ed.WriteMessage("\n" + Resources.Unable_to_save_log_file_ + e.Message);
         }
     }
-    public static void AddErrorMessage(string errorLocation, string errorMessage, string otherInfo)
+    public static void AddErrorMessage(string errorLocation, string errorMessage, string otherInfo = "")
     {
         ErrorLogInfo err = new ErrorLogInfo();
         err.ErrorLocation = errorLocation;

@@ -90,6 +90,25 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionSet Value { get; }
     }
 
+    public class PromptNestedEntityOptions : PromptOptions
+    {
+        public PromptNestedEntityOptions(string message) : base(message) { }
+        public bool AllowNone { get; set; }
+    }
+
+    /// <summary>A picked object with the block references holding it, innermost first (none for a model-space pick).</summary>
+    public class PromptNestedEntityResult : PromptEntityResult
+    {
+        internal PromptNestedEntityResult(PromptStatus status, ObjectId id) : base(status, id) { }
+        public ObjectId[] GetContainers() { return new ObjectId[0]; }
+    }
+
+    public class PromptDoubleResult : PromptResult
+    {
+        internal PromptDoubleResult(PromptStatus status, double value) : base(status, "") { Value = value; }
+        public double Value { get; }
+    }
+
     public class Editor
     {
         private readonly Document _document;
@@ -97,6 +116,64 @@ namespace Autodesk.AutoCAD.EditorInput
         internal Editor(Document document) { _document = document; }
 
         public Document Document => _document;
+        public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+        private ViewTableRecord _view = new ViewTableRecord { Height = 100, Width = 100 };
+        private ObjectId[] _impliedSelection = new ObjectId[0];
+
+        public ViewTableRecord GetCurrentView() { return _view; }
+
+        public void SetCurrentView(ViewTableRecord value) { _view = value; }
+
+        /// <summary>Sets the pick-first selection.</summary>
+        public void SetImpliedSelection(ObjectId[] selectedObjects) { _impliedSelection = selectedObjects ?? new ObjectId[0]; }
+
+        public PromptSelectionResult SelectImplied()
+        {
+            return _impliedSelection.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(_impliedSelection));
+        }
+
+        /// <summary>Every model-space entity that passes the filter.</summary>
+        public PromptSelectionResult SelectAll(SelectionFilter filter)
+        {
+            ObjectId[] ids = _document.Database.ModelSpace.Entities.Where(e => !e.IsErased && Passes(e, filter)).Select(e => e.ObjectId).ToArray();
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+        }
+
+        /// <summary>The model-space curves that cross the fence (plan view).</summary>
+        public PromptSelectionResult SelectFence(Point3dCollection fence)
+        {
+            if (fence.Count < 2) return new PromptSelectionResult(PromptStatus.Error, null);
+            ObjectId[] ids = _document.Database.ModelSpace.Entities.OfType<Curve>().Where(c => !c.IsErased && Crosses(c, fence)).Select(c => c.ObjectId).ToArray();
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+        }
+
+        public PromptNestedEntityResult GetNestedEntity(PromptNestedEntityOptions options)
+        {
+            while (true)
+            {
+                string answer = Ask(options.Message);
+                if (answer == null) return new PromptNestedEntityResult(PromptStatus.Cancel, ObjectId.Null);
+                if (answer.Length == 0)
+                {
+                    if (options.AllowNone) return new PromptNestedEntityResult(PromptStatus.None, ObjectId.Null);
+                    continue;
+                }
+                ObjectId id = FindObject(answer);
+                if (!id.IsNull && id.Target is Entity) return new PromptNestedEntityResult(PromptStatus.OK, id);
+                WriteMessage("\n*Invalid selection*");
+            }
+        }
+
+        public PromptDoubleResult GetDistance(string message)
+        {
+            while (true)
+            {
+                string answer = Ask(message);
+                if (answer == null) return new PromptDoubleResult(PromptStatus.Cancel, 0);
+                if (double.TryParse(answer, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) return new PromptDoubleResult(PromptStatus.OK, d);
+                WriteMessage("\nRequires numeric distance or two points.");
+            }
+        }
         public ObjectId CurrentViewportObjectId => ObjectId.Null;
 
         public void WriteMessage(string message, params object[] parameter)
@@ -165,6 +242,26 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         #region Stand-in internals
+
+        private static bool Crosses(Curve curve, Point3dCollection fence)
+        {
+            var pts = curve.GetProjectedCurve(new Plane(Point3d.Origin, Vector3d.ZAxis), Vector3d.ZAxis);
+            var path = Enumerable.Range(0, (int)pts.EndParam + 1).Select(i => pts.GetPointAtParameter(i)).ToList();
+            for (int i = 0; i + 1 < path.Count; i++)
+            {
+                for (int j = 0; j + 1 < fence.Count; j++)
+                {
+                    if (SegmentsCross(path[i], path[i + 1], fence[j], fence[j + 1])) return true;
+                }
+            }
+            return false;
+        }
+
+        private static bool SegmentsCross(Point3d a, Point3d b, Point3d c, Point3d d)
+        {
+            double Side(Point3d p, Point3d q, Point3d r) => (q.X - p.X) * (r.Y - p.Y) - (q.Y - p.Y) * (r.X - p.X);
+            return Side(a, b, c) * Side(a, b, d) <= 0 && Side(c, d, a) * Side(c, d, b) <= 0;
+        }
 
         /// <summary>Prints the prompt and reads one line; null at end of input or on *Cancel*.</summary>
         private static string Ask(string message)

@@ -3,3 +3,10 @@
 namespace Autodesk.AutoCAD.Colors { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.PlottingServices { internal static class NamespacePlaceholder { } }
 namespace Autodesk.Aec.Geometry { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.GraphicsSystem { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.Windows { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.Windows.Data { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AecBase { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AECC.Interop.Settings { internal static class NamespacePlaceholder { } }
+namespace Autodesk.Aec.Modeling.DatabaseServices { internal static class NamespacePlaceholder { } }
+namespace Autodesk.Aec.PropertyData.Services { internal static class NamespacePlaceholder { } }

@@ -6,6 +6,7 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using AeccSHPImportExportApp.Blocks;
 using AeccSHPImportExportApp.Extensions;
 using AeccSHPImportExportApp.Properties;

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace AeccSHPImportExportApp.Extensions
 {
     using AeccSHPImportExportApp.Utilities;
-    using Autodesk.AutoCAD.Runtime.Variable;
+    using static Autodesk.AutoCAD.Runtime.Variable;
 
     public static class OpenFileDialogExtensions
     {

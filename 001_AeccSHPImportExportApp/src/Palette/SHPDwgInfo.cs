@@ -12,7 +12,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Internal;
 using AeccSHPImportExportApp.Extensions;
 using AeccSHPImportExportApp.Query;
-using AeccSHPImportExportApp.Query.EventArgs;
 using AeccSHPImportExportApp.Utilities;
 using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.DatabaseServices;

@@ -219,5 +219,40 @@ namespace AeccSHPImportExportApp.Properties {
                 this["InitialDirectorySSHPAttsGetFromFileKey"] = value;
             }
         }
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("C:\\C3D_2016\\Survey\\SSHPSurveyDatabaseImport.csv")]
+        public string SHPmportSurveyDatabaseSettingsKey {
+            get {
+                return ((string)(this["SHPmportSurveyDatabaseSettingsKey"]));
+            }
+            set {
+                this["SHPmportSurveyDatabaseSettingsKey"] = value;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("false")]
+        public string SHPmportSurveyDatabaseUseTranslationKey {
+            get {
+                return ((string)(this["SHPmportSurveyDatabaseUseTranslationKey"]));
+            }
+            set {
+                this["SHPmportSurveyDatabaseUseTranslationKey"] = value;
+            }
+        }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("false")]
+        public string SHPmportSurveyDatabaseAssignFeatureLinePSKey {
+            get {
+                return ((string)(this["SHPmportSurveyDatabaseAssignFeatureLinePSKey"]));
+            }
+            set {
+                this["SHPmportSurveyDatabaseAssignFeatureLinePSKey"] = value;
+            }
+        }
     }
 }

@@ -14,6 +14,7 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 using System.Linq.Dynamic;
+using System.Linq.Dynamic.Core;
 using System.Text;
 using System.Windows;
 using System.Windows.Data;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.Json;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Autodesk.AutoCAD.DatabaseServices;

@@ -14,19 +14,5 @@ namespace AeccSHPImportExportApp.Settings
         DynamicBlockProperty = 1,
         BlockProperty = 2,
     }
-
-    /// <summary>
-    /// Members run from zero with no gaps, Site being the default.
-    /// </summary>
-    public enum SelectItemType
-    {
-        Site = 0,
-        Layer = 1,
-        PointStyle = 2,
-        PointLabelStyle = 3,
-        FeatureLineStyle = 4,
-        DescriptionKeySet = 5,
-        DescriptionKey = 6,
-    }
     #endregion
 }

@@ -16,7 +16,7 @@ namespace AeccSHPImportExportApp.Settings
     /// View model for point settings; the two observable collections are written to and read from
     /// XML, while every [XmlIgnore] member is runtime-only and is rebuilt or reset after loading.
     /// </summary>
-    public class PointSettings : Utilities.BaseViewModel
+    public class PointSettings : BaseViewModel
     {
         #region Public Properties
 

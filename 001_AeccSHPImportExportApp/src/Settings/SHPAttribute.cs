@@ -10,7 +10,7 @@ namespace AeccSHPImportExportApp.Settings
     /// Holds one shapefile attribute: its name and FDO data type, a value read from a feature, and
     /// an optional match value used as an import filter.
     /// </summary>
-    public class SHPAttribute : Utilities.BaseViewModel
+    public class SHPAttribute : BaseViewModel
     {
         private System.Type _propType;
         public string AttributeName { get; set; }

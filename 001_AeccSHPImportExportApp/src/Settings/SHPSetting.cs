@@ -14,7 +14,7 @@ namespace AeccSHPImportExportApp.Settings
     /// Import rule for shapefiles whose names match SHPFileNameFormat: layer, style, naming
     /// pattern, attribute filter and the property sets to attach.
     /// </summary>
-    public class SHPSetting : Utilities.BaseViewModel
+    public class SHPSetting : BaseViewModel
     {
         /// <summary>
         /// A name format equal to this token, in any letter case, uses the drawing's own feature

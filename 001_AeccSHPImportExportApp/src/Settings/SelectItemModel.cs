@@ -16,7 +16,7 @@ namespace AeccSHPImportExportApp.Settings
         DescriptionKey = 7
     }
 
-    public class SelectItemModel : Utilities.BaseViewModel
+    public class SelectItemModel : BaseViewModel
     {
         #region Private Fields
 

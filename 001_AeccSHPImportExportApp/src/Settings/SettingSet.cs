@@ -19,7 +19,7 @@ namespace AeccSHPImportExportApp.Settings
     /// One named setting set; the whole collection of sets is stored as XML text in a drawing
     /// default under ImportSettingsKey.
     /// </summary>
-    public class SettingSet : Utilities.BaseViewModel
+    public class SettingSet : BaseViewModel
     {
         #region Private Fields
 

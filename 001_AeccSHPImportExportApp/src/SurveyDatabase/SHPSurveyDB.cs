@@ -39,7 +39,7 @@ namespace AeccSHPImportExportApp.SurveyDatabase
         public DuplicateIdentityResolutionSettings()
         {
             // Load saved settings or use defaults
-            string loadedStr = (string)CommandSettings.GetValue(key: SSHPDuplicateIdentityResolutionSettingsKey, defaultValue: "", storage: Variable.StorageType.PerDatabase);
+            string loadedStr = (string)CommandSettings.GetValue(key: SSHPDuplicateIdentityResolutionSettingsKey, defaultValue: "", storeType: Variable.StorageType.PerDatabase);
 
             if (string.IsNullOrEmpty(loadedStr))
             {

@@ -5,15 +5,6 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace AeccSHPImportExportApp.Trim
 {
-    #region TrimIntersectionPoint
-    public class TrimIntersectionPoint
-    {
-        public double Parameter { get; set; }
-        public Point3d IntersectionPt { get; set; }
-
-    }
-    #endregion
-
     #region TrimSplitSegment
     public class TrimSplitSegment
     {

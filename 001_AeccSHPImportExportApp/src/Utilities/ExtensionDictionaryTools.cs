@@ -11,7 +11,7 @@ namespace AeccSHPImportExportApp.Utilities
     /// </summary>
     public static class ExtensionDictionaryTools
     {
-        public static DBDictionary GetApplicationExtensionDictionary(DBObject obj, Transaction tr)
+        public static DBDictionary GetApplicationExtensionDictionary(this DBObject obj, Transaction tr)
         {
             ObjectId xDictionaryID = obj.ExtensionDictionary;
 

@@ -41,6 +41,10 @@ namespace Autodesk.Civil.ApplicationServices
         public UDPCollection PointUDPs => new UDPCollection(CivilDictionary(_db, CivilKeys.PointUdps).Cast<DBDictionaryEntry>().Select(e => (UDP)e.Value.Target));
 
         public ObjectIdCollection GetAlignmentIds() { return ModelSpaceIds<Alignment>(_db); }
+        public DatabaseServices.Styles.StylesRoot Styles => new DatabaseServices.Styles.StylesRoot(_db);
+        internal Database Database => _db;
+
+        public ObjectIdCollection GetSiteIds() { return new ObjectIdCollection(CivilDictionary(_db, "AECC_SITES").Select(e => e.Value).ToArray()); }
 
         internal static ObjectIdCollection ModelSpaceIds<T>(Database db) where T : Entity
         {
@@ -207,6 +211,22 @@ namespace Autodesk.Civil.DatabaseServices
         public string Description { get; set; } = "";
         public string IncludeNumbers { get; set; } = "";
         public string IncludeRawDescriptions { get; set; } = "";
+        public string IncludeNames { get; set; } = "";
+
+        public PointGroupQuery GetQuery()
+        {
+            return new StandardPointGroupQuery { IncludeNumbers = IncludeNumbers, IncludeNames = IncludeNames, IncludeRawDescriptions = IncludeRawDescriptions };
+        }
+
+        public void SetQuery(PointGroupQuery query)
+        {
+            var q = (StandardPointGroupQuery)query;
+            IncludeNumbers = q.IncludeNumbers;
+            IncludeNames = q.IncludeNames;
+            IncludeRawDescriptions = q.IncludeRawDescriptions;
+        }
+
+        public void Update() { }
 
         public uint[] GetPointNumbers()
         {
@@ -223,6 +243,7 @@ namespace Autodesk.Civil.DatabaseServices
                 uint to = range.Length > 1 ? uint.Parse(range[1], CultureInfo.InvariantCulture) : from;
                 if (point.PointNumber >= from && point.PointNumber <= to) return true;
             }
+            if (IncludeNames.Split(',').Any(n => n.Trim().Length > 0 && n.Trim().Equals(point.PointName, StringComparison.OrdinalIgnoreCase))) return true;
             return IncludeRawDescriptions.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                 .Any(p => Regex.IsMatch(point.RawDescription, "^" + Regex.Escape(p.Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$", RegexOptions.IgnoreCase));
         }
@@ -236,6 +257,7 @@ namespace Autodesk.Civil.DatabaseServices
             record.Set("description", Description);
             record.Set("numbers", IncludeNumbers);
             record.Set("descriptions", IncludeRawDescriptions);
+            record.Set("names", IncludeNames);
         }
 
         internal override void ReadFields(DrawingRecord record)
@@ -244,6 +266,7 @@ namespace Autodesk.Civil.DatabaseServices
             Description = record.Get("description");
             IncludeNumbers = record.Get("numbers");
             IncludeRawDescriptions = record.Get("descriptions");
+            IncludeNames = record.Get("names");
         }
     }
 
@@ -251,6 +274,12 @@ namespace Autodesk.Civil.DatabaseServices
     {
         private readonly Database _db;
         internal PointGroupCollection(Database db) { _db = db; }
+
+        public bool Contains(string name) { return CivilDocument.CivilDictionary(_db, CivilKeys.PointGroups).Contains(name); }
+
+        public ObjectId Add(string name) { return CivilDocument.CivilDictionary(_db, CivilKeys.PointGroups).SetAt(name, new PointGroup { Name = name }); }
+
+        public ObjectId this[string name] => CivilDocument.CivilDictionary(_db, CivilKeys.PointGroups).GetAt(name);
 
         public IEnumerator<ObjectId> GetEnumerator()
         {

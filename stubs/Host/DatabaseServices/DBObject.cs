@@ -71,6 +71,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public string Layer { get; set; } = "0";
 
+        public ObjectId LayerId
+        {
+            get
+            {
+                var layers = (LayerTable)Database?.LayerTableId.Target;
+                return layers != null && layers.Has(Layer) ? layers[Layer] : ObjectId.Null;
+            }
+        }
+
+        /// <summary>Entities without geometry of their own have empty extents at the origin.</summary>
+        public virtual Extents3d GeometricExtents => new Extents3d();
+
+        public void Highlight() { }
+        public void Highlight(FullSubentityPath subId, bool highlightAll) { }
+        public void Unhighlight() { }
+
         internal override DBObject DefaultOwner(Database db) { return db.ModelSpace; }
     }
 
@@ -231,6 +247,42 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public const string PaperSpace = "*Paper_Space";
 
         internal List<Entity> Entities { get; } = new List<Entity>();
+        internal List<DynamicBlockReferenceProperty> DynamicProperties { get; } = new List<DynamicBlockReferenceProperty>();
+
+        public bool IsDynamicBlock => DynamicProperties.Count > 0;
+        public bool HasAttributeDefinitions => Entities.Any(e => e is AttributeDefinition && !e.IsErased);
+        public AnnotativeStates Annotative { get; set; } = AnnotativeStates.False;
+
+        /// <summary>The drawing an xref block refers to; empty for an ordinary block.</summary>
+        public string PathName { get; set; } = "";
+        public bool IsFromExternalReference => PathName.Length > 0;
+
+        /// <summary>No xref drawing is loaded by this stand-in.</summary>
+        public Database GetXrefDatabase(bool incrementUnresolved) { return null; }
+
+        /// <summary>Drawing file: name, path (xrefs), dyn=Name:UnitsType:TypeCode:Value per dynamic property.</summary>
+        internal override void WriteFields(DrawingRecord record)
+        {
+            base.WriteFields(record);
+            if (PathName.Length > 0) record.Set("path", PathName);
+            foreach (var p in DynamicProperties) record.Add("dyn", p.PropertyName + ":" + p.UnitsType + ":" + p.PropertyTypeCode + ":" + Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            base.ReadFields(record);
+            PathName = record.Get("path");
+            foreach (string[] d in record.GetAll("dyn").Select(x => x.Split(new[] { ':' }, 4)))
+            {
+                DynamicProperties.Add(new DynamicBlockReferenceProperty
+                {
+                    PropertyName = d[0],
+                    UnitsType = d.Length > 1 ? (DynamicBlockReferencePropertyUnitsType)Enum.Parse(typeof(DynamicBlockReferencePropertyUnitsType), d[1], true) : DynamicBlockReferencePropertyUnitsType.NoUnits,
+                    PropertyTypeCode = d.Length > 2 ? short.Parse(d[2], System.Globalization.CultureInfo.InvariantCulture) : (short)DwgDataType.kDwgReal,
+                    Value = d.Length > 3 ? d[3] : null
+                });
+            }
+        }
 
         public ObjectId AppendEntity(Entity entity)
         {

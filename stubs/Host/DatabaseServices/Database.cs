@@ -74,6 +74,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             nod.SetAt("ACAD_TABLESTYLE", styles);
             TableStyleDictionaryId = styles.ObjectId;
             Tablestyle = styles.SetAt("Standard", new TableStyle { Name = "Standard" });
+            var layers = new LayerTable();
+            AddObject(layers, null);
+            LayerTableId = layers.ObjectId;
+            layers.Add(new LayerTableRecord { Name = "0" });
+            var linetypes = new LinetypeTable();
+            AddObject(linetypes, null);
+            LinetypeTableId = linetypes.ObjectId;
         }
 
         #region Properties
@@ -82,6 +89,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId NamedObjectsDictionaryId { get; }
         public ObjectId BlockTableId { get; }
         public ObjectId TableStyleDictionaryId { get; }
+        public ObjectId LayerTableId { get; }
+        public ObjectId LinetypeTableId { get; }
+        public ObjectId Clayer { get; set; }
+
+        /// <summary>Model-space extents of the drawing's entities.</summary>
+        public Geometry.Point3d Extmin => ModelSpaceExtents().MinPoint;
+        public Geometry.Point3d Extmax => ModelSpaceExtents().MaxPoint;
+        public Geometry.Point3d Pextmin => Geometry.Point3d.Origin;
+        public Geometry.Point3d Pextmax => Geometry.Point3d.Origin;
         public ObjectId Tablestyle { get; set; }
         public ObjectId CurrentSpaceId => ModelSpace.ObjectId;
         public ObjectId PaperSpaceVportId => ObjectId.Null;
@@ -91,6 +107,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal BlockTableRecord ModelSpace => ((BlockTable)BlockTableId.Target).Records[BlockTableRecord.ModelSpace];
         internal IEnumerable<DBObject> Objects => _objects.Values;
+
+        private Extents3d ModelSpaceExtents()
+        {
+            var e = new Extents3d();
+            foreach (Entity ent in ModelSpace.Entities.Where(x => !x.IsErased)) e.AddExtents(ent.GeometricExtents);
+            return e;
+        }
 
         #endregion
 
@@ -131,6 +154,30 @@ namespace Autodesk.AutoCAD.DatabaseServices
             obj.IsErased = true;
             obj.DetachFromOwner();
             if (obj.OwnerId.Target != null && obj.OwnerId.Target.ExtensionDictionary == obj.ObjectId) obj.OwnerId.Target.ExtensionDictionary = ObjectId.Null;
+        }
+
+        public ObjectContextManager ObjectContextManager => new ObjectContextManager(this);
+
+        /// <summary>
+        /// Makes a block definition of the given name from copies of the source drawing's model-space
+        /// entities (replacing one of that name), and returns its id.
+        /// </summary>
+        public ObjectId Insert(string blockName, Database dataBase, bool preserveSourceDatabase)
+        {
+            var blockTable = (BlockTable)BlockTableId.Target;
+            if (blockTable.Has(blockName)) blockTable.Records[blockName].Erase();
+            var block = new BlockTableRecord { Name = blockName };
+            ObjectId id = blockTable.Add(block);
+            foreach (Entity source in dataBase.ModelSpace.Entities.Where(e => !e.IsErased))
+            {
+                var record = new DrawingRecord(source.GetType().Name, 0, dataBase);
+                source.WriteFields(record);
+                var copy = (Entity)Activator.CreateInstance(source.GetType(), true);
+                copy.ReadFields(record);
+                copy.Layer = source.Layer;
+                block.AppendEntity(copy);
+            }
+            return id;
         }
 
         public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)

@@ -52,6 +52,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (owner is DBDictionary dict) dict.SetAt(record.Get("key", obj.DefaultKey), obj);
                 else if (owner is BlockTableRecord btr && obj is Entity ent && !btr.Entities.Contains(ent)) btr.Entities.Add(ent);
                 else if (owner is BlockTable bt && obj is BlockTableRecord rec) bt.Records[rec.Name] = rec;
+                else if (owner is SymbolTable st && obj is SymbolTableRecord sr && !st.Records.Contains(sr)) st.Records.Add(sr);
             }
         }
 

@@ -1,0 +1,2 @@
+// Namespaces of the plug-in that its files import but that hold no class yet.
+namespace AeccSHPImportExportApp.Workers { internal static class NamespacePlaceholder { } }

@@ -1,0 +1,14 @@
+// Stand-in for the CAD host: Autodesk.AutoCAD.DatabaseServices.HostApplicationServices (the working
+// drawing and the product's registry root).
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public class HostApplicationServices
+    {
+        public static HostApplicationServices Current { get; } = new HostApplicationServices();
+
+        /// <summary>The active document's drawing.</summary>
+        public static Database WorkingDatabase => ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database;
+
+        public string MachineRegistryProductRootKey => @"Software\Host\Product";
+    }
+}

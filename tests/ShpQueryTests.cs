@@ -1,0 +1,35 @@
+using System.Linq;
+using AeccSHPImportExportApp.Query;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Part 001: the attribute query text, parsed into rows and rendered back (display, Dynamic LINQ, shapefile filter).</summary>
+    public class ShpQueryTests
+    {
+        [Fact]
+        public void QueryTextParsesAndRendersInAllThreeForms()
+        {
+            var rows = QueryItemBase.GetQueryItemsFromString("(NAME LIKE \"ab*\") OR (( HEIGHT >= 10 )) AND (KIND IS NOT NULL)", out bool all);
+
+            Assert.False(all);
+            Assert.Equal(new[] { "LIKE", ">=", "IS NOT NULL" }, rows.Select(r => r.QueryOp.Name));
+            Assert.Equal(new[] { "NAME", "HEIGHT", "KIND" }, rows.Select(r => r.AttributeName));
+            Assert.Equal(Parenthesis.TwoParen, rows[1].ParenthesisLeft);
+            Assert.Equal(" ( NAME LIKE \"ab*\" ) Or  (( HEIGHT >= 10 )) And  ( KIND IS NOT NULL  )", string.Concat(rows.Select(r => r.ToString())));
+            Assert.Equal(" ( NAME.StartsWith(\"ab\") ) ||  (( HEIGHT >= 10 )) &&  ( KIND IS NOT NULL  )", string.Concat(rows.Select(r => r.ToLinqQueryString())));
+            Assert.Equal(" ( NAME LIKE \"ab*\" ) OR  (( HEIGHT >= 10 )) AND  ( NOT KIND NULL  )", string.Concat(rows.Select(r => r.ToSHPQueryString())));
+        }
+
+        [Fact]
+        public void StarSelectsAllAndUnknownOperatorEndsTheRows()
+        {
+            Assert.Empty(QueryItemBase.GetQueryItemsFromString(" * ", out bool all));
+            Assert.True(all);
+
+            var rows = QueryItemBase.GetQueryItemsFromString("(A ~ 1) OR (B = 2)", out all);
+            Assert.Single(rows);
+            Assert.Equal("", rows[0].QueryOp.Name);
+        }
+    }
+}
