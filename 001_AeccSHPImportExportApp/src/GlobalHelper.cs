@@ -20,6 +20,7 @@ namespace AeccSHPImportExportApp
 	{
 		CogoPoint = 1,
 		FeatureLine = 2,
+		Both = 3,
 	}
 
 	public enum GeoFilterType

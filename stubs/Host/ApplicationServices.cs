@@ -41,6 +41,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public Database Database { get; }
         public Editor Editor { get; }
+        public TransactionManager TransactionManager => Database.TransactionManager;
         public string Name { get; }
 
         public event CommandEventHandler CommandWillStart;
@@ -120,5 +121,15 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
 
         public static bool? ShowModalWindow(System.Windows.Window formToShow) { return formToShow.ShowDialog(); }
+
+        /// <summary>The system variables the plug-ins read (CVPORT: the model-space viewport, 2).</summary>
+        public static object GetSystemVariable(string name)
+        {
+            switch (name.ToUpperInvariant())
+            {
+                case "CVPORT": return (short)2;
+                default: throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, name);
+            }
+        }
     }
 }

@@ -49,6 +49,43 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public string MessageForAdding { get; set; } = "\nSelect objects: ";
         public string MessageForRemoval { get; set; } = "\nRemove objects: ";
+        public bool AllowDuplicates { get; set; }
+        public bool SingleOnly { get; set; }
+        public bool SelectEverythingInAperture { get; set; }
+    }
+
+    public class PickPointDescriptor
+    {
+        internal PickPointDescriptor(Point3d pointOnLine) { PointOnLine = pointOnLine; }
+        public Point3d PointOnLine { get; }
+    }
+
+    /// <summary>An object of a selection, as it was selected.</summary>
+    public class SelectedObject
+    {
+        internal SelectedObject(ObjectId id) { ObjectId = id; }
+        public ObjectId ObjectId { get; }
+    }
+
+    /// <summary>Picked by a point: the command line names the object by handle, the pick point is its start.</summary>
+    public class PickPointSelectedObject : SelectedObject
+    {
+        internal PickPointSelectedObject(ObjectId id, Point3d pick) : base(id) { PickPoint = new PickPointDescriptor(pick); }
+        public PickPointDescriptor PickPoint { get; }
+    }
+
+    public class FenceSelectedObject : SelectedObject
+    {
+        private readonly PickPointDescriptor[] _points;
+        internal FenceSelectedObject(ObjectId id, PickPointDescriptor[] points) : base(id) { _points = points; }
+        public PickPointDescriptor[] GetIntersectionPoints() { return _points; }
+    }
+
+    public class CrossingOrWindowSelectedObject : SelectedObject
+    {
+        private readonly PickPointDescriptor[] _points;
+        internal CrossingOrWindowSelectedObject(ObjectId id, PickPointDescriptor[] points) : base(id) { _points = points; }
+        public PickPointDescriptor[] GetPickPoints() { return _points; }
     }
 
     public class SelectionFilter
@@ -57,12 +94,20 @@ namespace Autodesk.AutoCAD.EditorInput
         public TypedValue[] Value { get; }
     }
 
-    public class SelectionSet
+    public class SelectionSet : IEnumerable<SelectedObject>
     {
         private readonly ObjectId[] _ids;
         internal SelectionSet(ObjectId[] ids) { _ids = ids; }
         public int Count => _ids.Length;
         public ObjectId[] GetObjectIds() { return _ids.ToArray(); }
+
+        /// <summary>Objects named on the command line count as picked at their start point.</summary>
+        public IEnumerator<SelectedObject> GetEnumerator()
+        {
+            return _ids.Select(id => (SelectedObject)new PickPointSelectedObject(id, id.Target is Curve c ? c.StartPoint : Point3d.Origin)).GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public abstract class PromptResult

@@ -12,6 +12,16 @@ namespace Autodesk.AutoCAD.Geometry
         public double X { get; }
         public double Y { get; }
         public double GetDistanceTo(Point2d other) { return Math.Sqrt((other.X - X) * (other.X - X) + (other.Y - Y) * (other.Y - Y)); }
+        public static Vector2d operator -(Point2d a, Point2d b) { return new Vector2d(a.X - b.X, a.Y - b.Y); }
+        public static Point2d operator +(Point2d p, Vector2d v) { return new Point2d(p.X + v.X, p.Y + v.Y); }
+    }
+
+    public struct Vector2d
+    {
+        public Vector2d(double x, double y) { X = x; Y = y; }
+        public double X { get; }
+        public double Y { get; }
+        public static Vector2d operator /(Vector2d v, double d) { return new Vector2d(v.X / d, v.Y / d); }
     }
 
     public class Tolerance
@@ -123,7 +133,7 @@ namespace Autodesk.AutoCAD.Geometry
     }
 
     /// <summary>A circular arc through three points (counter-clockwise from start to end when the middle point says so).</summary>
-    public class CircularArc2d
+    public class CircularArc2d : IDisposable
     {
         public CircularArc2d(Point2d start, Point2d mid, Point2d end)
         {
@@ -154,6 +164,8 @@ namespace Autodesk.AutoCAD.Geometry
         }
 
         public double GetLength(double fromParameter, double toParameter) { return Math.Abs(toParameter - fromParameter) * Radius; }
+        public double GetLength(double fromParameter, double toParameter, double tolerance) { return GetLength(fromParameter, toParameter); }
+        public void Dispose() { }
     }
 
     public class CircularArc3d
@@ -174,5 +186,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Radius => _arc.Radius;
         public double GetParameterOf(Point3d point) { return _arc.GetParameterOf(new Point2d(point.X, point.Y)); }
         public double GetLength(double fromParameter, double toParameter) { return _arc.GetLength(fromParameter, toParameter); }
+        public double GetLength(double fromParameter, double toParameter, double tolerance) { return _arc.GetLength(fromParameter, toParameter); }
     }
 }

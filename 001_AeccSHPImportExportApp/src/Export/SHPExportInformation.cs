@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.DatabaseServices;
+using AcadUtilities.Extensions;
 using AeccSHPImportExportApp.Extensions;
 using AeccSHPImportExportApp.PropertySets;
 using AeccSHPImportExportApp.Properties;

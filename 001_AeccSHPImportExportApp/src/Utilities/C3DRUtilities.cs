@@ -17,12 +17,13 @@ namespace AeccSHPImportExportApp.Utilities
     /// </summary>
     public static class C3DRUtilities
     {
-        public static void WriteErrorMessage(string methodName, string errorMessage)
+        public static string WriteErrorMessage(string methodName, string errorMessage)
         {
             string fullErrorMsg = Properties.Resources.Error_in_ + methodName + ": " + errorMessage;
             // Needs an open active document; with none, MdiActiveDocument is null and this call
             // throws.
             Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\n" + fullErrorMsg);
+            return fullErrorMsg;
         }
         /// <summary>
         /// Returns exception message with stack trace and similar extra details

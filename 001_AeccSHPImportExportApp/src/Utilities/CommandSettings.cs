@@ -123,7 +123,7 @@ namespace AeccSHPImportExportApp.Utilities
                     subKey.SetValue("", defaultValue);
                 }
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 throw;
             }

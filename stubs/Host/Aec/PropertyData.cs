@@ -46,6 +46,10 @@ namespace Autodesk.Aec.DatabaseServices
 
         public ObjectIdCollection Records => new ObjectIdCollection(Dictionary.Select(e => e.Value).ToArray());
 
+        public bool Has(string name, Transaction transaction) { return Dictionary.Contains(name); }
+        public ObjectId GetAt(string name) { return Dictionary.GetAt(name); }
+        public void AddNewRecord(string name, DBObject record) { Dictionary.SetAt(name, record); }
+
         public void Dispose() { }
     }
 }
@@ -65,17 +69,33 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
         public DictionaryPropertySetDefinitions(Database db) : base(db, Key) { }
     }
 
-    public class PropertyDefinition
+    public class PropertyDefinition : IDisposable
     {
         public string Name { get; set; } = "";
         public DataType DataType { get; set; } = DataType.Text;
         public UnitsValue UnitType { get; set; } = new UnitsValue();
+        public string Description { get; set; } = "";
+        public bool Automatic { get; set; }
+        public bool ContainsFields { get; set; }
+        public object DefaultData { get; set; } = "";
+        public bool DefaultIsUnspecified { get; set; }
+        public string GlobalName { get; set; } = "";
+        public int Id { get; set; }
+        public bool IsLocked { get; set; }
+        public bool IsReadOnly { get; set; }
+        public bool IsVisible { get; set; } = true;
+        public ObjectId ListDefinitionId { get; set; }
+
+        public void SetToStandard(Database db) { }
+        public void SubSetDatabaseDefaults(Database db) { }
+        public void Dispose() { }
     }
 
     public class PropertyDefinitionCollection : IEnumerable<PropertyDefinition>
     {
         internal readonly List<PropertyDefinition> Items = new List<PropertyDefinition>();
         public int Count => Items.Count;
+        public int Add(PropertyDefinition definition) { Items.Add(definition); return Items.Count - 1; }
         public IEnumerator<PropertyDefinition> GetEnumerator() { return Items.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
@@ -87,6 +107,25 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
         public bool AppliesToAll { get; set; }
         public StringCollection AppliesToFilter { get; } = new StringCollection();
         public PropertyDefinitionCollection Definitions { get; } = new PropertyDefinitionCollection();
+        public string AlternateName { get; set; } = "";
+        public string LocalizedName => Name;
+        public AutomaticSpaceBoundary AutomaticallyBoundSpaces { get; set; }
+        public ClassificationCollection Classifications { get; } = new ClassificationCollection();
+        public bool IsLocked { get; set; }
+        public bool IsStyleBased { get; private set; }
+        public bool IsVisible { get; set; } = true;
+        public bool IsWriteable { get; set; } = true;
+        public string Keynote { get; set; } = "";
+
+        public void SetAppliesToFilter(StringCollection filter, bool isStyleBased)
+        {
+            AppliesToFilter.Clear();
+            if (filter != null) foreach (string f in filter) AppliesToFilter.Add(f);
+            IsStyleBased = isStyleBased;
+        }
+
+        public void SetToStandard(Database db) { }
+        public void SubSetDatabaseDefaults(Database db) { }
 
         internal override string DefaultKey => Name;
         internal override DBObject DefaultOwner(Database db) { return new DictionaryPropertySetDefinitions(db).Dictionary; }
@@ -132,8 +171,18 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
         public int PropertyNameToId(string name)
         {
             int index = Definition.Definitions.Items.FindIndex(d => d.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
-            if (index < 0) throw new AutoCAD.Runtime.Exception(AutoCAD.Runtime.ErrorStatus.KeyNotFound, name);
+            if (index < 0) throw new AutoCAD.Runtime.Exception(AutoCAD.Runtime.ErrorStatus.KeyNotFound, "eKeyNotFound");
             return index;
+        }
+
+        public string PropertySetDefinitionName => Definition?.Name ?? "";
+
+        public PropertySetData GetPropertySetDataAt(int id) { return new PropertySetData(Definition.Definitions.Items[id].DataType); }
+
+        /// <summary>Stores a value (as text) for the property with this id.</summary>
+        public void SetAt(int id, object value)
+        {
+            Values[Definition.Definitions.Items[id].Name] = value is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         public object GetAt(int id)
@@ -177,8 +226,22 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
         }
     }
 
+    public class PropertySetData
+    {
+        internal PropertySetData(DataType dataType) { DataType = dataType; }
+        public DataType DataType { get; }
+    }
+
     public static class PropertyDataServices
     {
+        /// <summary>Attaches a property set of the definition to the object, unless it has one.</summary>
+        public static void AddPropertySet(DBObject dbObj, ObjectId propertySetDefinitionId)
+        {
+            if (GetPropertySets(dbObj).Any(id => ((PropertySet)id.Target).PropertySetDefinition == propertySetDefinitionId)) return;
+            var set = new PropertySet { PropertySetDefinition = propertySetDefinitionId, OwnerObject = dbObj.ObjectId };
+            ((DBDictionary)set.DefaultOwner(dbObj.Database)).SetAt(Guid.NewGuid().ToString("N"), set);
+        }
+
         public static ObjectIdCollection GetPropertySets(DBObject dbObj)
         {
             var nod = (DBDictionary)dbObj.Database.NamedObjectsDictionaryId.Target;

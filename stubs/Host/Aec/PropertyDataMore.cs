@@ -49,6 +49,7 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
     {
         public string Name { get; set; } = "";
         public string AlternateName { get; set; } = "";
+        public string LocalizedName => Name;
         public bool AllowToVary { get; set; }
         public bool AppliesToAll { get; set; }
         public StringCollection AppliesToFilter { get; set; } = new StringCollection();

@@ -41,6 +41,7 @@ namespace Autodesk.Civil.ApplicationServices
         public UDPCollection PointUDPs => new UDPCollection(CivilDictionary(_db, CivilKeys.PointUdps).Cast<DBDictionaryEntry>().Select(e => (UDP)e.Value.Target));
 
         public ObjectIdCollection GetAlignmentIds() { return ModelSpaceIds<Alignment>(_db); }
+        public ObjectIdCollection GetAllPointIds() { return ModelSpaceIds<CogoPoint>(_db); }
         public DatabaseServices.Styles.StylesRoot Styles => new DatabaseServices.Styles.StylesRoot(_db);
         internal Database Database => _db;
 
@@ -87,6 +88,47 @@ namespace Autodesk.Civil.DatabaseServices
         public string PointName { get; set; } = "";
         public string RawDescription { get; set; } = "";
         public string FullDescription => RawDescription;
+        public ObjectId StyleIdOverride { get; set; }
+        public ObjectId LabelStyleIdOverride { get; set; }
+
+        /// <summary>The override, else the primary point group's style.</summary>
+        public ObjectId StyleId
+        {
+            get { return !StyleIdOverride.IsNull ? StyleIdOverride : (PrimaryPointGroupId.Target as PointGroup)?.PointStyleId ?? ObjectId.Null; }
+            set { StyleIdOverride = value; }
+        }
+
+        public ObjectId LabelStyleId
+        {
+            get { return !LabelStyleIdOverride.IsNull ? LabelStyleIdOverride : (PrimaryPointGroupId.Target as PointGroup)?.PointLabelStyleId ?? ObjectId.Null; }
+            set { LabelStyleIdOverride = value; }
+        }
+
+        /// <summary>The last point group (in drawing order) that holds the point.</summary>
+        public ObjectId PrimaryPointGroupId => new PointGroupCollection(Database).Select(id => (PointGroup)id.Target).LastOrDefault(g => g.GetPointNumbers().Contains(PointNumber))?.ObjectId ?? ObjectId.Null;
+
+        public void SetUDPValue(UDPString udp, string value) { UdpValues[udp.Name] = value; }
+        public void SetUDPValue(UDPEnumeration udp, string value) { UdpValues[udp.Name] = value; }
+        public void SetUDPValue(UDPBoolean udp, bool value) { UdpValues[udp.Name] = value.ToString(); }
+        public void SetUDPValue(UDPDouble udp, double value) { UdpValues[udp.Name] = value.ToString("R", CultureInfo.InvariantCulture); }
+        public void SetUDPValue(UDPInteger udp, int value) { UdpValues[udp.Name] = value.ToString(CultureInfo.InvariantCulture); }
+
+        /// <summary>Applies the first description key (of any set) whose code matches the raw description.</summary>
+        public void ApplyDescriptionKeys()
+        {
+            foreach (ObjectId setId in PointDescriptionKeySetCollection.GetPointDescriptionKeySets(Database))
+            {
+                foreach (ObjectId keyId in ((PointDescriptionKeySet)setId.Target).GetPointDescriptionKeyIds())
+                {
+                    var key = (PointDescriptionKey)keyId.Target;
+                    if (!Regex.IsMatch(RawDescription, "^" + Regex.Escape(key.Code).Replace("\\*", ".*").Replace("\\?", ".") + "$", RegexOptions.IgnoreCase)) continue;
+                    if (key.ApplyStyleId) StyleIdOverride = key.StyleId;
+                    if (key.ApplyLabelStyleId) LabelStyleIdOverride = key.LabelStyleId;
+                    if (key.ApplyLayerId && !key.LayerId.IsNull) LayerId = key.LayerId;
+                    return;
+                }
+            }
+        }
 
         public string GetUDPValue(UDPString udp) { return Udp(udp) ?? udp.DefaultValue; }
         public bool GetUDPValue(UDPBoolean udp) { return bool.Parse(Udp(udp) ?? udp.DefaultValue.ToString()); }
@@ -102,6 +144,8 @@ namespace Autodesk.Civil.DatabaseServices
             record.Set("name", PointName);
             record.SetPoint("location", Location);
             record.Set("raw", RawDescription);
+            if (!StyleIdOverride.IsNull) record.SetId("style", StyleIdOverride);
+            if (!LabelStyleIdOverride.IsNull) record.SetId("labelstyle", LabelStyleIdOverride);
             foreach (var udp in UdpValues) record.Set("udp." + udp.Key, udp.Value);
         }
 
@@ -111,6 +155,8 @@ namespace Autodesk.Civil.DatabaseServices
             PointName = record.Get("name");
             Location = record.GetPoint("location");
             RawDescription = record.Get("raw");
+            StyleIdOverride = record.GetId("style");
+            LabelStyleIdOverride = record.GetId("labelstyle");
             foreach (var f in record.Fields.Where(f => f.Key.StartsWith("udp."))) UdpValues[f.Key.Substring(4)] = f.Value;
         }
     }
@@ -121,6 +167,15 @@ namespace Autodesk.Civil.DatabaseServices
         internal CogoPointCollection(Database db) { _db = db; }
 
         public int Count => CivilDocument.ModelSpaceIds<CogoPoint>(_db).Count;
+
+        public bool Contains(uint pointNumber) { return this.Any(i => ((CogoPoint)i.Target).PointNumber == pointNumber); }
+
+        /// <summary>A new point at the location with the next free point number.</summary>
+        public ObjectId Add(Point3d location, bool useNextPointNumberSetting)
+        {
+            uint next = this.Select(i => ((CogoPoint)i.Target).PointNumber).DefaultIfEmpty(0u).Max() + 1;
+            return _db.ModelSpace.AppendEntity(new CogoPoint { Location = location, PointNumber = next });
+        }
 
         public ObjectId GetPointByPointNumber(uint pointNumber)
         {
@@ -142,6 +197,10 @@ namespace Autodesk.Civil.DatabaseServices
     {
         public string Name { get; set; } = "";
         public string Description { get; set; } = "";
+        public string ClassificationName { get; set; } = "";
+
+        /// <summary>The typed default value of the derived property kind.</summary>
+        public object DefaultValue => GetType().GetProperty("DefaultValue", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly).GetValue(this);
 
         internal override string DefaultKey => Name;
         internal override DBObject DefaultOwner(Database db) { return CivilDocument.CivilDictionary(db, CivilKeys.PointUdps); }
@@ -159,14 +218,14 @@ namespace Autodesk.Civil.DatabaseServices
         }
     }
 
-    public class UDPString : UDP { public string DefaultValue { get; set; } = ""; }
-    public class UDPBoolean : UDP { public bool DefaultValue { get; set; } }
-    public class UDPInteger : UDP { public int DefaultValue { get; set; } }
-    public class UDPEnumeration : UDP { public string DefaultValue { get; set; } = ""; }
+    public class UDPString : UDP { public new string DefaultValue { get; set; } = ""; }
+    public class UDPBoolean : UDP { public new bool DefaultValue { get; set; } }
+    public class UDPInteger : UDP { public new int DefaultValue { get; set; } }
+    public class UDPEnumeration : UDP { public new string DefaultValue { get; set; } = ""; }
 
     public class UDPDouble : UDP
     {
-        public double DefaultValue { get; set; }
+        public new double DefaultValue { get; set; }
         public AttributeTypeInfoDoubleDataType DataType { get; set; } = AttributeTypeInfoDoubleDataType.None;
 
         internal override void WriteFields(DrawingRecord record)
@@ -212,6 +271,8 @@ namespace Autodesk.Civil.DatabaseServices
         public string IncludeNumbers { get; set; } = "";
         public string IncludeRawDescriptions { get; set; } = "";
         public string IncludeNames { get; set; } = "";
+        public ObjectId PointStyleId { get; set; }
+        public ObjectId PointLabelStyleId { get; set; }
 
         public PointGroupQuery GetQuery()
         {
@@ -258,6 +319,8 @@ namespace Autodesk.Civil.DatabaseServices
             record.Set("numbers", IncludeNumbers);
             record.Set("descriptions", IncludeRawDescriptions);
             record.Set("names", IncludeNames);
+            record.SetId("pointstyle", PointStyleId);
+            record.SetId("labelstyle", PointLabelStyleId);
         }
 
         internal override void ReadFields(DrawingRecord record)
@@ -267,6 +330,8 @@ namespace Autodesk.Civil.DatabaseServices
             IncludeNumbers = record.Get("numbers");
             IncludeRawDescriptions = record.Get("descriptions");
             IncludeNames = record.Get("names");
+            PointStyleId = record.GetId("pointstyle");
+            PointLabelStyleId = record.GetId("labelstyle");
         }
     }
 

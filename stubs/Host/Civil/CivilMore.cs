@@ -25,6 +25,58 @@ namespace Autodesk.Civil.Settings
     public class SettingsCmdCreateFeatureLines : SettingsAmbient
     {
         public SettingsNameFormatCmdCreateFeatureLines NameFormat { get; } = new SettingsNameFormatCmdCreateFeatureLines();
+        public SettingsStylesCmd Styles { get; } = new SettingsStylesCmd();
+    }
+
+    /// <summary>Default style names and ids of the commands' settings ("Standard" / none).</summary>
+    public class SettingsStylesCmd
+    {
+        public Property<string> FeatureLineStyle { get; } = new Property<string>("Standard");
+        public Property<Autodesk.AutoCAD.DatabaseServices.ObjectId> FeatureLineStyleId { get; } = new Property<Autodesk.AutoCAD.DatabaseServices.ObjectId>(Autodesk.AutoCAD.DatabaseServices.ObjectId.Null);
+        public Property<string> Point { get; } = new Property<string>("Standard");
+        public Property<string> PointLabel { get; } = new Property<string>("Standard");
+    }
+
+    public class SettingsCmdCreatePoints : SettingsAmbient
+    {
+        public SettingsStylesCmd Styles { get; } = new SettingsStylesCmd();
+    }
+
+    public class SettingsGrading : SettingsAmbient
+    {
+        public SettingsStylesCmd Styles { get; } = new SettingsStylesCmd();
+    }
+
+    public class SettingsSurface : SettingsAmbient { }
+
+    public class SettingsCmdAddSurfaceBreaklines : SettingsAmbient
+    {
+        public SettingsDataOptions DataOptions { get; } = new SettingsDataOptions();
+    }
+
+    public class SettingsDataOptions
+    {
+        public Property<double> MidOrdinateDistance { get; } = new Property<double>(1.0);
+    }
+
+    public enum SettingsObjectLayerType { Alignment = 0, Parcel = 1, Point = 2, PointTable = 3, Surface = 4, Site = 5, FeatureLine = 6 }
+
+    public class SettingsObjectLayer
+    {
+        internal SettingsObjectLayer(string layerName) { LayerName = layerName; }
+        public string LayerName { get; set; }
+    }
+
+    /// <summary>The layer each kind of object is made on ("0" unless set).</summary>
+    public class SettingsObjectLayers
+    {
+        private readonly Dictionary<SettingsObjectLayerType, SettingsObjectLayer> _layers = new Dictionary<SettingsObjectLayerType, SettingsObjectLayer>();
+
+        public SettingsObjectLayer GetObjectLayerSetting(SettingsObjectLayerType settingsType)
+        {
+            if (!_layers.TryGetValue(settingsType, out SettingsObjectLayer layer)) _layers[settingsType] = layer = new SettingsObjectLayer("0");
+            return layer;
+        }
     }
 }
 
@@ -197,6 +249,13 @@ namespace Autodesk.Civil.DatabaseServices
 
         public void DeleteElevationPoint(Point3d point) { }
 
+        /// <summary>Adds the point as a vertex where it lies on the line.</summary>
+        public void InsertElevationPoint(Point3d point)
+        {
+            int i = (int)Math.Floor(GetParameterAtPoint(point));
+            if (i + 1 < Points.Count && Points[i] != point) Points.Insert(i + 1, point);
+        }
+
         public double GetBulge(int index) { return 0.0; }
 
         internal override void WriteFields(DrawingRecord record)
@@ -228,10 +287,34 @@ namespace Autodesk.Civil.DatabaseServices
         public ObjectId LabelStyleId { get; set; }
         public string Format { get; set; } = "$*";
         public string Layer { get; set; } = "";
+        public bool ApplyStyleId { get; set; }
+        public bool ApplyLabelStyleId { get; set; }
+        public bool ApplyLayerId { get; set; }
+        public ObjectId LayerId => Layer.Length > 0 && ((LayerTable)Database.LayerTableId.Target).Has(Layer) ? ((LayerTable)Database.LayerTableId.Target)[Layer] : ObjectId.Null;
 
         internal override string DefaultKey => Code;
-        internal override void WriteFields(DrawingRecord record) { record.Set("code", Code); record.SetId("style", StyleId); record.SetId("labelstyle", LabelStyleId); record.Set("format", Format); record.Set("keylayer", Layer); }
-        internal override void ReadFields(DrawingRecord record) { Code = record.Get("code"); StyleId = record.GetId("style"); LabelStyleId = record.GetId("labelstyle"); Format = record.Get("format", "$*"); Layer = record.Get("keylayer"); }
+        internal override void WriteFields(DrawingRecord record)
+        {
+            record.Set("code", Code);
+            record.SetId("style", StyleId);
+            record.SetId("labelstyle", LabelStyleId);
+            record.Set("format", Format);
+            record.Set("keylayer", Layer);
+            record.Set("apply", (ApplyStyleId ? "S" : "") + (ApplyLabelStyleId ? "L" : "") + (ApplyLayerId ? "Y" : ""));
+        }
+
+        internal override void ReadFields(DrawingRecord record)
+        {
+            Code = record.Get("code");
+            StyleId = record.GetId("style");
+            LabelStyleId = record.GetId("labelstyle");
+            Format = record.Get("format", "$*");
+            Layer = record.Get("keylayer");
+            string apply = record.Get("apply");
+            ApplyStyleId = apply.Contains("S");
+            ApplyLabelStyleId = apply.Contains("L");
+            ApplyLayerId = apply.Contains("Y");
+        }
     }
 
     /// <summary>A named set of description keys (a dictionary of them by code).</summary>

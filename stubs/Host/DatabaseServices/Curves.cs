@@ -174,6 +174,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Point3d End { get; set; }
         internal override IList<Point3d> Vertices => new[] { Start, End };
         public double Length => Start.DistanceTo(End);
+        public Extents3d? Bounds => GeometricExtents;
         internal override void WriteFields(DrawingRecord record) { record.SetPoint("start", Start); record.SetPoint("end", End); }
         internal override void ReadFields(DrawingRecord record) { Start = record.GetPoint("start"); End = record.GetPoint("end"); }
     }
@@ -190,6 +191,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Length => GetDistanceAtParameter(EndParam);
         internal override bool IsClosedLoop => Closed;
         internal override IList<Point3d> Vertices => Points.Select(p => new Point3d(p.X, p.Y, Elevation)).ToList();
+
+        /// <summary>Takes the vertices, bulges and elevation of an old-style 2d polyline.</summary>
+        public void ConvertFrom(Entity entity, bool transferId)
+        {
+            var source = (Polyline)entity;
+            Points.Clear();
+            Bulges.Clear();
+            Points.AddRange(source.Points);
+            Bulges.AddRange(source.Bulges);
+            Elevation = source.Elevation;
+            Closed = source.Closed;
+            Layer = source.Layer;
+        }
 
         public void AddVertexAt(int index, Point2d point, double bulge, double startWidth, double endWidth)
         {
@@ -237,13 +251,48 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public class Polyline2d : Polyline { }
+    /// <summary>An old-style 2d polyline; held like a lightweight one.</summary>
+    public class Polyline2d : Polyline
+    {
+        public object Clone()
+        {
+            var copy = new Polyline2d { Elevation = Elevation, Closed = Closed, Layer = Layer };
+            copy.Points.AddRange(Points);
+            copy.Bulges.AddRange(Bulges);
+            return copy;
+        }
+    }
+
+    public class Circle : Curve
+    {
+        public Point3d Center { get; set; }
+        public double Radius { get; set; }
+
+        /// <summary>Held as 64 vertices around the center.</summary>
+        internal override IList<Point3d> Vertices => Enumerable.Range(0, 64).Select(i => new Point3d(Center.X + Radius * Math.Cos(i * Math.PI / 32), Center.Y + Radius * Math.Sin(i * Math.PI / 32), Center.Z)).ToList();
+        internal override bool IsClosedLoop => true;
+    }
 
     public enum Poly3dType { SimplePoly = 0, QuadSplinePoly = 1, CubicSplinePoly = 2 }
 
-    public class Polyline3d : Curve
+    public class Polyline3d : Curve, IEnumerable<ObjectId>
     {
         internal readonly List<Point3d> Points = new List<Point3d>();
+        private readonly List<PolylineVertex3d> _vertices = new List<PolylineVertex3d>();
+
+        /// <summary>The vertex objects (owned by the polyline), made from its points when first asked for.</summary>
+        public IEnumerator<ObjectId> GetEnumerator()
+        {
+            while (_vertices.Count < Points.Count) _vertices.Add(new PolylineVertex3d());
+            for (int i = 0; i < Points.Count; i++)
+            {
+                _vertices[i].Position = Points[i];
+                Database.AddObject(_vertices[i], this);
+            }
+            return _vertices.Take(Points.Count).Select(v => v.ObjectId).ToList().GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
         public Polyline3d() { }
 

@@ -78,6 +78,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 var layers = (LayerTable)Database?.LayerTableId.Target;
                 return layers != null && layers.Has(Layer) ? layers[Layer] : ObjectId.Null;
             }
+            set { Layer = ((SymbolTableRecord)value.Target).Name; }
         }
 
         /// <summary>Entities without geometry of their own have empty extents at the origin.</summary>
@@ -121,6 +122,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public bool Contains(string entryName) { return _entries.ContainsKey(entryName); }
+
+        /// <summary>Renames an entry, keeping its place.</summary>
+        public void SetName(string oldName, string newName)
+        {
+            DBObject obj = _entries[oldName];
+            _entries.Remove(oldName);
+            _entries[newName] = obj;
+            _order[_order.FindIndex(k => k.Equals(oldName, StringComparison.OrdinalIgnoreCase))] = newName;
+        }
 
         public bool Contains(ObjectId id) { return _entries.Values.Any(o => o.ObjectId == id); }
 

@@ -157,6 +157,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public ObjectContextManager ObjectContextManager => new ObjectContextManager(this);
+        public bool IsDisposed { get; private set; }
+
+        /// <summary>Copies the block definitions into the owner (this drawing's block table) of another drawing, by name.</summary>
+        public void WblockCloneObjects(ObjectIdCollection identifiers, ObjectId id, IdMapping mapping, DuplicateRecordCloning cloning, bool deferTranslation)
+        {
+            Database target = id.Database;
+            foreach (ObjectId source in identifiers)
+            {
+                if (source.Target is BlockTableRecord btr && !(cloning == DuplicateRecordCloning.Ignore && ((BlockTable)target.BlockTableId.Target).Has(btr.Name)))
+                {
+                    ObjectId copy = target.Insert(btr.Name, this, true, btr);
+                    mapping.Add(source, copy);
+                }
+            }
+        }
 
         /// <summary>
         /// Makes a block definition of the given name from copies of the source drawing's model-space
@@ -164,11 +179,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// </summary>
         public ObjectId Insert(string blockName, Database dataBase, bool preserveSourceDatabase)
         {
+            return Insert(blockName, dataBase, preserveSourceDatabase, dataBase.ModelSpace);
+        }
+
+        internal ObjectId Insert(string blockName, Database dataBase, bool preserveSourceDatabase, BlockTableRecord sourceBlock)
+        {
             var blockTable = (BlockTable)BlockTableId.Target;
             if (blockTable.Has(blockName)) blockTable.Records[blockName].Erase();
             var block = new BlockTableRecord { Name = blockName };
+            block.DynamicProperties.AddRange(sourceBlock.DynamicProperties.Select(p => p.Copy()));
             ObjectId id = blockTable.Add(block);
-            foreach (Entity source in dataBase.ModelSpace.Entities.Where(e => !e.IsErased))
+            foreach (Entity source in sourceBlock.Entities.Where(e => !e.IsErased))
             {
                 var record = new DrawingRecord(source.GetType().Name, 0, dataBase);
                 source.WriteFields(record);
@@ -190,6 +211,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         #region Files
 
         /// <summary>Reads a drawing file (see DrawingFile) into this database.</summary>
+        public void ReadDwgFile(string fileName, FileShare shareMode, bool allowCPConversion, string password)
+        {
+            ReadDwgFile(fileName, FileOpenMode.OpenForReadAndAllShare, allowCPConversion, password);
+        }
+
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {
             Filename = Path.GetFullPath(fileName);
@@ -219,6 +245,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         #endregion
 
+        public void Dispose() { IsDisposed = true; }
+    }
+
+    public enum DuplicateRecordCloning { NotApplicable = 0, Ignore = 1, Replace = 2 }
+
+    /// <summary>Source id to copy id, as a clone fills it.</summary>
+    public class IdMapping : IEnumerable<KeyValuePair<ObjectId, ObjectId>>, IDisposable
+    {
+        private readonly Dictionary<ObjectId, ObjectId> _map = new Dictionary<ObjectId, ObjectId>();
+        internal void Add(ObjectId source, ObjectId copy) { _map[source] = copy; }
+        public ObjectId this[ObjectId source] => _map[source];
+        public IEnumerator<KeyValuePair<ObjectId, ObjectId>> GetEnumerator() { return _map.GetEnumerator(); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
         public void Dispose() { }
     }
 
@@ -230,6 +269,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { _db = db; }
 
         public Transaction TopTransaction => _stack.Count == 0 ? null : _stack.Peek();
+
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
+        {
+            if (TopTransaction == null) throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
+            return TopTransaction.GetObject(id, mode, openErased);
+        }
+
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
+
+        public OpenCloseTransaction StartOpenCloseTransaction()
+        {
+            var tr = new OpenCloseTransaction(_db, this);
+            _stack.Push(tr);
+            return tr;
+        }
         public int NumberOfActiveTransactions => _stack.Count;
 
         public Transaction StartTransaction()
@@ -249,6 +303,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// Opens objects; on commit raises ObjectModified for each object opened for write. An abort
     /// (dispose without commit) takes the objects added in it back out; other changes stay.
     /// </summary>
+    public class OpenCloseTransaction : Transaction
+    {
+        internal OpenCloseTransaction(Database db, TransactionManager manager) : base(db, manager) { }
+    }
+
     public class Transaction : IDisposable
     {
         private readonly Database _db;

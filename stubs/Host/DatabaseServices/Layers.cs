@@ -44,6 +44,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsLocked { get; set; }
         public bool IsFrozen { get; set; }
         public bool IsOff { get; set; }
+        public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
+        public ObjectId LinetypeObjectId { get; set; }
+        public AnnotativeStates Annotative { get; set; } = AnnotativeStates.NotApplicable;
+        public string Description { get; set; } = "";
+        public ResultBuffer XData { get; set; }
+        public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
 
         internal override DBObject DefaultOwner(Database db) { return db.LayerTableId.Target; }
 
@@ -59,6 +65,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             IsLocked = record.GetBool("locked");
         }
     }
+
+    public enum LineWeight { ByLayer = -1, ByBlock = -2, ByLineWeightDefault = -3, LineWeight000 = 0 }
 
     public class LinetypeTableRecord : SymbolTableRecord
     {

@@ -40,6 +40,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Opens the object through the database's top transaction.</summary>
         public DBObject GetObject(OpenMode mode) { return GetObject(mode, false); }
 
+        public DBObject GetObject(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) { return GetObject(mode, openErased); }
+
         public DBObject GetObject(OpenMode mode, bool openErased)
         {
             if (Target == null) throw new Runtime.Exception(ErrorStatus.NullObjectId);

@@ -3,7 +3,7 @@ using Autodesk.Civil.ApplicationServices;
 using Autodesk.Civil.Settings;
 using C3DReportPointAlignTable.Utilities;
 
-namespace AeccSHPImportExportApp.Utilities
+namespace AeccSHPImportExportApp.Extensions
 {
     /// <summary>
     /// Values as the palette shows them: in the drawing's units, precision, rounding and sign
@@ -13,28 +13,28 @@ namespace AeccSHPImportExportApp.Utilities
     {
         private static SettingsAmbient Ambient => CivilApplication.ActiveDocument?.Settings.GetSettings<SettingsPoint>() ?? new SettingsPoint();
 
-        public static string FormatCoordinate(double value)
+        public static string FormatCoordinate(this double value)
         {
             return FormatLinear(value, Ambient.Coordinate);
         }
 
-        public static string FormatElevation(double value)
+        public static string FormatElevation(this double value)
         {
             return FormatLinear(value, Ambient.Elevation);
         }
 
-        public static string FormatDistance(double value)
+        public static string FormatDistance(this double value)
         {
             return FormatLinear(value, Ambient.Distance);
         }
 
-        public static string FormatArea(double value)
+        public static string FormatArea(this double value)
         {
             SettingsUnitFormat<AreaUnitType> f = Ambient.Area;
             return ReportFormat.FormatArea(value, f.Unit.Value, f.Precision.Value, f.Rounding.Value, f.Sign.Value, true);
         }
 
-        public static string FormatGrade(double value)
+        public static string FormatGrade(this double value)
         {
             SettingsGradeSlopeFormat f = Ambient.GradeSlope;
             return ReportFormat.FormatGrade(value, f.Format.Value, f.Precision.Value, f.Rounding.Value, f.Sign.Value);
