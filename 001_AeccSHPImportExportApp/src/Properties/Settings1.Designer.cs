@@ -219,6 +219,7 @@ namespace AeccSHPImportExportApp.Properties {
                 this["InitialDirectorySSHPAttsGetFromFileKey"] = value;
             }
         }
+        
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("C:\\C3D_2016\\Survey\\SSHPSurveyDatabaseImport.csv")]
