@@ -1,6 +1,5 @@
-// Stand-in for the CAD host: the display. The current view (Editor.GetCurrentView/SetCurrentView),
-// transient graphics (Autodesk.AutoCAD.GraphicsInterface.TransientManager), colours, line weights,
-// circles and object collections, and the working database. Nothing is drawn: the transient
+// Stand-in for the CAD host: the display. Transient graphics
+// (Autodesk.AutoCAD.GraphicsInterface.TransientManager), viewport numbers and object collections. Nothing is drawn: the transient
 // manager keeps what it shows and the editor keeps its view.
 using System.Collections;
 using System.Collections.Generic;
@@ -9,52 +8,12 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.Geometry
 {
-    public struct Point2d
-    {
-        public Point2d(double x, double y) { X = x; Y = y; }
-        public double X { get; }
-        public double Y { get; }
-    }
-
     /// <summary>Viewport numbers; an empty collection means every viewport.</summary>
     public class IntegerCollection : List<int> { }
 }
 
-namespace Autodesk.AutoCAD.Colors
-{
-    public class Color
-    {
-        private Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
-        public byte Red { get; }
-        public byte Green { get; }
-        public byte Blue { get; }
-        public static Color FromRgb(byte red, byte green, byte blue) { return new Color(red, green, blue); }
-    }
-}
-
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum LineWeight
-    {
-        ByLayer = -1,
-        LineWeight050 = 50
-    }
-
-    public static class HostApplicationServices
-    {
-        /// <summary>The database commands work on: the active document's.</summary>
-        public static Database WorkingDatabase => ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database;
-    }
-
-    public class Circle : Entity
-    {
-        public Circle(Point3d center, Vector3d normal, double radius) { Center = center; Radius = radius; }
-        public Point3d Center { get; set; }
-        public double Radius { get; set; }
-        public Colors.Color Color { get; set; }
-        public LineWeight LineWeight { get; set; } = LineWeight.ByLayer;
-    }
-
     public class DBObjectCollection : IEnumerable<DBObject>
     {
         private readonly List<DBObject> _objects = new List<DBObject>();
@@ -65,14 +24,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Clear() { _objects.Clear(); }
         public IEnumerator<DBObject> GetEnumerator() { return _objects.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
-    }
-
-    /// <summary>A view: its centre and size in drawing units.</summary>
-    public class ViewTableRecord : SymbolTableRecord
-    {
-        public Point2d CenterPoint { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
     }
 }
 

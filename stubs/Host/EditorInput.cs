@@ -49,6 +49,43 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public string MessageForAdding { get; set; } = "\nSelect objects: ";
         public string MessageForRemoval { get; set; } = "\nRemove objects: ";
+        public bool AllowDuplicates { get; set; }
+        public bool SingleOnly { get; set; }
+        public bool SelectEverythingInAperture { get; set; }
+    }
+
+    public class PickPointDescriptor
+    {
+        internal PickPointDescriptor(Point3d pointOnLine) { PointOnLine = pointOnLine; }
+        public Point3d PointOnLine { get; }
+    }
+
+    /// <summary>An object of a selection, as it was selected.</summary>
+    public class SelectedObject
+    {
+        internal SelectedObject(ObjectId id) { ObjectId = id; }
+        public ObjectId ObjectId { get; }
+    }
+
+    /// <summary>Picked by a point: the command line names the object by handle, the pick point is its start.</summary>
+    public class PickPointSelectedObject : SelectedObject
+    {
+        internal PickPointSelectedObject(ObjectId id, Point3d pick) : base(id) { PickPoint = new PickPointDescriptor(pick); }
+        public PickPointDescriptor PickPoint { get; }
+    }
+
+    public class FenceSelectedObject : SelectedObject
+    {
+        private readonly PickPointDescriptor[] _points;
+        internal FenceSelectedObject(ObjectId id, PickPointDescriptor[] points) : base(id) { _points = points; }
+        public PickPointDescriptor[] GetIntersectionPoints() { return _points; }
+    }
+
+    public class CrossingOrWindowSelectedObject : SelectedObject
+    {
+        private readonly PickPointDescriptor[] _points;
+        internal CrossingOrWindowSelectedObject(ObjectId id, PickPointDescriptor[] points) : base(id) { _points = points; }
+        public PickPointDescriptor[] GetPickPoints() { return _points; }
     }
 
     public class SelectionFilter
@@ -57,12 +94,20 @@ namespace Autodesk.AutoCAD.EditorInput
         public TypedValue[] Value { get; }
     }
 
-    public class SelectionSet
+    public class SelectionSet : IEnumerable<SelectedObject>
     {
         private readonly ObjectId[] _ids;
         internal SelectionSet(ObjectId[] ids) { _ids = ids; }
         public int Count => _ids.Length;
         public ObjectId[] GetObjectIds() { return _ids.ToArray(); }
+
+        /// <summary>Objects named on the command line count as picked at their start point.</summary>
+        public IEnumerator<SelectedObject> GetEnumerator()
+        {
+            return _ids.Select(id => (SelectedObject)new PickPointSelectedObject(id, id.Target is Curve c ? c.StartPoint : Point3d.Origin)).GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public abstract class PromptResult
@@ -90,6 +135,25 @@ namespace Autodesk.AutoCAD.EditorInput
         public SelectionSet Value { get; }
     }
 
+    public class PromptNestedEntityOptions : PromptOptions
+    {
+        public PromptNestedEntityOptions(string message) : base(message) { }
+        public bool AllowNone { get; set; }
+    }
+
+    /// <summary>A picked object with the block references holding it, innermost first (none for a model-space pick).</summary>
+    public class PromptNestedEntityResult : PromptEntityResult
+    {
+        internal PromptNestedEntityResult(PromptStatus status, ObjectId id) : base(status, id) { }
+        public ObjectId[] GetContainers() { return new ObjectId[0]; }
+    }
+
+    public class PromptDoubleResult : PromptResult
+    {
+        internal PromptDoubleResult(PromptStatus status, double value) : base(status, "") { Value = value; }
+        public double Value { get; }
+    }
+
     public class Editor
     {
         private readonly Document _document;
@@ -98,12 +162,70 @@ namespace Autodesk.AutoCAD.EditorInput
         internal Editor(Document document) { _document = document; }
 
         public Document Document => _document;
+        public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+        private ObjectId[] _impliedSelection = new ObjectId[0];
+
+        /// <summary>Sets the pick-first selection.</summary>
+        public void SetImpliedSelection(ObjectId[] selectedObjects) { _impliedSelection = selectedObjects ?? new ObjectId[0]; }
+
+        public PromptSelectionResult SelectImplied()
+        {
+            return _impliedSelection.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(_impliedSelection));
+        }
+
+        /// <summary>Every model-space entity that passes the filter.</summary>
+        public PromptSelectionResult SelectAll(SelectionFilter filter)
+        {
+            ObjectId[] ids = _document.Database.ModelSpace.Entities.Where(e => !e.IsErased && Passes(e, filter)).Select(e => e.ObjectId).ToArray();
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+        }
+
+        /// <summary>The model-space curves that cross the fence (plan view).</summary>
+        public PromptSelectionResult SelectFence(Point3dCollection fence)
+        {
+            if (fence.Count < 2) return new PromptSelectionResult(PromptStatus.Error, null);
+            ObjectId[] ids = _document.Database.ModelSpace.Entities.OfType<Curve>().Where(c => !c.IsErased && Crosses(c, fence)).Select(c => c.ObjectId).ToArray();
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+        }
+
+        public PromptNestedEntityResult GetNestedEntity(PromptNestedEntityOptions options)
+        {
+            while (true)
+            {
+                string answer = Ask(options.Message);
+                if (answer == null) return new PromptNestedEntityResult(PromptStatus.Cancel, ObjectId.Null);
+                if (answer.Length == 0)
+                {
+                    if (options.AllowNone) return new PromptNestedEntityResult(PromptStatus.None, ObjectId.Null);
+                    continue;
+                }
+                ObjectId id = FindObject(answer);
+                if (!id.IsNull && id.Target is Entity) return new PromptNestedEntityResult(PromptStatus.OK, id);
+                WriteMessage("\n*Invalid selection*");
+            }
+        }
+
+        public PromptDoubleResult GetDistance(string message)
+        {
+            while (true)
+            {
+                string answer = Ask(message);
+                if (answer == null) return new PromptDoubleResult(PromptStatus.Cancel, 0);
+                if (double.TryParse(answer, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) return new PromptDoubleResult(PromptStatus.OK, d);
+                WriteMessage("\nRequires numeric distance or two points.");
+            }
+        }
         public ObjectId CurrentViewportObjectId => ObjectId.Null;
 
         /// <summary>The view shown (a square 100 drawing units wide at start); a copy is handed out.</summary>
-        public ViewTableRecord GetCurrentView() { return new ViewTableRecord { CenterPoint = _view.CenterPoint, Width = _view.Width, Height = _view.Height }; }
+        public ViewTableRecord GetCurrentView() { return Copy(_view); }
 
-        public void SetCurrentView(ViewTableRecord value) { _view = new ViewTableRecord { CenterPoint = value.CenterPoint, Width = value.Width, Height = value.Height }; }
+        public void SetCurrentView(ViewTableRecord value) { _view = Copy(value); }
+
+        private static ViewTableRecord Copy(ViewTableRecord view)
+        {
+            return new ViewTableRecord { CenterPoint = view.CenterPoint, Width = view.Width, Height = view.Height, Target = view.Target, ViewDirection = view.ViewDirection, ViewTwist = view.ViewTwist };
+        }
 
         public void WriteMessage(string message, params object[] parameter)
         {
@@ -171,6 +293,26 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         #region Stand-in internals
+
+        private static bool Crosses(Curve curve, Point3dCollection fence)
+        {
+            var pts = curve.GetProjectedCurve(new Plane(Point3d.Origin, Vector3d.ZAxis), Vector3d.ZAxis);
+            var path = Enumerable.Range(0, (int)pts.EndParam + 1).Select(i => pts.GetPointAtParameter(i)).ToList();
+            for (int i = 0; i + 1 < path.Count; i++)
+            {
+                for (int j = 0; j + 1 < fence.Count; j++)
+                {
+                    if (SegmentsCross(path[i], path[i + 1], fence[j], fence[j + 1])) return true;
+                }
+            }
+            return false;
+        }
+
+        private static bool SegmentsCross(Point3d a, Point3d b, Point3d c, Point3d d)
+        {
+            double Side(Point3d p, Point3d q, Point3d r) => (q.X - p.X) * (r.Y - p.Y) - (q.Y - p.Y) * (r.X - p.X);
+            return Side(a, b, c) * Side(a, b, d) <= 0 && Side(c, d, a) * Side(c, d, b) <= 0;
+        }
 
         /// <summary>Prints the prompt and reads one line; null at end of input or on *Cancel*.</summary>
         private static string Ask(string message)

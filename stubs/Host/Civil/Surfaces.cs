@@ -1,7 +1,6 @@
 // Stand-in for the CAD host: the civil surfaces of Autodesk.Civil.DatabaseServices (TIN surfaces
-// with their named breaklines, each given by its 3D vertices) and the surface settings of
-// Autodesk.Civil.Settings. In the drawing file: TinSurface name= description= and one
-// breakline=Name:x,y,z;x,y,z;... per breakline.
+// with their named breaklines, each given by its 3D vertices). In the drawing file: TinSurface
+// name= description= and one breakline=Name:x,y,z;x,y,z;... per breakline.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,9 +60,4 @@ namespace Autodesk.Civil.DatabaseServices
             }
         }
     }
-}
-
-namespace Autodesk.Civil.Settings
-{
-    public class SettingsSurface : SettingsAmbient { }
 }

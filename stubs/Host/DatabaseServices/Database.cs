@@ -74,6 +74,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             nod.SetAt("ACAD_TABLESTYLE", styles);
             TableStyleDictionaryId = styles.ObjectId;
             Tablestyle = styles.SetAt("Standard", new TableStyle { Name = "Standard" });
+            var layers = new LayerTable();
+            AddObject(layers, null);
+            LayerTableId = layers.ObjectId;
+            layers.Add(new LayerTableRecord { Name = "0" });
+            var linetypes = new LinetypeTable();
+            AddObject(linetypes, null);
+            LinetypeTableId = linetypes.ObjectId;
         }
 
         #region Properties
@@ -82,6 +89,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId NamedObjectsDictionaryId { get; }
         public ObjectId BlockTableId { get; }
         public ObjectId TableStyleDictionaryId { get; }
+        public ObjectId LayerTableId { get; }
+        public ObjectId LinetypeTableId { get; }
+        public ObjectId Clayer { get; set; }
+
+        /// <summary>Model-space extents of the drawing's entities.</summary>
+        public Geometry.Point3d Extmin => ModelSpaceExtents().MinPoint;
+        public Geometry.Point3d Extmax => ModelSpaceExtents().MaxPoint;
+        public Geometry.Point3d Pextmin => Geometry.Point3d.Origin;
+        public Geometry.Point3d Pextmax => Geometry.Point3d.Origin;
         public ObjectId Tablestyle { get; set; }
         public ObjectId CurrentSpaceId => ModelSpace.ObjectId;
         public ObjectId PaperSpaceVportId => ObjectId.Null;
@@ -91,6 +107,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal BlockTableRecord ModelSpace => ((BlockTable)BlockTableId.Target).Records[BlockTableRecord.ModelSpace];
         internal IEnumerable<DBObject> Objects => _objects.Values;
+
+        private Extents3d ModelSpaceExtents()
+        {
+            var e = new Extents3d();
+            foreach (Entity ent in ModelSpace.Entities.Where(x => !x.IsErased)) e.AddExtents(ent.GeometricExtents);
+            return e;
+        }
 
         #endregion
 
@@ -133,6 +156,51 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (obj.OwnerId.Target != null && obj.OwnerId.Target.ExtensionDictionary == obj.ObjectId) obj.OwnerId.Target.ExtensionDictionary = ObjectId.Null;
         }
 
+        public ObjectContextManager ObjectContextManager => new ObjectContextManager(this);
+        public bool IsDisposed { get; private set; }
+
+        /// <summary>Copies the block definitions into the owner (this drawing's block table) of another drawing, by name.</summary>
+        public void WblockCloneObjects(ObjectIdCollection identifiers, ObjectId id, IdMapping mapping, DuplicateRecordCloning cloning, bool deferTranslation)
+        {
+            Database target = id.Database;
+            foreach (ObjectId source in identifiers)
+            {
+                if (source.Target is BlockTableRecord btr && !(cloning == DuplicateRecordCloning.Ignore && ((BlockTable)target.BlockTableId.Target).Has(btr.Name)))
+                {
+                    ObjectId copy = target.Insert(btr.Name, this, true, btr);
+                    mapping.Add(source, copy);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Makes a block definition of the given name from copies of the source drawing's model-space
+        /// entities (replacing one of that name), and returns its id.
+        /// </summary>
+        public ObjectId Insert(string blockName, Database dataBase, bool preserveSourceDatabase)
+        {
+            return Insert(blockName, dataBase, preserveSourceDatabase, dataBase.ModelSpace);
+        }
+
+        internal ObjectId Insert(string blockName, Database dataBase, bool preserveSourceDatabase, BlockTableRecord sourceBlock)
+        {
+            var blockTable = (BlockTable)BlockTableId.Target;
+            if (blockTable.Has(blockName)) blockTable.Records[blockName].Erase();
+            var block = new BlockTableRecord { Name = blockName };
+            block.DynamicProperties.AddRange(sourceBlock.DynamicProperties.Select(p => p.Copy()));
+            ObjectId id = blockTable.Add(block);
+            foreach (Entity source in sourceBlock.Entities.Where(e => !e.IsErased))
+            {
+                var record = new DrawingRecord(source.GetType().Name, 0, dataBase);
+                source.WriteFields(record);
+                var copy = (Entity)Activator.CreateInstance(source.GetType(), true);
+                copy.ReadFields(record);
+                copy.Layer = source.Layer;
+                block.AppendEntity(copy);
+            }
+            return id;
+        }
+
         public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)
         {
             return _objects.TryGetValue(objHandle.Value, out DBObject obj) ? obj.ObjectId : ObjectId.Null;
@@ -143,6 +211,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         #region Files
 
         /// <summary>Reads a drawing file (see DrawingFile) into this database.</summary>
+        public void ReadDwgFile(string fileName, FileShare shareMode, bool allowCPConversion, string password)
+        {
+            ReadDwgFile(fileName, FileOpenMode.OpenForReadAndAllShare, allowCPConversion, password);
+        }
+
         public void ReadDwgFile(string fileName, FileOpenMode mode, bool allowCPConversion, string password)
         {
             Filename = Path.GetFullPath(fileName);
@@ -172,6 +245,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         #endregion
 
+        public void Dispose() { IsDisposed = true; }
+    }
+
+    public enum DuplicateRecordCloning { NotApplicable = 0, Ignore = 1, Replace = 2 }
+
+    /// <summary>Source id to copy id, as a clone fills it.</summary>
+    public class IdMapping : IEnumerable<KeyValuePair<ObjectId, ObjectId>>, IDisposable
+    {
+        private readonly Dictionary<ObjectId, ObjectId> _map = new Dictionary<ObjectId, ObjectId>();
+        internal void Add(ObjectId source, ObjectId copy) { _map[source] = copy; }
+        public ObjectId this[ObjectId source] => _map[source];
+        public IEnumerator<KeyValuePair<ObjectId, ObjectId>> GetEnumerator() { return _map.GetEnumerator(); }
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
         public void Dispose() { }
     }
 
@@ -183,6 +269,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { _db = db; }
 
         public Transaction TopTransaction => _stack.Count == 0 ? null : _stack.Peek();
+
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
+        {
+            if (TopTransaction == null) throw new Runtime.Exception(ErrorStatus.NoActiveTransactions);
+            return TopTransaction.GetObject(id, mode, openErased);
+        }
+
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
+
+        public OpenCloseTransaction StartOpenCloseTransaction()
+        {
+            var tr = new OpenCloseTransaction(_db, this);
+            _stack.Push(tr);
+            return tr;
+        }
         public int NumberOfActiveTransactions => _stack.Count;
 
         public Transaction StartTransaction()
@@ -202,6 +303,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// Opens objects; on commit raises ObjectModified for each object opened for write. An abort
     /// (dispose without commit) takes the objects added in it back out; other changes stay.
     /// </summary>
+    public class OpenCloseTransaction : Transaction
+    {
+        internal OpenCloseTransaction(Database db, TransactionManager manager) : base(db, manager) { }
+    }
+
     public class Transaction : IDisposable
     {
         private readonly Database _db;
