@@ -179,6 +179,13 @@ namespace Autodesk.Civil.DatabaseServices
             return _db.ModelSpace.AppendEntity(new CogoPoint { Location = location, PointNumber = next });
         }
 
+        public ObjectId Add(Point3d location, string description, bool useNextPointNumberSetting)
+        {
+            ObjectId id = Add(location, useNextPointNumberSetting);
+            ((CogoPoint)id.Target).RawDescription = description;
+            return id;
+        }
+
         public ObjectId GetPointByPointNumber(uint pointNumber)
         {
             ObjectId id = this.FirstOrDefault(i => ((CogoPoint)i.Target).PointNumber == pointNumber);

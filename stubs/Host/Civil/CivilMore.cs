@@ -228,6 +228,8 @@ namespace Autodesk.Civil.DatabaseServices
             }
         }
 
+        public static ObjectId Create(string name, ObjectId curveId) { return Create(name, curveId, ObjectId.Null); }
+
         public static ObjectId Create(string name, ObjectId curveId, ObjectId siteId)
         {
             var curve = (Curve)curveId.Target;
