@@ -337,7 +337,7 @@ namespace Autodesk.AutoCAD.EditorInput
             if (filter == null) return true;
             foreach (TypedValue tv in filter.Value)
             {
-                string actual = tv.TypeCode == 0 ? entity.GetType().Name.ToUpperInvariant() : tv.TypeCode == 8 ? entity.Layer : null;
+                string actual = tv.TypeCode == 0 ? Autodesk.AutoCAD.Runtime.RXClass.GetClass(entity.GetType()).DxfName : tv.TypeCode == 8 ? entity.Layer : null;
                 if (actual == null) continue;
                 bool any = Convert.ToString(tv.Value).Split(',').Any(pattern =>
                     System.Text.RegularExpressions.Regex.IsMatch(actual, "^" + System.Text.RegularExpressions.Regex.Escape(pattern.Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase));

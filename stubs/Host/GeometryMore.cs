@@ -110,7 +110,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d Normal { get; }
     }
 
-    public class Point3dCollection : IEnumerable<Point3d>
+    public class Point3dCollection : IEnumerable<Point3d>, System.IDisposable
     {
         private readonly List<Point3d> _points = new List<Point3d>();
         public Point3dCollection() { }
@@ -120,6 +120,7 @@ namespace Autodesk.AutoCAD.Geometry
         public int Add(Point3d p) { _points.Add(p); return _points.Count - 1; }
         public bool Contains(Point3d p) { return _points.Contains(p); }
         public void Clear() { _points.Clear(); }
+        public void Dispose() { }
         public IEnumerator<Point3d> GetEnumerator() { return _points.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }

@@ -73,13 +73,25 @@ namespace Autodesk.AutoCAD.Runtime
         public virtual void Dispose() { }
     }
 
-    /// <summary>Runtime class of a host object: Name is the type name, DxfName its upper-case form.</summary>
+    /// <summary>
+    /// Runtime class of a host object: Name is the type name, DxfName its upper-case form, except for
+    /// the classes whose host names the plug-ins compare with text (polylines, points).
+    /// </summary>
     public class RXClass : RXObject
     {
+        private static readonly System.Collections.Generic.Dictionary<string, string> HostNames = new System.Collections.Generic.Dictionary<string, string>
+        {
+            ["CogoPoint"] = "AeccDbCogoPoint", ["DBPoint"] = "AcDbPoint"
+        };
+        private static readonly System.Collections.Generic.Dictionary<string, string> HostDxfNames = new System.Collections.Generic.Dictionary<string, string>
+        {
+            ["Polyline"] = "LWPOLYLINE", ["Polyline2d"] = "POLYLINE", ["Polyline3d"] = "POLYLINE"
+        };
+
         private RXClass(Type type) { ManagedType = type; }
         public Type ManagedType { get; }
-        public string Name => ManagedType.Name;
-        public string DxfName => ManagedType.Name.ToUpperInvariant();
+        public string Name => HostNames.TryGetValue(ManagedType.Name, out string name) ? name : ManagedType.Name;
+        public string DxfName => HostDxfNames.TryGetValue(ManagedType.Name, out string name) ? name : ManagedType.Name.ToUpperInvariant();
         public new static RXClass GetClass(Type type) { return type == null ? null : new RXClass(type); }
         public bool IsDerivedFrom(RXClass other) { return other != null && other.ManagedType.IsAssignableFrom(ManagedType); }
         public override bool Equals(object obj) { return obj is RXClass c && c.ManagedType == ManagedType; }

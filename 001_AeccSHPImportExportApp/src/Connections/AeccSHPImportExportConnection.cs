@@ -1,91 +1,298 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
+using System.Dynamic;
 using System.IO;
 using System.Linq;
-using System.Text;
+using AeccSHPImportExportApp.Creators;
+using AeccSHPImportExportApp.Palette;
+using AeccSHPImportExportApp.PropertySets;
+using AeccSHPImportExportApp.Query;
 using AeccSHPImportExportApp.Settings;
+using Autodesk.AutoCAD.DatabaseServices;
+using OSGeo.FDO;
+using OSGeo.FDO.ClientServices;
+using OSGeo.FDO.Commands;
+using OSGeo.FDO.Commands.Feature;
+using OSGeo.FDO.Connections;
+using OSGeo.FDO.Geometry;
 using OSGeo.FDO.Schema;
 
 namespace AeccSHPImportExportApp.Connections
 {
     /// <summary>
-    /// The plug-in's access to shapefiles.
+    /// The plug-in's access to shapefiles through the SHP provider: the attributes a file holds, and
+    /// the import of its features into cogo points, feature lines and polylines.
     /// </summary>
     public class AeccSHPImportExportConnection
     {
+        private const string Provider = "OSGeo.SHP";
+        private const string GeometryPropertyName = "Geometry";
+
+        #region Current import
+
         /// <summary>
-        /// The attributes a shapefile holds (from its .dbf table), with their types and the values
-        /// found for each.
+        /// The import event the objects of the current import are stamped with.
+        /// </summary>
+        public static string CurrentImportEventName { get; set; }
+
+        /// <summary>
+        /// The date of the current import event, shared by all its files.
+        /// </summary>
+        public static DateTime ImportDateTime { get; set; }
+
+        /// <summary>
+        /// The last-write time of the shapefile being imported.
+        /// </summary>
+        public static DateTime CurrentSHPFileDateTime { get; set; }
+
+        #endregion
+
+        #region Public Methods
+
+        /// <summary>
+        /// True when the SHP provider can be connected to.
+        /// </summary>
+        public static bool GetProvider()
+        {
+            try
+            {
+                using (IConnectionManager connManager = FeatureAccessManager.GetConnectionManager())
+                using (connManager.CreateConnection(Provider))
+                {
+                    return true;
+                }
+            }
+            catch (OSGeo.FDO.Common.Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The attributes a shapefile holds, with their types and the distinct values found for each.
         /// </summary>
         public static SHPAttributesFound GetSHPFileInfo(string shpPathAndFileName)
         {
             var found = new SHPAttributesFound();
             found.SHPFileNameAndPath = shpPathAndFileName;
-            string dbfFile = Path.ChangeExtension(shpPathAndFileName, ".dbf");
-            if (!File.Exists(dbfFile))
+            using (IConnection connection = OpenConnection(shpPathAndFileName))
+            using (IFeatureReader reader = Select(connection, shpPathAndFileName, ""))
             {
-                return found;
-            }
-            using (var reader = new BinaryReader(File.OpenRead(dbfFile)))
-            {
-                reader.ReadBytes(4);
-                int recordCount = reader.ReadInt32();
-                short headerLength = reader.ReadInt16();
-                reader.ReadInt16();
-                reader.ReadBytes(20);
-                var fields = new List<Tuple<string, char, int, int>>();
-                while (reader.BaseStream.Position < headerLength - 1)
+                found.SHPAttributes.AddRange(ReadAttributes(null, reader.GetClassDefinition()));
+                while (reader.ReadNext())
                 {
-                    byte[] descriptor = reader.ReadBytes(32);
-                    if (descriptor[0] == 0x0D) break;
-                    string name = Encoding.ASCII.GetString(descriptor, 0, 11).TrimEnd('\0', ' ');
-                    fields.Add(Tuple.Create(name, (char)descriptor[11], (int)descriptor[16], (int)descriptor[17]));
-                }
-                foreach (var field in fields)
-                {
-                    found.SHPAttributes.Add(new SHPAttribute { AttributeName = field.Item1, DataType = ToDataType(field.Item2, field.Item4) });
-                }
-                reader.BaseStream.Position = headerLength;
-                for (int r = 0; r < recordCount; r++)
-                {
-                    byte deleted = reader.ReadByte();
-                    foreach (var field in fields)
+                    foreach (SHPAttribute att in ReadAttributes(reader, reader.GetClassDefinition()))
                     {
-                        string text = Encoding.Default.GetString(reader.ReadBytes(field.Item3)).Trim();
-                        if (deleted == (byte)'*') continue;
-                        object value = ToValue(text, ToDataType(field.Item2, field.Item4));
-                        List<object> values = found.GetAttList(field.Item1);
-                        if (value != null && !values.Contains(value)) values.Add(value);
+                        List<object> values = found.GetAttList(att.AttributeName);
+                        if (att.AttributeValue != null && !values.Contains(att.AttributeValue))
+                            values.Add(att.AttributeValue);
                     }
                 }
             }
             return found;
         }
 
-        private static DataType ToDataType(char dbfType, int decimals)
+        /// <summary>
+        /// Imports one shapefile: the features that pass the setting set's query for the file (and the
+        /// spatial filter, whose BufferPointsList holds the boundary's vertices as "x y, x y, ...") become
+        /// cogo points or feature lines by the highest-priority point or feature line setting whose query
+        /// they pass, or by the setting set's defaults. Each object gets its property sets and the
+        /// shapefile information, and is added to the returned palette file; the new points are then put in
+        /// their point groups. Returns null when the file can't be read or nothing was made.
+        /// </summary>
+        public static SHPFile ProcessSHPFile(ImportFileInfo fileInfo, AllSettings cmdSettings, SHPImportEvent importEvent)
         {
-            switch (char.ToUpperInvariant(dbfType))
+            var shpFile = new SHPFile(importEvent)
             {
-                case 'N': return decimals > 0 ? DataType.DataType_Double : DataType.DataType_Int32;
-                case 'F': return DataType.DataType_Double;
-                case 'L': return DataType.DataType_Boolean;
-                case 'D': return DataType.DataType_DateTime;
-                default: return DataType.DataType_String;
+                SHPFileName = fileInfo.FileName,
+                SHPPathAndFile = fileInfo.PathAndFileName,
+                ImportDate = ImportDateTime,
+                SHPFileDate = CurrentSHPFileDateTime
+            };
+            FeatureLineSettings flSettings = cmdSettings.GetFeatureLineSettingsByFileName(fileInfo.FileName);
+            PointSettings ptSettings = cmdSettings.GetCogoPointSettingsByFileName(fileInfo.FileName);
+            CreatorsBase.RestartNumberting();
+            CreatorsCogoPoint.PointsCreated = new List<ExpandoObject>();
+            try
+            {
+                using (IConnection connection = OpenConnection(fileInfo.PathAndFileName))
+                {
+                    string fileFilter = GetFileFilter(cmdSettings, fileInfo);
+                    foreach (SHPSetting setting in flSettings.FeatLineSettings.Cast<SHPSetting>().Concat(ptSettings.CogoPointSettings).Distinct())
+                    {
+                        RunSettingQuery(connection, fileInfo, fileFilter, setting);
+                    }
+
+                    using (IFeatureReader reader = Select(connection, fileInfo.PathAndFileName, fileFilter))
+                    {
+                        ClassDefinition classDef = reader.GetClassDefinition();
+                        var queryProperties = ReadAttributes(null, classDef)
+                            .Select(a => new QueryObjectProperty { PropertyName = a.AttributeName, ObjectType = a.PropType }).ToList();
+                        Dictionary<string, Type> queryFields = QueryObjectBuilder.GetQueryFields(queryProperties);
+                        queryFields[CreatorsCogoPoint.PointNumber] = typeof(uint);
+                        var queryObjBuilder = new QueryObjectBuilder(queryFields);
+                        while (reader.ReadNext())
+                        {
+                            ProcessFeature(reader, classDef, fileInfo, cmdSettings, flSettings, ptSettings, queryObjBuilder, shpFile);
+                        }
+
+                        IList createdPoints = queryObjBuilder.GetObjectList();
+                        foreach (ExpandoObject pt in CreatorsCogoPoint.PointsCreated)
+                        {
+                            createdPoints.Add(QueryObjectBuilder.CreateQueryObject(queryObjBuilder, pt));
+                        }
+                        if (createdPoints.Count > 0)
+                            CreatorsCogoPoint.AssignPointGroups(cmdSettings, createdPoints);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.AddErrorMessage("ProcessSHPFile", ex.Message, fileInfo.PathAndFileName);
+                return null;
+            }
+            return (shpFile.PointCount + shpFile.FeatureLineCount) > 0 ? shpFile : null;
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        private static IConnection OpenConnection(string shpPathAndFileName)
+        {
+            using (IConnectionManager connManager = FeatureAccessManager.GetConnectionManager())
+            {
+                IConnection connection = connManager.CreateConnection(Provider);
+                connection.ConnectionString = "DefaultFileLocation=" + shpPathAndFileName;
+                connection.Open();
+                return connection;
             }
         }
 
-        private static object ToValue(string text, DataType type)
+        private static IFeatureReader Select(IConnection connection, string shpPathAndFileName, string filter)
         {
-            if (text.Length == 0) return null;
-            switch (type)
+            var select = (ISelect)connection.CreateCommand(CommandType.Select);
+            select.SetFeatureClassName(Path.GetFileNameWithoutExtension(shpPathAndFileName));
+            select.SetFilter(filter);
+            return select.Execute();
+        }
+
+        /// <summary>
+        /// The query the setting set holds for this file, and the spatial filter.
+        /// </summary>
+        private static string GetFileFilter(AllSettings cmdSettings, ImportFileInfo fileInfo)
+        {
+            string filter = "";
+            if (cmdSettings.CurrentSettingSet.UseLogicalQuery)
             {
-                case DataType.DataType_Double: return double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? (object)d : null;
-                case DataType.DataType_Int32: return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i) ? (object)i : null;
-                case DataType.DataType_Boolean: return "TtYy".IndexOf(text[0]) >= 0;
-                case DataType.DataType_DateTime: return DateTime.TryParseExact(text, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dt) ? (object)dt : null;
-                default: return text;
+                filter = cmdSettings.CurrentSettingSet.LogicalQueryHldr.LogicalQueries
+                    .Where(q => q.SHPFileName == fileInfo.FileName).Select(q => q.QuerySHP).FirstOrDefault();
+            }
+            if (cmdSettings.GeoFilter != GeoFilterType.All && !string.IsNullOrEmpty(cmdSettings.BufferPointsList))
+            {
+                filter = AndFilter(filter, GeometryPropertyName + " INTERSECTS GeomFromText('POLYGON ((" + cmdSettings.BufferPointsList + "))')");
+            }
+            return filter ?? "";
+        }
+
+        private static string AndFilter(string first, string second)
+        {
+            if (string.IsNullOrWhiteSpace(first)) return second;
+            if (string.IsNullOrWhiteSpace(second)) return first;
+            return "(" + first + ") AND (" + second + ")";
+        }
+
+        /// <summary>
+        /// Finds the ids of the features that pass the setting's query, for MeetsRequirements.
+        /// </summary>
+        private static void RunSettingQuery(IConnection connection, ImportFileInfo fileInfo, string fileFilter, SHPSetting setting)
+        {
+            string filter = AndFilter(fileFilter, setting.SHPQuery);
+            setting.IdsFound = new List<int>();
+            using (IFeatureReader reader = Select(connection, fileInfo.PathAndFileName, filter))
+            {
+                setting.IdName = reader.GetClassDefinition().IdentityProperties[0].Name;
+                while (reader.ReadNext())
+                {
+                    setting.IdsFound.Add(reader.GetInt32(setting.IdName));
+                }
+            }
+            Logger.AddQueryInfo(fileInfo.FileName, setting.IdsFound, filter);
+        }
+
+        private static void ProcessFeature(IFeatureReader reader, ClassDefinition classDef, ImportFileInfo fileInfo, AllSettings cmdSettings,
+            FeatureLineSettings flSettings, PointSettings ptSettings, QueryObjectBuilder queryObjBuilder, SHPFile shpFile)
+        {
+            List<SHPAttribute> atts = ReadAttributes(reader, classDef);
+            int shpId = atts.First(a => a.IsIdentity).GetAttributeValueAsInt();
+            try
+            {
+                if (reader.IsNull(GeometryPropertyName))
+                    return;
+                IGeometry geometry = new FgfGeometryFactory().CreateGeometryFromFgf(reader.GetGeometry(GeometryPropertyName));
+                var propSetInfo = new List<PropertySetInformation>();
+                ObjectId objId;
+                if (geometry is IPoint)
+                {
+                    objId = CreatorsCogoPoint.ProcessPoint(geometry, cmdSettings, ptSettings, atts, ref propSetInfo, shpId, fileInfo.PathAndFileName, queryObjBuilder);
+                    StampProperties(objId, atts, propSetInfo, DataSetObjType.CogoPoint, fileInfo);
+                    shpFile.AddPointToPaletteData(DataSetObjType.CogoPoint, ref objId);
+                }
+                else if (geometry is ILineString)
+                {
+                    objId = CreatorsFeatureLine.ProcessLineString(geometry, cmdSettings, flSettings, atts, ref propSetInfo, shpId, fileInfo.PathAndFileName);
+                    if (objId.IsNull)
+                        return;
+                    StampProperties(objId, atts, propSetInfo, DataSetObjType.FeatureLine, fileInfo);
+                    shpFile.AddFeatureLineToPaletteData(DataSetObjType.FeatureLine, ref objId);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.AddErrorMessage("ProcessSHPFile", ex.Message, fileInfo.FileName + " " + shpId);
             }
         }
+
+        private static void StampProperties(ObjectId objId, List<SHPAttribute> atts, List<PropertySetInformation> propSetInfo, DataSetObjType objType, ImportFileInfo fileInfo)
+        {
+            PropertySetTools.SetProperties(objId, atts, propSetInfo, objType, Path.GetFileNameWithoutExtension(fileInfo.FileName));
+            PropertySetTools.SetSHPFileProperties(objId, fileInfo.FileName, CurrentSHPFileDateTime, objType,
+                Path.GetDirectoryName(fileInfo.PathAndFileName), CurrentImportEventName);
+        }
+
+        /// <summary>
+        /// The data properties of the class as attributes, with the values of the reader's current
+        /// feature (none without a reader).
+        /// </summary>
+        private static List<SHPAttribute> ReadAttributes(IFeatureReader reader, ClassDefinition classDef)
+        {
+            var atts = new List<SHPAttribute>();
+            foreach (DataPropertyDefinition prop in classDef.Properties.OfType<DataPropertyDefinition>())
+            {
+                var att = new SHPAttribute
+                {
+                    AttributeName = prop.Name,
+                    DataType = prop.DataType,
+                    IsIdentity = classDef.IdentityProperties.Contains(prop)
+                };
+                if (reader != null && !reader.IsNull(prop.Name))
+                {
+                    switch (prop.DataType)
+                    {
+                        case DataType.DataType_Boolean: att.AttributeValue = reader.GetBoolean(prop.Name); break;
+                        case DataType.DataType_DateTime: att.AttributeValue = reader.GetDateTime(prop.Name); break;
+                        case DataType.DataType_Int32: att.AttributeValue = reader.GetInt32(prop.Name); break;
+                        case DataType.DataType_Int64: att.AttributeValue = reader.GetInt64(prop.Name); break;
+                        case DataType.DataType_Double: att.AttributeValue = reader.GetDouble(prop.Name); break;
+                        default: att.AttributeValue = reader.GetString(prop.Name); break;
+                    }
+                }
+                atts.Add(att);
+            }
+            return atts;
+        }
+
+        #endregion
     }
 }

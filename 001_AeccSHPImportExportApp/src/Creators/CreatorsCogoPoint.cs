@@ -29,7 +29,7 @@ namespace AeccSHPImportExportApp.Creators
     public class CreatorsCogoPoint : CreatorsBase
     {
         public static readonly string PointObjId = "C16A7976-1062-4337-9694-11DF34D02DFF";
-        public static readonly string PointNumber = "C8B1545B-A5A5-4FEA-A996-A1385E5A7699";
+        public static readonly string PointNumber = "PointNumberD94BBC098B1C4F0898A8F6AB63E7ABA3";
 
         public static List<ExpandoObject> PointsCreated { get; set; }
 

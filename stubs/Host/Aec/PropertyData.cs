@@ -48,7 +48,12 @@ namespace Autodesk.Aec.DatabaseServices
 
         public bool Has(string name, Transaction transaction) { return Dictionary.Contains(name); }
         public ObjectId GetAt(string name) { return Dictionary.GetAt(name); }
-        public void AddNewRecord(string name, DBObject record) { Dictionary.SetAt(name, record); }
+        /// <summary>A record is named by its key in the dictionary.</summary>
+        public void AddNewRecord(string name, DBObject record)
+        {
+            if (record is PropertyData.DatabaseServices.PropertySetDefinition definition) definition.Name = name;
+            Dictionary.SetAt(name, record);
+        }
 
         public void Dispose() { }
     }

@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using AeccSHPImportExportApp;
+using AeccSHPImportExportApp.Connections;
+using AeccSHPImportExportApp.Extensions;
+using AeccSHPImportExportApp.Palette;
+using AeccSHPImportExportApp.PropertySets;
+using AeccSHPImportExportApp.Settings;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.Civil.ApplicationServices;
+using Autodesk.Civil.DatabaseServices;
+using NetTopologySuite.Features;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.IO.Esri;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Part 001: shapefiles made here imported through ProcessSHPFile as the import command runs it
+    /// (inside its transaction), and drawing objects gathered for export.
+    /// </summary>
+    public class ShpImportExportTests
+    {
+        private static readonly GeometryFactory Factory = new GeometryFactory();
+
+        private static ImportFileInfo WriteShapefile(string name, params (Geometry geometry, object[] attributes)[] features)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "shp-" + System.Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string path = Path.Combine(folder, name);
+            Shapefile.WriteAllFeatures(features.Select(f =>
+            {
+                var table = new AttributesTable();
+                for (int i = 0; i < f.attributes.Length; i += 2) table.Add((string)f.attributes[i], f.attributes[i + 1]);
+                return (IFeature)new Feature(f.geometry, table);
+            }), path);
+            return new ImportFileInfo(path);
+        }
+
+        /// <summary>The command's settings as the import window leaves them, without the window.</summary>
+        private static AllSettings Settings(PointSettings points, FeatureLineSettings lines)
+        {
+            var settings = (AllSettings)FormatterServices.GetUninitializedObject(typeof(AllSettings));
+            settings.CogoPtSettings = points ?? new PointSettings();
+            settings.FeatureLineSettings = lines ?? new FeatureLineSettings();
+            settings.CurrentSettingSet = new SettingSet
+            {
+                PointLayerName = "Points", PointStyleName = "Standard", PointLabelStyleName = "Standard", PointGroupName = AllSettings.NoPointGroup,
+                FeatureLineLayerName = "Lines", FeatureLineStyleName = "Standard", FeatureLineSiteName = AllSettings.SitelessName
+            };
+            AllSettings.DwgSettings = new DrawingSettings();
+            settings.GetFeatureLineAndCogoPointNames();
+            Logger.ResetLog();
+            AeccSHPImportExportConnection.CurrentImportEventName = "Survey 1";
+            return settings;
+        }
+
+        private static SHPFile Import(Database db, ImportFileInfo file, AllSettings settings)
+        {
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                SHPFile imported = AeccSHPImportExportConnection.ProcessSHPFile(file, settings, new SHPImportEvent(null) { ImportEventName = "Survey 1" });
+                tr.Commit();
+                return imported;
+            }
+        }
+
+        private static T[] All<T>(Database db) where T : Entity
+        {
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var modelSpace = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForRead))[BlockTableRecord.ModelSpace], OpenMode.ForRead);
+                return modelSpace.Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<T>().ToArray();
+            }
+        }
+
+        [Fact]
+        public void PointsBecomeCogoPointsByTheLowestPriorityRuleTheirQueryPasses()
+        {
+            var doc = Drawing.Open("LayerTableRecord name=Trees", "PointStyle name=Standard", "PointStyle name=Tree", "PointGroup name=Oaks");
+            var file = WriteShapefile("trees.shp",
+                (Factory.CreatePoint(new CoordinateZ(10, 20, 5)), new object[] { "KIND", "OAK", "NAME", "T1", "HEIGHT", 12.5 }),
+                (Factory.CreatePoint(new CoordinateZ(30, 40, 6)), new object[] { "KIND", "ASH", "NAME", "T2", "HEIGHT", 4.0 }),
+                (Factory.CreatePoint(new CoordinateZ(50, 60, 7)), new object[] { "KIND", "OAK", "NAME", "T3", "HEIGHT", 9.0 }));
+            var points = new PointSettings();
+            points.CogoPointSettings.Add(new PointSetting { Name = "Any tree", SHPFileNameFormat = "tree*", Query = "*", Priority = 2, LayerName = "Trees", NameFormat = "{NAME}" });
+            points.CogoPointSettings.Add(new PointSetting
+            {
+                Name = "Oaks", SHPFileNameFormat = "tree*", Query = "(KIND = 'OAK')", Priority = 1, LayerName = "Trees", StyleName = "Tree", NameFormat = "OAK-{NAME}",
+                PropSetInfo = new List<PropertySetInformation> { new PropertySetInformation { PropertySetName = "Survey", AttributeNames = new List<string> { "HEIGHT" } } }
+            });
+            points.PointGroupSettings.Add(new PointGroupSetting { PointGroupName = "Oaks", Query = "(KIND = 'OAK')" });
+
+            SHPFile imported = Import(doc.Database, file, Settings(points, null));
+            Assert.DoesNotContain(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
+
+            CogoPoint[] made = All<CogoPoint>(doc.Database).OrderBy(p => p.Easting).ToArray();
+            Assert.Equal(new[] { "OAK-T1", "T2", "OAK-T3" }, made.Select(p => p.PointName));
+            Assert.Equal(new[] { "Trees", "Trees", "Trees" }, made.Select(p => p.Layer));
+            Assert.Equal(7.0, made[2].Elevation);
+            using (doc.Database.TransactionManager.StartTransaction())
+            {
+                Assert.Equal(new[] { "Tree", "Standard", "Tree" }, made.Select(p => p.GetStyleName()));
+                // The winning rule's property set, else one named after the file with every attribute.
+                Assert.Equal("12.5", PropertySetTools.GetProperty(made[0], "Survey", "HEIGHT")?.ToString());
+                Assert.Null(PropertySetTools.GetProperty(made[0], "trees", "HEIGHT"));
+                Assert.Equal("ASH", PropertySetTools.GetProperty(made[1], "trees", "KIND"));
+                Assert.Equal("trees.shp", PropertySetTools.GetProperty(made[1], PropertySetTools.ShapeFileInformationPropertySetName, PropertySetTools.SHPFileNamePropertyName));
+                Assert.Equal("Survey 1", PropertySetTools.GetProperty(made[1], PropertySetTools.ShapeFileInformationPropertySetName, PropertySetTools.ImportEventNamePropertyName));
+                var oaks = (PointGroup)CivilApplication.ActiveDocument.PointGroups["Oaks"].GetObject(OpenMode.ForRead);
+                Assert.Equal(new[] { made[0].PointNumber, made[2].PointNumber }, oaks.GetPointNumbers().OrderBy(n => n));
+            }
+            Assert.Equal(3.0, imported.PointCount);
+            Assert.Equal(new[] { "Oaks", "Any tree", "Oaks" }, Logger.PtLogInformation.OrderBy(p => p.SHPFileId).Select(p => p.SettingName));
+            Assert.Equal(new[] { "1,2,3", "1,3" }, Logger.QueryInformation.Select(q => string.Join(",", q.SHPIdsFound)));
+        }
+
+        [Fact]
+        public void LinesBecomeFeatureLinesOrPolylinesByTheirRule()
+        {
+            var doc = Drawing.Open("LayerTableRecord name=Roads", "FeatureLineStyle name=Edge");
+            var file = WriteShapefile("roads.shp",
+                (Factory.CreateLineString(new[] { new CoordinateZ(0, 0, 1), new CoordinateZ(10, 0, 2), new CoordinateZ(10, 10, 3) }), new object[] { "TYPE", "EDGE", "ID", 7 }),
+                (Factory.CreateLineString(new[] { new CoordinateZ(0, 5, 1), new CoordinateZ(8, 5, 1) }), new object[] { "TYPE", "KERB", "ID", 8 }));
+            var lines = new FeatureLineSettings();
+            lines.FeatLineSettings.Add(new FeatureLineSetting { Name = "Edges", SHPFileNameFormat = "road*", Query = "(TYPE = 'EDGE')", SiteName = "Site A", StyleName = "Edge", LayerName = "Roads", NameFormat = "E-{ID}" });
+            lines.FeatLineSettings.Add(new FeatureLineSetting { Name = "Kerbs", SHPFileNameFormat = "road*", Query = "(TYPE = 'KERB')", LayerName = "Kerbs", IsPolyline = true });
+
+            SHPFile imported = Import(doc.Database, file, Settings(null, lines));
+            Assert.DoesNotContain(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
+
+            FeatureLine line = Assert.Single(All<FeatureLine>(doc.Database));
+            Assert.Equal("E-7", line.Name);
+            Assert.Equal("Roads", line.Layer);
+            Assert.Equal("Edge", line.StyleName);
+            using (doc.Database.TransactionManager.StartTransaction())
+            {
+                Assert.Equal("Site A", ((Site)line.SiteId.GetObject(OpenMode.ForRead)).Name);
+            }
+            Assert.Equal(new[] { 1.0, 2.0, 3.0 }, line.GetPoints(Autodesk.Civil.FeatureLinePointType.AllPoints).Cast<Autodesk.AutoCAD.Geometry.Point3d>().Select(p => p.Z));
+            Polyline kerb = Assert.Single(All<Polyline>(doc.Database));
+            Assert.Equal("Kerbs", kerb.Layer);
+            Assert.Equal(8.0, kerb.Length, 6);
+            // The 3D polyline the feature line was made from is erased.
+            Assert.Empty(All<Polyline3d>(doc.Database));
+            Assert.Equal(2.0, imported.FeatureLineCount);
+            using (doc.Database.TransactionManager.StartTransaction())
+            {
+                Assert.Equal("8", PropertySetTools.GetProperty(kerb, "roads", "ID")?.ToString());
+            }
+        }
+
+        [Fact]
+        public void FileQueryFiltersAndUnmatchedFeaturesTakeTheSettingSetDefaults()
+        {
+            var doc = Drawing.Open("PointStyle name=Standard", "LabelStyle name=Standard");
+            var file = WriteShapefile("poles.shp",
+                (Factory.CreatePoint(new CoordinateZ(1, 1, 0)), new object[] { "HEIGHT", 3.0 }),
+                (Factory.CreatePoint(new CoordinateZ(2, 2, 0)), new object[] { "HEIGHT", 8.0 }),
+                (Factory.CreatePoint(new CoordinateZ(3, 3, 0)), new object[] { "HEIGHT", 12.0 }));
+            var points = new PointSettings();
+            points.CogoPointSettings.Add(new PointSetting { Name = "Trees", SHPFileNameFormat = "tree*", Query = "*", LayerName = "Trees" });
+            points.CogoPointSettings.Add(new PointSetting { Name = "Tall", SHPFileNameFormat = "pole*", Query = "(HEIGHT > 100)", LayerName = "Tall" });
+            AllSettings settings = Settings(points, null);
+            settings.CurrentSettingSet.UseLogicalQuery = true;
+            settings.CurrentSettingSet.LogicalQueryHldr.LogicalQueries.Add(new AeccSHPImportExportApp.UI.LogicalQuery { SHPFileName = "poles.shp", QuerySHP = " ( HEIGHT >= 8 )" });
+
+            Assert.Equal(2.0, Import(doc.Database, file, settings).PointCount);
+
+            Assert.Equal(new[] { "Points", "Points" }, All<CogoPoint>(doc.Database).Select(p => p.Layer));
+            Assert.All(Logger.PtLogInformation, p => Assert.Equal("Default", p.SettingName));
+            Assert.Empty(Assert.Single(Logger.QueryInformation).SHPIdsFound);
+
+            // A file that can't be read gives no palette file and an error in the log.
+            Assert.Null(Import(doc.Database, new ImportFileInfo(Path.Combine(Path.GetTempPath(), "missing.shp")), settings));
+            Assert.Single(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
+        }
+    }
+}
