@@ -4,8 +4,10 @@ using System.Linq;
 using System.Runtime.Serialization;
 using AeccSHPImportExportApp;
 using AeccSHPImportExportApp.Connections;
+using AeccSHPImportExportApp.Export;
 using AeccSHPImportExportApp.Extensions;
 using AeccSHPImportExportApp.Palette;
+using AeccSHPImportExportApp.Properties;
 using AeccSHPImportExportApp.PropertySets;
 using AeccSHPImportExportApp.Settings;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -116,6 +118,11 @@ namespace Tests
             Assert.Equal(3.0, imported.PointCount);
             Assert.Equal(new[] { "Oaks", "Any tree", "Oaks" }, Logger.PtLogInformation.OrderBy(p => p.SHPFileId).Select(p => p.SettingName));
             Assert.Equal(new[] { "1,2,3", "1,3" }, Logger.QueryInformation.Select(q => string.Join(",", q.SHPIdsFound)));
+
+            // The attributes the settings windows offer, with the values found.
+            SHPAttributesFound found = AeccSHPImportExportConnection.GetSHPFileInfo(file.PathAndFileName);
+            Assert.Equal(new[] { "FeatId", "KIND", "NAME", "HEIGHT" }, found.SHPAttributes.Select(a => a.AttributeName));
+            Assert.Equal(new object[] { "OAK", "ASH" }, found.GetFoundValues("KIND", ""));
         }
 
         [Fact]
@@ -154,7 +161,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FileQueryFiltersAndUnmatchedFeaturesTakeTheSettingSetDefaults()
+        public void FileAndSpatialFiltersPickFeaturesAndUnmatchedOnesTakeTheSettingSetDefaults()
         {
             var doc = Drawing.Open("PointStyle name=Standard", "LabelStyle name=Standard");
             var file = WriteShapefile("poles.shp",
@@ -167,16 +174,54 @@ namespace Tests
             AllSettings settings = Settings(points, null);
             settings.CurrentSettingSet.UseLogicalQuery = true;
             settings.CurrentSettingSet.LogicalQueryHldr.LogicalQueries.Add(new AeccSHPImportExportApp.UI.LogicalQuery { SHPFileName = "poles.shp", QuerySHP = " ( HEIGHT >= 8 )" });
+            settings.GeoFilter = GeoFilterType.Display;
+            settings.BufferPointsList = "0 0, 2.5 0, 2.5 2.5, 0 2.5, 0 0";
 
-            Assert.Equal(2.0, Import(doc.Database, file, settings).PointCount);
+            Assert.Equal(1.0, Import(doc.Database, file, settings).PointCount);
 
-            Assert.Equal(new[] { "Points", "Points" }, All<CogoPoint>(doc.Database).Select(p => p.Layer));
+            CogoPoint made = Assert.Single(All<CogoPoint>(doc.Database));
+            Assert.Equal(2.0, made.Easting);
+            Assert.Equal("Points", made.Layer);
             Assert.All(Logger.PtLogInformation, p => Assert.Equal("Default", p.SettingName));
             Assert.Empty(Assert.Single(Logger.QueryInformation).SHPIdsFound);
 
             // A file that can't be read gives no palette file and an error in the log.
             Assert.Null(Import(doc.Database, new ImportFileInfo(Path.Combine(Path.GetTempPath(), "missing.shp")), settings));
             Assert.Single(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
+        }
+
+        /// <summary>
+        /// Export gathers the selected objects with the fields ticked in the export window. (Writing them,
+        /// SHPExport.CreateSHP, names a WPF message box in its body and can't run under Mono.)
+        /// </summary>
+        [Fact]
+        public void CogoPointsAndFeatureLinesAreGatheredForExportWithTheirTickedFields()
+        {
+            var doc = Drawing.Open("CogoPoint 100 number=7 name=P7 location=1,2,3 raw=TREE", "CogoPoint 101 number=8 name=P8 location=4,5,6 raw=POLE",
+                "PropertySetDefinition 300 name=Survey appliesToAll=False filter=AeccDbCogoPoint def=Crew:Text", "PropertySet object=100 definition=300 v.Crew=North",
+                "FeatureLine 200 name=Edge vertices=0,0,1;10,0,2;10,10,3");
+            SHPExportInformation Gather(bool isPoint, int[] handles, params string[] ticked)
+            {
+                var info = new SHPExportInformation(isPoint) { ObjIdsToExport = handles.Select(h => doc.Database.GetObjectId(false, new Handle(h), 0)).ToList() };
+                info.CollectPropertySetInformation();
+                foreach (var field in info.AttributeDataInformation.PropSetInfo.SelectMany(s => s.PropSetNames)) field.IsChecked = ticked.Contains(field.AttName);
+                info.ProcessObjIdsToExportObjs();
+                return info;
+            }
+            using (doc.Database.TransactionManager.StartTransaction())
+            {
+                var points = Gather(true, new[] { 0x100, 0x101 }, Resources.Point_Name, "Crew");
+                Assert.Equal(new[] { 4.0, 5.0, 6.0 }, new[] { points.ExportObjs[1].xCoordinates[0], points.ExportObjs[1].yCoordinates[0], points.ExportObjs[1].zCoordinates[0] });
+                // The crew is written only for the point that carries the property set.
+                Assert.Equal(new[] { "P7", "North" }, points.ExportObjs[0].AttributesToExport.Select(a => a.AttributeValue));
+                Assert.Equal(new[] { "P8" }, points.ExportObjs[1].AttributesToExport.Select(a => a.AttributeValue));
+
+                var lines = Gather(false, new[] { 0x200 }, Resources.Feature_Line_Name);
+                SHPIExportObject edge = Assert.Single(lines.ExportObjs);
+                Assert.Equal(new[] { 0.0, 10.0, 10.0 }, edge.xCoordinates);
+                Assert.Equal(new[] { 1.0, 2.0, 3.0 }, edge.zCoordinates);
+                Assert.Equal("Edge", Assert.Single(edge.AttributesToExport).AttributeValue);
+            }
         }
     }
 }
