@@ -80,7 +80,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PointsBecomeCogoPointsByTheLowestPriorityRuleTheirQueryPasses()
+        public void PointsBecomeCogoPointsOrPointsByTheLowestPriorityRuleTheirQueryPasses()
         {
             var doc = Drawing.Open("LayerTableRecord name=Trees", "PointStyle name=Standard", "PointStyle name=Tree", "PointGroup name=Oaks");
             var file = WriteShapefile("trees.shp",
@@ -88,7 +88,7 @@ namespace Tests
                 (Factory.CreatePoint(new CoordinateZ(30, 40, 6)), new object[] { "KIND", "ASH", "NAME", "T2", "HEIGHT", 4.0 }),
                 (Factory.CreatePoint(new CoordinateZ(50, 60, 7)), new object[] { "KIND", "OAK", "NAME", "T3", "HEIGHT", 9.0 }));
             var points = new PointSettings();
-            points.CogoPointSettings.Add(new PointSetting { Name = "Any tree", SHPFileNameFormat = "tree*", Query = "*", Priority = 2, LayerName = "Trees", NameFormat = "{NAME}" });
+            points.CogoPointSettings.Add(new PointSetting { Name = "Any tree", SHPFileNameFormat = "tree*", Query = "*", Priority = 2, LayerName = "Trees", ShouldCreateAcadPoint = true });
             points.CogoPointSettings.Add(new PointSetting
             {
                 Name = "Oaks", SHPFileNameFormat = "tree*", Query = "(KIND = 'OAK')", Priority = 1, LayerName = "Trees", StyleName = "Tree", NameFormat = "OAK-{NAME}",
@@ -100,20 +100,23 @@ namespace Tests
             Assert.DoesNotContain(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
 
             CogoPoint[] made = All<CogoPoint>(doc.Database).OrderBy(p => p.Easting).ToArray();
-            Assert.Equal(new[] { "OAK-T1", "T2", "OAK-T3" }, made.Select(p => p.PointName));
-            Assert.Equal(new[] { "Trees", "Trees", "Trees" }, made.Select(p => p.Layer));
-            Assert.Equal(7.0, made[2].Elevation);
+            Assert.Equal(new[] { "OAK-T1", "OAK-T3" }, made.Select(p => p.PointName));
+            Assert.Equal(new[] { "Trees", "Trees" }, made.Select(p => p.Layer));
+            Assert.Equal(7.0, made[1].Elevation);
+            DBPoint ash = Assert.Single(All<DBPoint>(doc.Database));
+            Assert.Equal(new Autodesk.AutoCAD.Geometry.Point3d(30, 40, 6), ash.Position);
+            Assert.Equal("Trees", ash.Layer);
             using (doc.Database.TransactionManager.StartTransaction())
             {
-                Assert.Equal(new[] { "Tree", "Standard", "Tree" }, made.Select(p => p.GetStyleName()));
+                Assert.Equal(new[] { "Tree", "Tree" }, made.Select(p => p.GetStyleName()));
                 // The winning rule's property set, else one named after the file with every attribute.
                 Assert.Equal("12.5", PropertySetTools.GetProperty(made[0], "Survey", "HEIGHT")?.ToString());
                 Assert.Null(PropertySetTools.GetProperty(made[0], "trees", "HEIGHT"));
-                Assert.Equal("ASH", PropertySetTools.GetProperty(made[1], "trees", "KIND"));
-                Assert.Equal("trees.shp", PropertySetTools.GetProperty(made[1], PropertySetTools.ShapeFileInformationPropertySetName, PropertySetTools.SHPFileNamePropertyName));
-                Assert.Equal("Survey 1", PropertySetTools.GetProperty(made[1], PropertySetTools.ShapeFileInformationPropertySetName, PropertySetTools.ImportEventNamePropertyName));
+                Assert.Equal("ASH", PropertySetTools.GetProperty(ash, "trees", "KIND"));
+                Assert.Equal("trees.shp", PropertySetTools.GetProperty(ash, PropertySetTools.ShapeFileInformationPropertySetName, PropertySetTools.SHPFileNamePropertyName));
+                Assert.Equal("Survey 1", PropertySetTools.GetProperty(ash, PropertySetTools.ShapeFileInformationPropertySetName, PropertySetTools.ImportEventNamePropertyName));
                 var oaks = (PointGroup)CivilApplication.ActiveDocument.PointGroups["Oaks"].GetObject(OpenMode.ForRead);
-                Assert.Equal(new[] { made[0].PointNumber, made[2].PointNumber }, oaks.GetPointNumbers().OrderBy(n => n));
+                Assert.Equal(new[] { made[0].PointNumber, made[1].PointNumber }, oaks.GetPointNumbers().OrderBy(n => n));
             }
             Assert.Equal(3.0, imported.PointCount);
             Assert.Equal(new[] { "Oaks", "Any tree", "Oaks" }, Logger.PtLogInformation.OrderBy(p => p.SHPFileId).Select(p => p.SettingName));
