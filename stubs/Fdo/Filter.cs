@@ -1,4 +1,4 @@
-// Stand-in for the geodata access API: the filter text of a select (OSGeo.FDO.Filter), parsed and
+// Stand-in for the geodata access API: the filter text a select takes (ISelect.SetFilter), parsed and
 // tested on each feature: AND, OR, NOT, brackets, comparisons (= <> != < > <= >=), LIKE (% or *
 // any text, _ one character), NULL, IN (...), and Geometry INTERSECTS GeomFromText('wkt'). Values
 // are numbers or text in single or double quotes; an empty filter passes every feature.
