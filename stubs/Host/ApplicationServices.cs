@@ -81,6 +81,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public event DocumentCollectionEventHandler DocumentCreated;
         public event DocumentCollectionEventHandler DocumentActivated;
         public event DocumentCollectionEventHandler DocumentToBeDeactivated;
+        /// <summary>Raised before a drawing closes (drawings stay open here).</summary>
+        public event DocumentCollectionEventHandler DocumentToBeDestroyed;
 
         /// <summary>
         /// Host side: reads the drawing file (a missing file gives an empty drawing), makes it the
@@ -113,6 +115,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         /// <summary>The host application's COM object.</summary>
         public static object AcadApplication { get; } = new Interop.AcadApplication();
+
+        /// <summary>The drawing windows: one per open drawing.</summary>
+        public static DocumentWindowCollection DocumentWindowCollection { get; } = new DocumentWindowCollection();
+    }
+
+    public class DocumentWindowCollection
+    {
+        public int Count => Core.Application.DocumentManager.Count;
     }
 }
 
@@ -125,14 +135,28 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static bool? ShowModalWindow(System.Windows.Window formToShow) { return formToShow.ShowDialog(); }
 
+        /// <summary>The owner and whether the size and position are kept are the host's choice; the window shows modally.</summary>
+        public static bool? ShowModalWindow(System.Windows.Window owner, System.Windows.Window formToShow, bool persistSizeAndPosition) { return formToShow.ShowDialog(); }
+
+        public static Windows.Window MainWindow { get; } = new Windows.Window();
+
         /// <summary>Nothing is drawn here, so there is nothing to redraw.</summary>
         public static void UpdateScreen() { }
-        /// <summary>The system variables the plug-ins read (CVPORT: the model-space viewport, 2).</summary>
+        private static readonly Dictionary<string, object> _systemVariables = new Dictionary<string, object>();
+
+        /// <summary>The system variables the plug-ins set.</summary>
+        public static void SetSystemVariable(string name, object value) { _systemVariables[name.ToUpperInvariant()] = value; }
+
+        /// <summary>The system variables the plug-ins read (CVPORT: the model-space viewport, 2; ROLLOVERTIPS: rollover
+        /// tooltips, on at start; CMDACTIVE: no command active under the cursor, 0).</summary>
         public static object GetSystemVariable(string name)
         {
+            if (_systemVariables.TryGetValue(name.ToUpperInvariant(), out object value)) return value;
             switch (name.ToUpperInvariant())
             {
                 case "CVPORT": return (short)2;
+                case "ROLLOVERTIPS": return (short)1;
+                case "CMDACTIVE": return (short)0;
                 default: throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, name);
             }
         }

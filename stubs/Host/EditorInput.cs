@@ -227,6 +227,15 @@ namespace Autodesk.AutoCAD.EditorInput
             return new ViewTableRecord { CenterPoint = view.CenterPoint, Width = view.Width, Height = view.Height, Target = view.Target, ViewDirection = view.ViewDirection, ViewTwist = view.ViewTwist };
         }
 
+        /// <summary>Raised as the cursor moves over the drawing (see PointMonitor.cs).</summary>
+        public event PointMonitorEventHandler PointMonitor;
+
+        /// <summary>Picking objects under the cursor is always on here.</summary>
+        public void TurnForcedPickOn() { }
+
+        /// <summary>Sets the modal window aside while the drawing is picked in; disposing brings it back.</summary>
+        public EditorUserInteraction StartUserInteraction(System.Windows.Window modalWindow) { return new EditorUserInteraction(); }
+
         public void WriteMessage(string message, params object[] parameter)
         {
             Console.Write(parameter == null || parameter.Length == 0 ? message : string.Format(message, parameter));

@@ -3,6 +3,9 @@
 namespace Autodesk.AutoCAD.PlottingServices { internal static class NamespacePlaceholder { } }
 namespace Autodesk.Aec.Geometry { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AutoCAD.GraphicsSystem { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.Internal.ObjectBrowser { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.Windows.ToolPalette { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AecPropDataMgd { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AecBase { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AECC.Interop.Settings { internal static class NamespacePlaceholder { } }
 namespace Autodesk.Aec.Modeling.DatabaseServices { internal static class NamespacePlaceholder { } }

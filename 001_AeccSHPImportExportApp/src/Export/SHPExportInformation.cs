@@ -157,6 +157,15 @@ namespace AeccSHPImportExportApp.Export
         public Dictionary<string, List<QueryObjectProperty>> PropertyFieldsDictionary { get; set; }
 
         /// <summary>
+        /// The export window's buttons: choose the shapefile, and pick a distance (the parameter
+        /// names the distance by its command-name constant).
+        /// </summary>
+        public System.Windows.Input.ICommand SelectFileRequest => _selectFileRequest ??= new RelayCommand(param => OnSelectFileRequest());
+        public System.Windows.Input.ICommand SelectDistance => _selectDistance ??= new RelayCommand(param => OnSelectDistance(param));
+        private RelayCommand _selectFileRequest;
+        private RelayCommand _selectDistance;
+
+        /// <summary>
         /// Reads its defaults from the active Civil document, so it needs an open Civil drawing
         /// when it is constructed.
         /// </summary>

@@ -259,7 +259,7 @@ public class SHPDwgInfo : BaseViewModel
                 // the feature line, point and SHP file rows, so no stale selection survives a
                 // refresh.
                 SetVisibilityOfDataGrids(false, false, false, false, false);
-                NotifyPropertyChanged(nameof(SHPImportEvents));
+                NotifyPropertyChanged(nameof(TreeViewChildren));
                 // The transaction only reads, but it is committed rather than disposed
                 // uncommitted, which would abort it.
                 acTransactionFL.Commit();
@@ -364,7 +364,7 @@ public class SHPDwgInfo : BaseViewModel
                 ImportEvents.SHPImportEventsCollection.Add(SHPImportEvents);
             }
         }
-        NotifyPropertyChanged(nameof(SHPImportEvents));
+        NotifyPropertyChanged(nameof(TreeViewChildren));
     }
 
     /// <summary>

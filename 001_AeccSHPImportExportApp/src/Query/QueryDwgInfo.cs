@@ -249,8 +249,8 @@ public class QueryDwgInfo : BaseViewModel
                     }
 
                     NotifyPropertyChanged(nameof(ImportObjects));
-                    NotifyPropertyChanged("SHPIFeatureLines");
-                    NotifyPropertyChanged("SHPIPoints");
+                    NotifyPropertyChanged(nameof(SHPFeatureLines));
+                    NotifyPropertyChanged(nameof(SHPPoints));
                 }
             }
         }

@@ -27,6 +27,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { ObjectIds = objectIds; SubentId = subentId; }
         public ObjectId[] ObjectIds { get; }
+        public ObjectId[] GetObjectIds() { return ObjectIds; }
         public SubentityId SubentId { get; }
         public static FullSubentityPath Null => default(FullSubentityPath);
 

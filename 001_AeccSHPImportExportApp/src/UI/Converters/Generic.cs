@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Linq;
 using AeccSHPImportExportApp.Query;
 using OSGeo.FDO.Schema;
+using Themes = AeccSHPUI.Themes;
 
 namespace AeccSHPImportExportApp.UI.Converters
 {
