@@ -340,17 +340,27 @@ namespace Autodesk.AutoCAD.EditorInput
             return id.IsErased ? ObjectId.Null : id;
         }
 
-        /// <summary>Applies the filter's entity-type (0) and layer (8) codes; names may hold * and ? and be comma separated.</summary>
+        /// <summary>Applies the filter's entity-type (0) and layer (8) codes; names may hold * and ? and be comma separated.
+        /// Codes between the operators "&lt;OR" and "OR&gt;" (-4) pass when any of them does.</summary>
         private static bool Passes(Entity entity, SelectionFilter filter)
         {
             if (filter == null) return true;
+            bool inOr = false, anyInOr = false;
             foreach (TypedValue tv in filter.Value)
             {
+                if (tv.TypeCode == -4)
+                {
+                    string op = Convert.ToString(tv.Value).ToUpperInvariant();
+                    if (op == "<OR") { inOr = true; anyInOr = false; }
+                    else if (op == "OR>") { inOr = false; if (!anyInOr) return false; }
+                    continue;
+                }
                 string actual = tv.TypeCode == 0 ? entity.GetType().Name.ToUpperInvariant() : tv.TypeCode == 8 ? entity.Layer : null;
                 if (actual == null) continue;
                 bool any = Convert.ToString(tv.Value).Split(',').Any(pattern =>
                     System.Text.RegularExpressions.Regex.IsMatch(actual, "^" + System.Text.RegularExpressions.Regex.Escape(pattern.Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase));
-                if (!any) return false;
+                if (inOr) anyInOr |= any;
+                else if (!any) return false;
             }
             return true;
         }

@@ -80,7 +80,14 @@ namespace Autodesk.AutoCAD.Runtime
         public Type ManagedType { get; }
         public string Name => ManagedType.Name;
         public string DxfName => ManagedType.Name.ToUpperInvariant();
-        public new static RXClass GetClass(Type type) { return type == null ? null : new RXClass(type); }
+        private static readonly System.Collections.Generic.Dictionary<Type, RXClass> _classes = new System.Collections.Generic.Dictionary<Type, RXClass>();
+        /// <summary>One runtime class object per type, as the host has, so classes also compare by reference.</summary>
+        public new static RXClass GetClass(Type type)
+        {
+            if (type == null) return null;
+            if (!_classes.TryGetValue(type, out RXClass rxClass)) _classes[type] = rxClass = new RXClass(type);
+            return rxClass;
+        }
         public bool IsDerivedFrom(RXClass other) { return other != null && other.ManagedType.IsAssignableFrom(ManagedType); }
         public override bool Equals(object obj) { return obj is RXClass c && c.ManagedType == ManagedType; }
         public override int GetHashCode() { return ManagedType.GetHashCode(); }

@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Serialization;
 
 namespace AeccSHPImportExportApp.Query
 {
@@ -17,7 +18,18 @@ namespace AeccSHPImportExportApp.Query
         /// </summary>
         public string UDPClassificationNameOrPropertySetName { get; set; }
 
+        [XmlIgnore]
         public Type ObjectType { get; set; }
+
+        /// <summary>
+        /// ObjectType by its assembly-qualified name, the form saved queries hold (a Type itself
+        /// does not go to XML).
+        /// </summary>
+        public string ObjectTypeName
+        {
+            get { return ObjectType?.AssemblyQualifiedName; }
+            set { ObjectType = value == null ? null : Type.GetType(value); }
+        }
 
         public override string ToString()
         {
