@@ -227,6 +227,15 @@ namespace Autodesk.AutoCAD.EditorInput
             return new ViewTableRecord { CenterPoint = view.CenterPoint, Width = view.Width, Height = view.Height, Target = view.Target, ViewDirection = view.ViewDirection, ViewTwist = view.ViewTwist };
         }
 
+        /// <summary>Raised as the cursor moves over the drawing (see PointMonitor.cs).</summary>
+        public event PointMonitorEventHandler PointMonitor;
+
+        /// <summary>Picking objects under the cursor is always on here.</summary>
+        public void TurnForcedPickOn() { }
+
+        /// <summary>Sets the modal window aside while the drawing is picked in; disposing brings it back.</summary>
+        public EditorUserInteraction StartUserInteraction(System.Windows.Window modalWindow) { return new EditorUserInteraction(); }
+
         public void WriteMessage(string message, params object[] parameter)
         {
             Console.Write(parameter == null || parameter.Length == 0 ? message : string.Format(message, parameter));
@@ -331,17 +340,27 @@ namespace Autodesk.AutoCAD.EditorInput
             return id.IsErased ? ObjectId.Null : id;
         }
 
-        /// <summary>Applies the filter's entity-type (0) and layer (8) codes; names may hold * and ? and be comma separated.</summary>
+        /// <summary>Applies the filter's entity-type (0) and layer (8) codes; names may hold * and ? and be comma separated.
+        /// Codes between the operators "&lt;OR" and "OR&gt;" (-4) pass when any of them does.</summary>
         private static bool Passes(Entity entity, SelectionFilter filter)
         {
             if (filter == null) return true;
+            bool inOr = false, anyInOr = false;
             foreach (TypedValue tv in filter.Value)
             {
+                if (tv.TypeCode == -4)
+                {
+                    string op = Convert.ToString(tv.Value).ToUpperInvariant();
+                    if (op == "<OR") { inOr = true; anyInOr = false; }
+                    else if (op == "OR>") { inOr = false; if (!anyInOr) return false; }
+                    continue;
+                }
                 string actual = tv.TypeCode == 0 ? Autodesk.AutoCAD.Runtime.RXClass.GetClass(entity.GetType()).DxfName : tv.TypeCode == 8 ? entity.Layer : null;
                 if (actual == null) continue;
                 bool any = Convert.ToString(tv.Value).Split(',').Any(pattern =>
                     System.Text.RegularExpressions.Regex.IsMatch(actual, "^" + System.Text.RegularExpressions.Regex.Escape(pattern.Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase));
-                if (!any) return false;
+                if (inOr) anyInOr |= any;
+                else if (!any) return false;
             }
             return true;
         }
