@@ -125,14 +125,18 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
 
         public static bool? ShowModalWindow(System.Windows.Window formToShow) { return formToShow.ShowDialog(); }
 
+        /// <summary>The host's main window (the owner of its dialogs).</summary>
+        public static Windows.Window MainWindow { get; } = new Windows.Window();
+
         /// <summary>Nothing is drawn here, so there is nothing to redraw.</summary>
         public static void UpdateScreen() { }
-        /// <summary>The system variables the plug-ins read (CVPORT: the model-space viewport, 2).</summary>
+        /// <summary>The system variables the plug-ins read (CVPORT: the model-space viewport, 2; PSTYLEMODE: colour-dependent plot styles, 1).</summary>
         public static object GetSystemVariable(string name)
         {
             switch (name.ToUpperInvariant())
             {
                 case "CVPORT": return (short)2;
+                case "PSTYLEMODE": return (short)1;
                 default: throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, name);
             }
         }

@@ -14,4 +14,11 @@ namespace Autodesk.AutoCAD.Colors
         public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex) { return new Color(colorMethod, colorIndex); }
         public static Color FromRgb(byte red, byte green, byte blue) { return new Color(ColorMethod.ByColor, 0) { Red = red, Green = green, Blue = blue }; }
     }
+
+    /// <summary>An object's transparency (by layer when not set).</summary>
+    public struct Transparency
+    {
+        public Transparency(byte alpha) { Alpha = alpha; }
+        public byte Alpha { get; }
+    }
 }

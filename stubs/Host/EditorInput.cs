@@ -18,7 +18,8 @@ namespace Autodesk.AutoCAD.EditorInput
         Error = -5001,
         Cancel = -5002,
         OK = 5100,
-        Keyword = -5005
+        Keyword = -5005,
+        Other = 5028
     }
 
     public abstract class PromptOptions
@@ -97,14 +98,16 @@ namespace Autodesk.AutoCAD.EditorInput
     public class SelectionSet : IEnumerable<SelectedObject>
     {
         private readonly ObjectId[] _ids;
+        private readonly Dictionary<ObjectId, Point3d> _picks = new Dictionary<ObjectId, Point3d>();
         internal SelectionSet(ObjectId[] ids) { _ids = ids; }
+        internal SelectionSet(ObjectId[] ids, Dictionary<ObjectId, Point3d> picks) : this(ids) { _picks = picks; }
         public int Count => _ids.Length;
         public ObjectId[] GetObjectIds() { return _ids.ToArray(); }
 
-        /// <summary>Objects named on the command line count as picked at their start point.</summary>
+        /// <summary>Objects named on the command line count as picked at the point given with them (handle@x,y), else at their start point.</summary>
         public IEnumerator<SelectedObject> GetEnumerator()
         {
-            return _ids.Select(id => (SelectedObject)new PickPointSelectedObject(id, id.Target is Curve c ? c.StartPoint : Point3d.Origin)).GetEnumerator();
+            return _ids.Select(id => (SelectedObject)new PickPointSelectedObject(id, _picks.TryGetValue(id, out Point3d pick) ? pick : id.Target is Curve c ? c.StartPoint : Point3d.Origin)).GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -144,8 +147,9 @@ namespace Autodesk.AutoCAD.EditorInput
     /// <summary>A picked object with the block references holding it, innermost first (none for a model-space pick).</summary>
     public class PromptNestedEntityResult : PromptEntityResult
     {
-        internal PromptNestedEntityResult(PromptStatus status, ObjectId id) : base(status, id) { }
-        public ObjectId[] GetContainers() { return new ObjectId[0]; }
+        private readonly ObjectId[] _containers;
+        internal PromptNestedEntityResult(PromptStatus status, ObjectId id, ObjectId[] containers = null) : base(status, id) { _containers = containers ?? new ObjectId[0]; }
+        public ObjectId[] GetContainers() { return _containers.ToArray(); }
     }
 
     public class PromptDoubleResult : PromptResult
@@ -188,6 +192,10 @@ namespace Autodesk.AutoCAD.EditorInput
             return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
         }
 
+        /// <summary>
+        /// A nested pick names the block references from the outermost in, then the object, by
+        /// handle: "1A/2F" is object 2F of the block (or xref drawing) that reference 1A shows.
+        /// </summary>
         public PromptNestedEntityResult GetNestedEntity(PromptNestedEntityOptions options)
         {
             while (true)
@@ -199,8 +207,20 @@ namespace Autodesk.AutoCAD.EditorInput
                     if (options.AllowNone) return new PromptNestedEntityResult(PromptStatus.None, ObjectId.Null);
                     continue;
                 }
-                ObjectId id = FindObject(answer);
-                if (!id.IsNull && id.Target is Entity) return new PromptNestedEntityResult(PromptStatus.OK, id);
+                var containers = new List<ObjectId>();
+                Database db = _document.Database;
+                ObjectId id = ObjectId.Null;
+                foreach (string handle in answer.Split('/'))
+                {
+                    if (id.Target is BlockReference reference)
+                    {
+                        containers.Insert(0, id);
+                        var block = (BlockTableRecord)reference.BlockTableRecord.Target;
+                        db = block.IsFromExternalReference ? block.GetXrefDatabase(false) : block.Database;
+                    }
+                    id = db == null ? ObjectId.Null : FindObject(db, handle);
+                }
+                if (!id.IsNull && id.Target is Entity) return new PromptNestedEntityResult(PromptStatus.OK, id, containers.ToArray());
                 WriteMessage("\n*Invalid selection*");
             }
         }
@@ -259,16 +279,29 @@ namespace Autodesk.AutoCAD.EditorInput
             }
         }
 
+        /// <summary>
+        /// Objects by handle, several on one line; "handle@x,y" picks the object at that point. An
+        /// empty line is Enter (a key press the host's message filters see); Enter or a line with
+        /// nothing that passes the filter answers None.
+        /// </summary>
         public PromptSelectionResult GetSelection(PromptSelectionOptions options, SelectionFilter filter)
         {
             string answer = Ask(options.MessageForAdding);
             if (answer == null) return new PromptSelectionResult(PromptStatus.Cancel, null);
-            ObjectId[] ids = answer.Split(new[] { ' ', ',', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(FindObject)
+            if (answer.Length == 0) PressEnter();
+            var picks = new Dictionary<ObjectId, Point3d>();
+            ObjectId[] ids = answer.Split(new[] { ' ', ';', '\t' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(token =>
+                {
+                    string[] parts = token.Split('@');
+                    ObjectId id = FindObject(parts[0]);
+                    if (parts.Length > 1 && !id.IsNull && ParsePoint(parts[1]) is Point3d pick) picks[id] = pick;
+                    return id;
+                })
                 .Where(id => !id.IsNull && id.Target is Entity && Passes((Entity)id.Target, filter))
                 .Distinct()
                 .ToArray();
-            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
+            return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.None, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids, picks));
         }
 
         public PromptPointResult GetPoint(PromptPointOptions options)
@@ -282,15 +315,30 @@ namespace Autodesk.AutoCAD.EditorInput
                     if (options.AllowNone) return new PromptPointResult(PromptStatus.None, Point3d.Origin);
                     continue;
                 }
-                double[] v = answer.Split(',').Select(s => double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
-                if (v.Length < 2 || v.Length > 3 || v.Any(double.IsNaN))
+                Point3d? point = ParsePoint(answer);
+                if (point == null)
                 {
                     WriteMessage("\nPoint or option keyword required.");
                     continue;
                 }
-                return new PromptPointResult(PromptStatus.OK, new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0));
+                return new PromptPointResult(PromptStatus.OK, point.Value);
             }
         }
+
+        /// <summary>Drags the jig for one click: one point is acquired and, when accepted, the jig updated.</summary>
+        public PromptResult Drag(Jig jig)
+        {
+            var prompts = new JigPrompts(this);
+            SamplerStatus status = jig.Sample(prompts);
+            PromptPointResult result = prompts.LastResult;
+            if (result == null || result.Status != PromptStatus.OK) return result ?? new PromptPointResult(PromptStatus.Cancel, Point3d.Origin);
+            if (status == SamplerStatus.Cancel) return new PromptPointResult(PromptStatus.Cancel, result.Value);
+            if (status == SamplerStatus.OK) jig.ApplyUpdate();
+            return result;
+        }
+
+        /// <summary>The window steps aside while the user works in the drawing, until disposed.</summary>
+        public EditorUserInteraction StartUserInteraction(System.Windows.Window window) { return new EditorUserInteraction(); }
 
         #region Stand-in internals
 
@@ -324,11 +372,28 @@ namespace Autodesk.AutoCAD.EditorInput
             return line.Trim();
         }
 
-        private ObjectId FindObject(string handleText)
+        private ObjectId FindObject(string handleText) { return FindObject(_document.Database, handleText); }
+
+        private static ObjectId FindObject(Database db, string handleText)
         {
             if (!long.TryParse(handleText, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out long handle)) return ObjectId.Null;
-            ObjectId id = _document.Database.GetObjectId(false, new Handle(handle), 0);
+            ObjectId id = db.GetObjectId(false, new Handle(handle), 0);
             return id.IsErased ? ObjectId.Null : id;
+        }
+
+        /// <summary>x,y[,z]; null when the text is not a point.</summary>
+        private static Point3d? ParsePoint(string text)
+        {
+            double[] v = text.Split(',').Select(s => double.TryParse(s.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out double d) ? d : double.NaN).ToArray();
+            if (v.Length < 2 || v.Length > 3 || v.Any(double.IsNaN)) return null;
+            return new Point3d(v[0], v[1], v.Length > 2 ? v[2] : 0);
+        }
+
+        /// <summary>The Enter key as the host's message loop sees it: offered to the message filters.</summary>
+        private static void PressEnter()
+        {
+            var message = System.Windows.Forms.Message.Create(IntPtr.Zero, 0x100, (IntPtr)System.Windows.Forms.Keys.Enter, IntPtr.Zero);
+            System.Windows.Forms.Application.FilterMessage(ref message);
         }
 
         /// <summary>Applies the filter's entity-type (0) and layer (8) codes; names may hold * and ? and be comma separated.</summary>
@@ -337,7 +402,7 @@ namespace Autodesk.AutoCAD.EditorInput
             if (filter == null) return true;
             foreach (TypedValue tv in filter.Value)
             {
-                string actual = tv.TypeCode == 0 ? entity.GetType().Name.ToUpperInvariant() : tv.TypeCode == 8 ? entity.Layer : null;
+                string actual = tv.TypeCode == 0 ? Runtime.RXClass.GetClass(entity.GetType()).DxfName : tv.TypeCode == 8 ? entity.Layer : null;
                 if (actual == null) continue;
                 bool any = Convert.ToString(tv.Value).Split(',').Any(pattern =>
                     System.Text.RegularExpressions.Regex.IsMatch(actual, "^" + System.Text.RegularExpressions.Regex.Escape(pattern.Trim()).Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase));

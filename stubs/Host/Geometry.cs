@@ -34,6 +34,8 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
         public Vector3d GetNormal() { double l = Length; return new Vector3d(X / l, Y / l, Z / l); }
         public Vector3d CrossProduct(Vector3d v) { return new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X); }
+        public double DotProduct(Vector3d v) { return X * v.X + Y * v.Y + Z * v.Z; }
+        public Vector3d TransformBy(Matrix3d transform) { return new Point3d(X, Y, Z).TransformBy(transform) - Point3d.Origin.TransformBy(transform); }
         public static Vector3d operator -(Vector3d v) { return new Vector3d(-v.X, -v.Y, -v.Z); }
     }
 }

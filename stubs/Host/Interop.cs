@@ -19,7 +19,7 @@ namespace Autodesk.AECC.Interop.Land
     public interface IAeccDatabase { }
 
     /// <summary>The civil database of one drawing.</summary>
-    internal class AeccDatabase : IAeccDatabase
+    internal partial class AeccDatabase : IAeccDatabase
     {
         internal AeccDatabase(AutoCAD.DatabaseServices.Database database) { Database = database; }
         internal AutoCAD.DatabaseServices.Database Database { get; }
@@ -42,7 +42,7 @@ namespace Autodesk.AECC.Interop.UiLand
     }
 
     /// <summary>One drawing as the land and survey applications see it.</summary>
-    internal class AeccDocument : IAeccDocument, UiSurvey.IAeccSurveyDocument
+    internal class AeccDocument : IAeccDocument, UiSurvey.AeccSurveyDocument
     {
         private readonly Document _document;
         internal AeccDocument(Document document) { _document = document; }
@@ -69,17 +69,19 @@ namespace Autodesk.AECC.Interop.UiSurvey
 
     public interface IAeccSurveyApplication
     {
-        object ActiveDocument { get; }
+        AeccSurveyDocument ActiveDocument { get; }
     }
 
-    public class AeccSurveyApplicationClass : IAeccSurveyApplication
+    /// <summary>The survey application; its class id is the one the plug-ins create it by.</summary>
+    [System.Runtime.InteropServices.Guid("E9390005-008B-4186-8DF9-3D5372B7DC57")]
+    public class AeccSurveyApplicationClass : AeccSurveyApplication
     {
         private AcadApplication _acad;
 
         public void Init(AcadApplication acadApplication) { _acad = acadApplication; }
 
         /// <summary>The host's active document, or null when none is open or Init was not called.</summary>
-        public object ActiveDocument => _acad?.ActiveDocument == null ? null : new AeccDocument(_acad.ActiveDocument);
+        public AeccSurveyDocument ActiveDocument => _acad?.ActiveDocument == null ? null : new AeccDocument(_acad.ActiveDocument);
     }
 }
 

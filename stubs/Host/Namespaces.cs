@@ -7,3 +7,8 @@ namespace Autodesk.AecBase { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AECC.Interop.Settings { internal static class NamespacePlaceholder { } }
 namespace Autodesk.Aec.Modeling.DatabaseServices { internal static class NamespacePlaceholder { } }
 namespace Autodesk.Aec.PropertyData.Services { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AEC.Interop.AecUi { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AEC.Interop.AecProperties { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AcMPolygonObj { internal static class NamespacePlaceholder { } }
+// Named by a using alias only.
+namespace Autodesk.AEC.Interop.Aec { public enum DataType { } }

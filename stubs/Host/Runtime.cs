@@ -73,13 +73,19 @@ namespace Autodesk.AutoCAD.Runtime
         public virtual void Dispose() { }
     }
 
-    /// <summary>Runtime class of a host object: Name is the type name, DxfName its upper-case form.</summary>
+    /// <summary>Runtime class of a host object: Name is the type name, DxfName the drawing-exchange name (else the upper-case type name).</summary>
     public class RXClass : RXObject
     {
+        private static readonly System.Collections.Generic.Dictionary<string, string> DxfNames = new System.Collections.Generic.Dictionary<string, string>
+        {
+            ["CogoPoint"] = "AECC_COGO_POINT", ["FeatureLine"] = "AECC_FEATURE_LINE", ["SurveyFigure"] = "AECC_SVFIGURE", ["DBPoint"] = "POINT",
+            ["Polyline"] = "LWPOLYLINE", ["Polyline2d"] = "POLYLINE", ["Polyline3d"] = "POLYLINE"
+        };
+
         private RXClass(Type type) { ManagedType = type; }
         public Type ManagedType { get; }
         public string Name => ManagedType.Name;
-        public string DxfName => ManagedType.Name.ToUpperInvariant();
+        public string DxfName => DxfNames.TryGetValue(ManagedType.Name, out string name) ? name : ManagedType.Name.ToUpperInvariant();
         public new static RXClass GetClass(Type type) { return type == null ? null : new RXClass(type); }
         public bool IsDerivedFrom(RXClass other) { return other != null && other.ManagedType.IsAssignableFrom(ManagedType); }
         public override bool Equals(object obj) { return obj is RXClass c && c.ManagedType == ManagedType; }

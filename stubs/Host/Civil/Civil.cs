@@ -20,6 +20,9 @@ namespace Autodesk.Civil.ApplicationServices
     public static class CivilApplication
     {
         public static CivilDocument ActiveDocument => CivilDocument.GetCivilDocument(AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database);
+
+        /// <summary>The survey projects (Survey.cs).</summary>
+        public static SurveyProjectCollection SurveyProjects { get; } = new SurveyProjectCollection();
     }
 
     /// <summary>The civil side of one drawing.</summary>
@@ -92,6 +95,21 @@ namespace Autodesk.Civil.DatabaseServices
         public string FullDescription => RawDescription;
         public ObjectId StyleIdOverride { get; set; }
         public ObjectId LabelStyleIdOverride { get; set; }
+        public string DescriptionFormat { get; set; } = "$*";
+        public Point3d LabelLocation { get; set; }
+        public double LabelRotation { get; set; }
+        public double MarkerRotation { get; set; }
+        public double ScaleXY { get; set; } = 1.0;
+        public double ScaleZ { get; set; } = 1.0;
+        public bool ShowToolTip { get; set; } = true;
+
+        /// <summary>Gives the point the number, or the next free number above it when it is taken.</summary>
+        public void Renumber(uint pointNumber, PointNumberResolveType resolveType)
+        {
+            var taken = new CogoPointCollection(Database).Where(id => id != ObjectId).Select(id => ((CogoPoint)id.Target).PointNumber).ToList();
+            while (taken.Contains(pointNumber)) pointNumber++;
+            PointNumber = pointNumber;
+        }
 
         /// <summary>The override, else the primary point group's style.</summary>
         public ObjectId StyleId
@@ -162,6 +180,8 @@ namespace Autodesk.Civil.DatabaseServices
             foreach (var f in record.Fields.Where(f => f.Key.StartsWith("udp."))) UdpValues[f.Key.Substring(4)] = f.Value;
         }
     }
+
+    public enum PointNumberResolveType { IncrementToAvoidDuplicate = 0 }
 
     public class CogoPointCollection : IEnumerable<ObjectId>
     {

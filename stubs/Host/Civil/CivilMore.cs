@@ -92,9 +92,47 @@ namespace Autodesk.Civil.DatabaseServices.Styles
         internal override DBObject DefaultOwner(Database db) { return CivilDocument.CivilDictionary(db, CollectionKey); }
         internal override void WriteFields(DrawingRecord record) { record.Set("name", Name); }
         internal override void ReadFields(DrawingRecord record) { Name = record.Get("name"); }
+
+        /// <summary>Adds a copy of the style to the other drawing unless it has one of that name (styles here hold no settings to overwrite).</summary>
+        public void ExportTo(Database destination, StyleConflictResolverType conflictResolver)
+        {
+            DBDictionary styles = CivilDocument.CivilDictionary(destination, CollectionKey);
+            if (styles.Contains(Name)) return;
+            var copy = (StyleBase)Activator.CreateInstance(GetType());
+            copy.Name = Name;
+            styles.SetAt(Name, copy);
+        }
     }
 
-    public class FeatureLineStyle : StyleBase { internal override string CollectionKey => "AECC_FEATURELINE_STYLES"; }
+    public enum StyleConflictResolverType { Override = 0, Rename = 1, OverwriteUnreferencedStyles = 2 }
+
+    public enum FeatureLineDisplayStyleProfileType { Vertical = 0, CrossSlopes = 1, LongSlopes = 2, Profile = 3 }
+
+    /// <summary>How one part of an object is shown: layer and linetype.</summary>
+    public class DisplayStyle
+    {
+        public string Layer { get; set; } = "0";
+        public string Linetype { get; set; } = "ByLayer";
+    }
+
+    /// <summary>A feature line style with its plan, model, profile and section display.</summary>
+    public class FeatureLineStyle : StyleBase
+    {
+        private readonly Dictionary<string, DisplayStyle> _displayStyles = new Dictionary<string, DisplayStyle>();
+
+        internal override string CollectionKey => "AECC_FEATURELINE_STYLES";
+
+        private DisplayStyle Display(string key)
+        {
+            if (!_displayStyles.TryGetValue(key, out DisplayStyle style)) _displayStyles[key] = style = new DisplayStyle();
+            return style;
+        }
+
+        public DisplayStyle GetDisplayStyleProfile(FeatureLineDisplayStyleProfileType type) { return Display("Profile" + type); }
+        public DisplayStyle GetFeatureLineDisplayStyleModel() { return Display("Model"); }
+        public DisplayStyle GetFeatureLineDisplayStylePlan() { return Display("Plan"); }
+        public DisplayStyle GetSectionMarkerDisplayStyleSection() { return Display("Section"); }
+    }
 
     public class PointStyle : StyleBase { internal override string CollectionKey => "AECC_POINT_STYLES"; }
 
@@ -141,6 +179,11 @@ namespace Autodesk.Civil.DatabaseServices.Styles
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
+    public class PointStyleCollection : StyleCollectionBase
+    {
+        internal PointStyleCollection(Database db) : base(db, "AECC_POINT_STYLES") { }
+    }
+
     public class LabelStyleCollection : StyleCollectionBase
     {
         internal LabelStyleCollection(Database db) : base(db, "AECC_POINT_LABEL_STYLES", true) { }
@@ -163,12 +206,12 @@ namespace Autodesk.Civil.DatabaseServices.Styles
         internal StylesRoot(Database db)
         {
             FeatureLineStyles = new StyleCollectionBase(db, "AECC_FEATURELINE_STYLES");
-            PointStyles = new StyleCollectionBase(db, "AECC_POINT_STYLES");
+            PointStyles = new PointStyleCollection(db);
             LabelStyles = new LabelStylesRoot(db);
         }
 
         public StyleCollectionBase FeatureLineStyles { get; }
-        public StyleCollectionBase PointStyles { get; }
+        public PointStyleCollection PointStyles { get; }
         public LabelStylesRoot LabelStyles { get; }
     }
 }
@@ -191,6 +234,9 @@ namespace Autodesk.Civil.DatabaseServices
             return CivilDocument.CivilDictionary(document.Database, "AECC_SITES").SetAt(name, new Site { Name = name });
         }
 
+        public ObjectIdCollection GetAlignmentIds() { return new ObjectIdCollection(); }
+        public ObjectIdCollection GetParcelIds() { return new ObjectIdCollection(); }
+
         public ObjectIdCollection GetFeatureLineIds()
         {
             return new ObjectIdCollection(Database.ModelSpace.Entities.OfType<FeatureLine>().Where(f => !f.IsErased && f.SiteId == ObjectId).Select(f => f.ObjectId).ToArray());
@@ -207,10 +253,17 @@ namespace Autodesk.Civil.DatabaseServices
         internal readonly List<Point3d> Points = new List<Point3d>();
 
         public string Name { get; set; } = "";
+        public string Description { get; set; } = "";
         public ObjectId StyleId { get; set; }
         public ObjectId SiteId { get; set; }
         public string StyleName => (StyleId.Target as Styles.StyleBase)?.Name ?? "";
         internal override IList<Point3d> Vertices => Points;
+
+        /// <summary>Points are found on a feature line in plan.</summary>
+        internal override bool PlanParameters => true;
+
+        /// <summary>A new 3d polyline through the feature line's points (not in a drawing).</summary>
+        public Curve BaseCurve => new Polyline3d(Poly3dType.SimplePoly, new Point3dCollection(Points.ToArray()), false);
 
         public double Length2D => Enumerable.Range(1, Math.Max(0, Points.Count - 1)).Sum(i => Math.Sqrt(Math.Pow(Points[i].X - Points[i - 1].X, 2) + Math.Pow(Points[i].Y - Points[i - 1].Y, 2)));
         public double Length3D => GetDistanceAtParameter(EndParam);

@@ -11,6 +11,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public enum SegmentType { Line = 0, Arc = 1, Coincident = 2, Point = 3, Empty = 4 }
 
+    public enum Intersect { OnBothOperands = 0, ExtendThis = 1, ExtendArgument = 2, ExtendBoth = 3 }
+
     public struct Extents3d
     {
         public Extents3d(Point3d min, Point3d max) { MinPoint = min; MaxPoint = max; }
@@ -39,6 +41,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>The vertices the curve runs through, in order.</summary>
         internal abstract IList<Point3d> Vertices { get; }
         internal virtual bool IsClosedLoop => false;
+
+        /// <summary>True when points are found on the curve in plan (their elevation not compared).</summary>
+        internal virtual bool PlanParameters => false;
 
         private IList<Point3d> Path
         {
@@ -92,14 +97,62 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double GetParameterAtPoint(Point3d point)
         {
             var p = Path;
+            Func<Point3d, Point3d, double> distance = PlanParameters ? (Func<Point3d, Point3d, double>)((a, b) => Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y))) : (a, b) => a.DistanceTo(b);
             for (int i = 0; i + 1 < p.Count; i++)
             {
-                double len = p[i].DistanceTo(p[i + 1]);
+                double len = distance(p[i], p[i + 1]);
                 if (len == 0) continue;
-                double f = p[i].DistanceTo(point) / len;
-                if (Math.Abs(p[i].DistanceTo(point) + point.DistanceTo(p[i + 1]) - len) < 1e-6) return i + f;
+                double f = distance(p[i], point) / len;
+                if (Math.Abs(distance(p[i], point) + distance(point, p[i + 1]) - len) < 1e-6) return i + f;
             }
             throw new Runtime.Exception(Runtime.ErrorStatus.PointNotOnEntity);
+        }
+
+        /// <summary>
+        /// Where the two curves cross, projected onto the plane (taken as the plan): the points
+        /// on this curve, at its elevation.
+        /// </summary>
+        public void IntersectWith(Entity entityPointer, Intersect intersectType, Plane projectionPlane, Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker)
+        {
+            if (!(entityPointer is Curve other)) return;
+            IList<Point3d> a = Path, b = other.Path;
+            for (int i = 0; i + 1 < a.Count; i++)
+            {
+                for (int j = 0; j + 1 < b.Count; j++)
+                {
+                    double dx = a[i + 1].X - a[i].X, dy = a[i + 1].Y - a[i].Y, ex = b[j + 1].X - b[j].X, ey = b[j + 1].Y - b[j].Y;
+                    double den = dx * ey - dy * ex;
+                    if (Math.Abs(den) < 1e-12) continue;
+                    double t = ((b[j].X - a[i].X) * ey - (b[j].Y - a[i].Y) * ex) / den, u = ((b[j].X - a[i].X) * dy - (b[j].Y - a[i].Y) * dx) / den;
+                    if (t < -1e-9 || t > 1 + 1e-9 || u < -1e-9 || u > 1 + 1e-9) continue;
+                    Point3d pt = GetPointAtParameter(i + Math.Min(1, Math.Max(0, t)));
+                    if (!points.Contains(pt)) points.Add(pt);
+                }
+            }
+        }
+
+        /// <summary>The pieces of the curve between the given points on it, from start to end, as new curves of its kind.</summary>
+        public DBObjectCollection GetSplitCurves(Point3dCollection points)
+        {
+            var p = Path;
+            var bounds = new[] { 0.0 }.Concat(points.Select(GetParameterAtPoint).Where(x => x > 0 && x < EndParam).Distinct().OrderBy(x => x)).Concat(new[] { EndParam }).ToList();
+            var pieces = new DBObjectCollection();
+            for (int k = 0; k + 1 < bounds.Count; k++)
+            {
+                var pts = new List<Point3d> { GetPointAtParameter(bounds[k]) };
+                for (int v = (int)Math.Floor(bounds[k]) + 1; v < bounds[k + 1]; v++) pts.Add(p[v]);
+                pts.Add(GetPointAtParameter(bounds[k + 1]));
+                Curve piece = MakePiece(pts, bounds[k]);
+                piece.Layer = Layer;
+                pieces.Add(piece);
+            }
+            return pieces;
+        }
+
+        /// <summary>A new curve of this kind through the points; the first lies at the parameter given.</summary>
+        internal virtual Curve MakePiece(List<Point3d> points, double startParameter)
+        {
+            return new Polyline3d(Poly3dType.SimplePoly, new Point3dCollection(points.ToArray()), false);
         }
 
         public double GetDistanceAtParameter(double value)
@@ -173,6 +226,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Point3d Start { get; set; }
         internal Point3d End { get; set; }
         internal override IList<Point3d> Vertices => new[] { Start, End };
+        internal override Curve MakePiece(List<Point3d> points, double startParameter) { return new Line(points[0], points[points.Count - 1]); }
+        internal override void TransformGeometry(Matrix3d transform) { Start = Start.TransformBy(transform); End = End.TransformBy(transform); }
         public double Length => Start.DistanceTo(End);
         public Extents3d? Bounds => GeometricExtents;
         internal override void WriteFields(DrawingRecord record) { record.SetPoint("start", Start); record.SetPoint("end", End); }
@@ -184,6 +239,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         internal readonly List<Point2d> Points = new List<Point2d>();
         internal readonly List<double> Bulges = new List<double>();
+
+        public Polyline() { }
+        public Polyline(int vertices) { }
 
         public double Elevation { get; set; }
         public new bool Closed { get; set; }
@@ -211,8 +269,32 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Bulges.Insert(index, bulge);
         }
 
+        public void SetPointAt(int index, Point2d point) { Points[index] = point; }
+
+        public void RemoveVertexAt(int index)
+        {
+            Points.RemoveAt(index);
+            Bulges.RemoveAt(index);
+        }
+
         public double GetBulgeAt(int index) { return Bulges[index]; }
+        public double GetStartWidthAt(int index) { return 0.0; }
+        public double GetEndWidthAt(int index) { return 0.0; }
+        public Point2d GetPoint2dAt(int index) { return Points[index]; }
         public Point3d GetPoint3dAt(int index) { return Vertices[index]; }
+
+        /// <summary>A piece keeps the bulges of the whole segments it holds; a cut segment becomes straight.</summary>
+        internal override Curve MakePiece(List<Point3d> points, double startParameter)
+        {
+            var piece = new Polyline { Elevation = Elevation };
+            for (int i = 0; i < points.Count; i++)
+            {
+                double parameter = i == 0 ? startParameter : Math.Floor(startParameter) + i;
+                bool wholeSegment = parameter == Math.Floor(parameter) && i + 1 < points.Count - 1 && (int)parameter < Bulges.Count;
+                piece.AddVertexAt(i, new Point2d(points[i].X, points[i].Y), wholeSegment ? Bulges[(int)parameter] : 0, 0, 0);
+            }
+            return piece;
+        }
 
         public SegmentType GetSegmentType(int index)
         {
@@ -269,8 +351,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Circle(Point3d center, Vector3d normal, double radius) { Center = center; Radius = radius; }
         public Point3d Center { get; set; }
         public double Radius { get; set; }
-        public Colors.Color Color { get; set; }
-        public LineWeight LineWeight { get; set; } = LineWeight.ByLayer;
 
         /// <summary>Held as 64 vertices around the center.</summary>
         internal override IList<Point3d> Vertices => Enumerable.Range(0, 64).Select(i => new Point3d(Center.X + Radius * Math.Cos(i * Math.PI / 32), Center.Y + Radius * Math.Sin(i * Math.PI / 32), Center.Z)).ToList();
@@ -307,6 +387,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public new bool Closed { get; set; }
+        public Poly3dType PolyType { get; set; }
         public double Length => GetDistanceAtParameter(EndParam);
         internal override bool IsClosedLoop => Closed;
         internal override IList<Point3d> Vertices => Points;

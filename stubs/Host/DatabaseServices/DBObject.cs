@@ -84,9 +84,34 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Entities without geometry of their own have empty extents at the origin.</summary>
         public virtual Extents3d GeometricExtents => new Extents3d();
 
+        #region Display properties (kept, not drawn)
+
+        public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByLayer, 256);
+        public int ColorIndex { get => Color.ColorIndex; set => Color = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, (short)value); }
+        public string Linetype { get; set; } = "ByLayer";
+        public double LinetypeScale { get; set; } = 1.0;
+        public LineWeight LineWeight { get; set; } = LineWeight.ByLayer;
+        public string Material { get; set; } = "ByLayer";
+        public string PlotStyleName { get; set; } = "ByLayer";
+        public Colors.Transparency Transparency { get; set; }
+
+        /// <summary>The drawing's current settings: layer 0, colour and the rest by layer.</summary>
+        public void SetDatabaseDefaults()
+        {
+            Layer = "0";
+            Color = Colors.Color.FromColorIndex(Colors.ColorMethod.ByLayer, 256);
+        }
+
+        #endregion
+
+        /// <summary>Moves, turns or scales the entity's geometry.</summary>
+        public void TransformBy(Geometry.Matrix3d transform) { TransformGeometry(transform); }
+        internal virtual void TransformGeometry(Geometry.Matrix3d transform) { }
+
         public void Highlight() { }
         public void Highlight(FullSubentityPath subId, bool highlightAll) { }
         public void Unhighlight() { }
+        public void Unhighlight(FullSubentityPath subId, bool highlightAll) { }
 
         internal override DBObject DefaultOwner(Database db) { return db.ModelSpace; }
     }
@@ -168,6 +193,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         Start = 0,
         Text = 1,
+        LayerName = 8,
         Operator = -4,
         SoftPointerId = 330
     }
@@ -267,8 +293,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string PathName { get; set; } = "";
         public bool IsFromExternalReference => PathName.Length > 0;
 
-        /// <summary>No xref drawing is loaded by this stand-in.</summary>
-        public Database GetXrefDatabase(bool incrementUnresolved) { return null; }
+        private Database _xrefDatabase;
+
+        /// <summary>The xref's drawing, read on first use from its path (relative paths from the host drawing's folder); null for an ordinary block or a missing file.</summary>
+        public Database GetXrefDatabase(bool incrementUnresolved)
+        {
+            if (!IsFromExternalReference) return null;
+            if (_xrefDatabase == null)
+            {
+                string path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Database.Filename) ?? "", PathName);
+                if (!System.IO.File.Exists(path)) return null;
+                _xrefDatabase = new Database(false, true) { XrefHost = Database };
+                _xrefDatabase.ReadDwgFile(path, FileOpenMode.OpenForReadAndAllShare, false, "");
+            }
+            return _xrefDatabase;
+        }
 
         /// <summary>Drawing file: name, path (xrefs), dyn=Name:UnitsType:TypeCode:Value per dynamic property.</summary>
         internal override void WriteFields(DrawingRecord record)

@@ -37,7 +37,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum FileOpenMode
     {
-        OpenForReadAndAllShare = 0
+        OpenForReadAndAllShare = 0,
+        OpenForReadAndReadShare = 1
     }
 
     public class AnnotationScale
@@ -105,6 +106,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public AnnotationScale Cannoscale { get; set; } = new AnnotationScale();
         public string Filename { get; private set; } = "";
 
+        /// <summary>The drawing an xref drawing is loaded into; its transactions open the xref's objects too.</summary>
+        internal Database XrefHost { get; set; }
+
         internal BlockTableRecord ModelSpace => ((BlockTable)BlockTableId.Target).Records[BlockTableRecord.ModelSpace];
         internal IEnumerable<DBObject> Objects => _objects.Values;
 
@@ -159,7 +163,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectContextManager ObjectContextManager => new ObjectContextManager(this);
         public bool IsDisposed { get; private set; }
 
-        /// <summary>Copies the block definitions into the owner (this drawing's block table) of another drawing, by name.</summary>
+        /// <summary>
+        /// Copies block definitions into the owner (this drawing's block table) of another drawing,
+        /// by name, and entities into the owner block (e.g. the other drawing's model space).
+        /// </summary>
         public void WblockCloneObjects(ObjectIdCollection identifiers, ObjectId id, IdMapping mapping, DuplicateRecordCloning cloning, bool deferTranslation)
         {
             Database target = id.Database;
@@ -169,6 +176,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     ObjectId copy = target.Insert(btr.Name, this, true, btr);
                     mapping.Add(source, copy);
+                }
+                else if (source.Target is Entity entity && id.Target is BlockTableRecord owner)
+                {
+                    mapping.Add(source, owner.AppendEntity(Copy(entity, this)));
                 }
             }
         }
@@ -191,14 +202,20 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ObjectId id = blockTable.Add(block);
             foreach (Entity source in sourceBlock.Entities.Where(e => !e.IsErased))
             {
-                var record = new DrawingRecord(source.GetType().Name, 0, dataBase);
-                source.WriteFields(record);
-                var copy = (Entity)Activator.CreateInstance(source.GetType(), true);
-                copy.ReadFields(record);
-                copy.Layer = source.Layer;
-                block.AppendEntity(copy);
+                block.AppendEntity(Copy(source, dataBase));
             }
             return id;
+        }
+
+        /// <summary>A new entity with the fields and layer of one of the source drawing's entities.</summary>
+        private static Entity Copy(Entity source, Database dataBase)
+        {
+            var record = new DrawingRecord(source.GetType().Name, 0, dataBase);
+            source.WriteFields(record);
+            var copy = (Entity)Activator.CreateInstance(source.GetType(), true);
+            copy.ReadFields(record);
+            copy.Layer = source.Layer;
+            return copy;
         }
 
         public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier)
@@ -255,10 +272,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly Dictionary<ObjectId, ObjectId> _map = new Dictionary<ObjectId, ObjectId>();
         internal void Add(ObjectId source, ObjectId copy) { _map[source] = copy; }
-        public ObjectId this[ObjectId source] => _map[source];
+        public IdPair this[ObjectId source] => new IdPair(source, _map[source], true);
         public IEnumerator<KeyValuePair<ObjectId, ObjectId>> GetEnumerator() { return _map.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
         public void Dispose() { }
+    }
+
+    public struct IdPair
+    {
+        public IdPair(ObjectId key, ObjectId value, bool isCloned) { Key = key; Value = value; IsCloned = isCloned; }
+        public ObjectId Key { get; }
+        public ObjectId Value { get; }
+        public bool IsCloned { get; }
     }
 
     public class TransactionManager
@@ -268,7 +293,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal TransactionManager(Database db) { _db = db; }
 
-        public Transaction TopTransaction => _stack.Count == 0 ? null : _stack.Peek();
+        public Transaction TopTransaction => _stack.Count == 0 ? _db.XrefHost?.TransactionManager.TopTransaction : _stack.Peek();
 
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
         {

@@ -50,6 +50,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Description { get; set; } = "";
         public ResultBuffer XData { get; set; }
         public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
+        public Colors.Transparency Transparency { get; set; }
 
         internal override DBObject DefaultOwner(Database db) { return db.LayerTableId.Target; }
 
@@ -70,6 +71,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class LinetypeTableRecord : SymbolTableRecord
     {
+        /// <summary>A copy not in a drawing.</summary>
+        public object Clone() { return new LinetypeTableRecord { Name = Name }; }
+
         internal override DBObject DefaultOwner(Database db) { return db.LinetypeTableId.Target; }
     }
 }

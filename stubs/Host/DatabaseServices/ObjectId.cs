@@ -22,12 +22,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override bool Equals(object obj) { return obj is Handle h && Equals(h); }
         public override int GetHashCode() { return Value.GetHashCode(); }
         public override string ToString() { return Value.ToString("X"); }
+        public static bool operator ==(Handle a, Handle b) { return a.Equals(b); }
+        public static bool operator !=(Handle a, Handle b) { return !a.Equals(b); }
     }
 
     /// <summary>Refers to an object of a database; two ids are equal when they refer to the same object.</summary>
     public struct ObjectId : IEquatable<ObjectId>
     {
         internal ObjectId(DBObject target) { Target = target; }
+
+        /// <summary>The id behind a native pointer (OldIdPtr), as the COM side hands ids over.</summary>
+        public ObjectId(IntPtr oldId) { Target = (DBObject)System.Runtime.InteropServices.GCHandle.FromIntPtr(oldId).Target; }
+        public IntPtr OldIdPtr => System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(Target, System.Runtime.InteropServices.GCHandleType.Weak));
         internal DBObject Target { get; }
         public static ObjectId Null => default(ObjectId);
         public bool IsNull => Target == null;

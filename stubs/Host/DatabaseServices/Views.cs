@@ -28,6 +28,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { ObjectIds = objectIds; SubentId = subentId; }
         public ObjectId[] ObjectIds { get; }
         public SubentityId SubentId { get; }
+        public ObjectId[] GetObjectIds() { return ObjectIds; }
         public static FullSubentityPath Null => default(FullSubentityPath);
 
         public static bool operator ==(FullSubentityPath a, FullSubentityPath b) { return a.Equals(b); }
@@ -37,6 +38,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 
     public class PolylineVertex3d : Entity
+    {
+        public Point3d Position { get; set; }
+    }
+
+    public class Vertex2d : Entity
     {
         public Point3d Position { get; set; }
     }
