@@ -487,11 +487,10 @@ namespace AeccSHPImportExportApp.SurveyDatabase
                         }
                         fLObjId = FeatureLine.Create(pipeNetworkFeatureLineName, crv.ObjectId, fLSiteId);
                     }
-                    // The curve, the model-space entity and the survey figure are erased once the
-                    // feature line exists. Their properties are still read below from the erased
-                    // in-memory object.
+                    // The curve (the model-space entity brObjId) and the survey figure are erased
+                    // once the feature line exists. Their properties are still read below from the
+                    // erased in-memory object.
                     crv.Erase();
-                    brObjId.GetObject(OpenMode.ForWrite, false, true).Erase();
                     newSrvyFig.Erase();
                     FeatureLine featLn = fLObjId.GetObject(OpenMode.ForWrite, false, true) as FeatureLine;
                     featLn.Description = newSrvyFig.Description;

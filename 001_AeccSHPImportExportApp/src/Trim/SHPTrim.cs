@@ -28,8 +28,9 @@ namespace AeccSHPImportExportApp.Trim
         #region Commands
 
         /// <summary>
-        /// Asks for objects to trim, one pick at a time, until Enter or cancel. Each picked object
-        /// is cut where it crosses other curves, and the pieces holding a pick are removed.
+        /// Asks for feature lines, polylines or 3D polylines to trim, one pick at a time, until
+        /// Enter or cancel. Each picked object is cut where it crosses other curves, and the pieces
+        /// holding a pick are removed.
         /// </summary>
         public static void RunTrimCommand()
         {
@@ -38,20 +39,16 @@ namespace AeccSHPImportExportApp.Trim
             var ed = doc.Editor;
             try
             {
-                List<TypedValue> filterList;
-                using (Transaction tr = db.TransactionManager.StartTransaction())
-                {
-                    filterList = GetCurveTypedValues(db.GetLayerItems());
-                    tr.Commit();
-                }
+                var dxfNames = new[] { typeof(FeatureLine), typeof(Polyline), typeof(Polyline3d) }.Select(t => RXObject.GetClass(t).DxfName);
+                var filterList = new[] { new TypedValue((int)DxfCode.Start, string.Join(",", dxfNames)) };
 
                 bool picked = true;
                 while (picked)
                 {
                     using (Transaction tr = db.TransactionManager.StartTransaction())
                     {
-                        SelectedTrimPointHolder holder = ed.GetEntitiesSinglePick($"\n{Properties.Resources.Select_Feature_Lines_Polylines_lines_or_3D_Polylines_}",
-                            $"\n{Properties.Resources.Select_entities_to_remove_}", filterList.ToArray());
+                        SelectedTrimPointHolder holder = ed.GetEntitiesSinglePick($"\n{Properties.Resources.Select_Feature_Lines_Polylines_or_3D_Polylines_}",
+                            $"\n{Properties.Resources.Select_entities_to_remove_}", filterList);
                         picked = holder.SelectedTrimPoints.Count > 0;
                         foreach (SelectedTrimPoint selectedTrimPt in holder.SelectedTrimPoints)
                         {

@@ -607,7 +607,7 @@ namespace AeccSHPImportExportApp.XCopy
             xrefPt.Transparency = hostPt.Transparency;
 
             // Transfer the layer
-            string layerName = xrefPt.Layer.GetXREFLayerNameRoot();
+            string layerName = hostPt.Layer.GetXREFLayerNameRoot();
             dbHost.CheckXREFLayer(layerName, hostPt.LayerId, dbXref);
             if (dbHost.HasLayer(layerName))
                 xrefPt.Layer = layerName;

@@ -82,6 +82,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var linetypes = new LinetypeTable();
             AddObject(linetypes, null);
             LinetypeTableId = linetypes.ObjectId;
+            linetypes.Add(new LinetypeTableRecord { Name = "Continuous" });
         }
 
         #region Properties

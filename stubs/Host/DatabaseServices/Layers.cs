@@ -45,7 +45,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsFrozen { get; set; }
         public bool IsOff { get; set; }
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
-        public ObjectId LinetypeObjectId { get; set; }
+        private ObjectId _linetypeObjectId;
+
+        /// <summary>The layer's linetype: Continuous unless set.</summary>
+        public ObjectId LinetypeObjectId
+        {
+            get
+            {
+                var linetypes = (LinetypeTable)Database?.LinetypeTableId.Target;
+                return _linetypeObjectId.IsNull && linetypes != null && linetypes.Has("Continuous") ? linetypes["Continuous"] : _linetypeObjectId;
+            }
+            set { _linetypeObjectId = value; }
+        }
         public AnnotativeStates Annotative { get; set; } = AnnotativeStates.NotApplicable;
         public string Description { get; set; } = "";
         public ResultBuffer XData { get; set; }
