@@ -48,14 +48,14 @@ namespace Tests
         {
             Document doc = Drawing.Open("FeatureLineStyle 10 name=Curb", "Site 11 name=Roads",
                 "PropertySetDefinition 12 name=Survey appliesToAll=True def=Code:Text",
-                "Polyline 30 vertices=0,0;10,0;10,10;0,10 closed=True",
                 "FeatureLine 20 name=EP style=10 site=11 vertices=-5,5,0;15,5,20",
                 "PropertySet 13 object=20 definition=12 v.Code=EDGE",
                 "Line 21 start=5,-5,0 end=5,20,0");
-            Drawing.Answer("30", "20 21");
+            // The boundary is drawn (four points, Enter closes it), then the objects are selected.
+            Drawing.Answer("0,0", "10,0", "10,10", "0,10", "", "20 21");
             using (var tr = doc.TransactionManager.StartTransaction())
             {
-                Assert.True(SHPTrim.GetBoundaryObjectId(out ObjectId boundaryId));
+                ObjectId boundaryId = AeccSHPImportExportApp.Jigs.BulgePolyJig.RunBulgePolyJig();
                 Assert.True(SHPTrim.GetCurves("Select: ", "Remove: ", SHPTrim.GetCurveTypedValues(null), out List<ObjectId> objIds));
                 // Inside the boundary is trimmed away: the pieces outside stay.
                 SHPTrim.TrimAtBoundary(boundaryId, objIds, false, true, true);
