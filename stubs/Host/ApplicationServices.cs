@@ -138,6 +138,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         /// <summary>The owner and whether the size and position are kept are the host's choice; the window shows modally.</summary>
         public static bool? ShowModalWindow(System.Windows.Window owner, System.Windows.Window formToShow, bool persistSizeAndPosition) { return formToShow.ShowDialog(); }
 
+        /// <summary>The host's main window (the owner of its dialogs).</summary>
         public static Windows.Window MainWindow { get; } = new Windows.Window();
 
         /// <summary>Nothing is drawn here, so there is nothing to redraw.</summary>
@@ -148,7 +149,8 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static void SetSystemVariable(string name, object value) { _systemVariables[name.ToUpperInvariant()] = value; }
 
         /// <summary>The system variables the plug-ins read (CVPORT: the model-space viewport, 2; ROLLOVERTIPS: rollover
-        /// tooltips, on at start; CMDACTIVE: no command active under the cursor, 0).</summary>
+        /// tooltips, on at start; CMDACTIVE: no command active under the cursor, 0;
+        /// PSTYLEMODE: colour-dependent plot styles, 1).</summary>
         public static object GetSystemVariable(string name)
         {
             if (_systemVariables.TryGetValue(name.ToUpperInvariant(), out object value)) return value;
@@ -157,6 +159,7 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
                 case "CVPORT": return (short)2;
                 case "ROLLOVERTIPS": return (short)1;
                 case "CMDACTIVE": return (short)0;
+                case "PSTYLEMODE": return (short)1;
                 default: throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, name);
             }
         }

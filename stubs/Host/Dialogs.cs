@@ -15,9 +15,11 @@ namespace Autodesk.Windows
         public static event EventHandler ToolTipOpened;
     }
 
+    /// <summary>The code names the warning icon both ways.</summary>
     public enum TaskDialogIcon
     {
-        Warning
+        Warning,
+        TaskDialogIconWarning = Warning
     }
 
     public enum TaskDialogNotification

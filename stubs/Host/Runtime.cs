@@ -74,8 +74,8 @@ namespace Autodesk.AutoCAD.Runtime
     }
 
     /// <summary>
-    /// Runtime class of a host object: Name is the type name, DxfName its upper-case form, except for
-    /// the classes whose host names the plug-ins compare with text (polylines, points).
+    /// Runtime class of a host object: Name is the type name and DxfName its upper-case form, except for
+    /// the classes whose host names the plug-ins compare with text (points, polylines, feature lines).
     /// </summary>
     public class RXClass : RXObject
     {
@@ -83,15 +83,16 @@ namespace Autodesk.AutoCAD.Runtime
         {
             ["CogoPoint"] = "AeccDbCogoPoint", ["DBPoint"] = "AcDbPoint"
         };
-        private static readonly System.Collections.Generic.Dictionary<string, string> HostDxfNames = new System.Collections.Generic.Dictionary<string, string>
+        private static readonly System.Collections.Generic.Dictionary<string, string> DxfNames = new System.Collections.Generic.Dictionary<string, string>
         {
+            ["CogoPoint"] = "AECC_COGO_POINT", ["FeatureLine"] = "AECC_FEATURE_LINE", ["SurveyFigure"] = "AECC_SVFIGURE", ["DBPoint"] = "POINT",
             ["Polyline"] = "LWPOLYLINE", ["Polyline2d"] = "POLYLINE", ["Polyline3d"] = "POLYLINE"
         };
 
         private RXClass(Type type) { ManagedType = type; }
         public Type ManagedType { get; }
         public string Name => HostNames.TryGetValue(ManagedType.Name, out string name) ? name : ManagedType.Name;
-        public string DxfName => HostDxfNames.TryGetValue(ManagedType.Name, out string name) ? name : ManagedType.Name.ToUpperInvariant();
+        public string DxfName => DxfNames.TryGetValue(ManagedType.Name, out string name) ? name : ManagedType.Name.ToUpperInvariant();
         private static readonly System.Collections.Generic.Dictionary<Type, RXClass> _classes = new System.Collections.Generic.Dictionary<Type, RXClass>();
         /// <summary>One runtime class object per type, as the host has, so classes also compare by reference.</summary>
         public new static RXClass GetClass(Type type)

@@ -41,4 +41,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public Point3d Position { get; set; }
     }
+
+    public class Vertex2d : Entity
+    {
+        public Point3d Position { get; set; }
+    }
 }
