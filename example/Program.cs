@@ -19,7 +19,7 @@ namespace Example
     public static class Program
     {
         /// <summary>The plug-in assemblies, beside this program.</summary>
-        public static readonly string[] PlugIns = { "C3DReportPointAlignTable.dll", "C3DReportBreakline.dll" };
+        public static readonly string[] PlugIns = { "C3DReportPointAlignTable.dll", "C3DReportBreakline.dll", "AeccSHPMain.dll" };
 
         public static int Main(string[] args)
         {

@@ -37,7 +37,7 @@ namespace Tests
             {
                 var table = new AttributesTable();
                 for (int i = 0; i < f.attributes.Length; i += 2) table.Add((string)f.attributes[i], f.attributes[i + 1]);
-                return (IFeature)new Feature(f.geometry, table);
+                return (IFeature)new NetTopologySuite.Features.Feature(f.geometry, table);
             }), path);
             return new ImportFileInfo(path);
         }

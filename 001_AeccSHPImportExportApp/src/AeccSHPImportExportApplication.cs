@@ -34,7 +34,7 @@ using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Internal;
 
 [assembly: ExtensionApplication(typeof(AeccSHPImportExportApp.AeccSHPImportExportApplication))]
-[assembly: CommandClass(typeof(AeccSHPImportExportApp.AeccSHPImportExportApplication))]
+[assembly: CommandClass(typeof(AeccSHPImportExportApp.Commands.AeccSHPImportExportApp))]
 
 namespace AeccSHPImportExportApp
 {

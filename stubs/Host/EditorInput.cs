@@ -250,6 +250,9 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>Raised as the cursor moves over the drawing (see PointMonitor.cs).</summary>
         public event PointMonitorEventHandler PointMonitor;
 
+        /// <summary>Raised when the command line waits idle for the next command (never raised here).</summary>
+        public event EventHandler EnteringQuiescentState;
+
         /// <summary>Picking objects under the cursor is always on here.</summary>
         public void TurnForcedPickOn() { }
 

@@ -13,5 +13,7 @@ namespace Autodesk.Aec.PropertyData.Services { internal static class NamespacePl
 namespace Autodesk.AEC.Interop.AecUi { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AEC.Interop.AecProperties { internal static class NamespacePlaceholder { } }
 namespace Autodesk.AcMPolygonObj { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.LayerManager { internal static class NamespacePlaceholder { } }
+namespace Autodesk.AutoCAD.Publishing { internal static class NamespacePlaceholder { } }
 // Named by a using alias only.
 namespace Autodesk.AEC.Interop.Aec { public enum DataType { } }

@@ -247,14 +247,19 @@ namespace Autodesk.Civil.DatabaseServices
 
     #region Feature lines
 
+    /// <summary>The civil linear features (feature lines, survey figures): a named curve with a style.</summary>
+    public abstract class Feature : Curve
+    {
+        public string Name { get; set; } = "";
+        public ObjectId StyleId { get; set; }
+    }
+
     /// <summary>A 3d line of points with a style, in a site (or siteless). Drawing file: name, style, site, vertices=x,y,z;...</summary>
-    public class FeatureLine : Curve
+    public class FeatureLine : Feature
     {
         internal readonly List<Point3d> Points = new List<Point3d>();
 
-        public string Name { get; set; } = "";
         public string Description { get; set; } = "";
-        public ObjectId StyleId { get; set; }
         public ObjectId SiteId { get; set; }
         public string StyleName => (StyleId.Target as Styles.StyleBase)?.Name ?? "";
         internal override IList<Point3d> Vertices => Points;

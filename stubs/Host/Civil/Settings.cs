@@ -100,6 +100,7 @@ namespace Autodesk.Civil.Settings
         public SettingsAbbreviation AbbreviationsSettings { get; } = new SettingsAbbreviation();
         public SettingsUnitZone UnitZoneSettings { get; } = new SettingsUnitZone();
         public SettingsObjectLayers ObjectLayerSettings { get; } = new SettingsObjectLayers();
+        public SettingsAmbient AmbientSettings { get; } = new SettingsAmbient();
     }
 
     /// <summary>A drawing's settings: the drawing-wide ones and one settings object per object type.</summary>

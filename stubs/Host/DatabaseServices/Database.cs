@@ -110,6 +110,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>The drawing an xref drawing is loaded into; its transactions open the xref's objects too.</summary>
         internal Database XrefHost { get; set; }
 
+        /// <summary>The drawing's xrefs: the root node (this drawing) leads to one node per xref block (see XrefGraph.cs).</summary>
+        public XrefGraph GetHostDwgXrefGraph(bool includeGhosts)
+        {
+            var root = new GraphNode();
+            foreach (BlockTableRecord block in ((BlockTable)BlockTableId.Target).Records.Values.Where(b => b.IsFromExternalReference && !b.IsErased))
+            {
+                root.Outgoing.Add(new XrefGraphNode(block.ObjectId, block.GetXrefDatabase(false) != null ? XrefStatus.Resolved : XrefStatus.FileNotFound));
+            }
+            return new XrefGraph(root);
+        }
+
         internal BlockTableRecord ModelSpace => ((BlockTable)BlockTableId.Target).Records[BlockTableRecord.ModelSpace];
         internal IEnumerable<DBObject> Objects => _objects.Values;
 
@@ -127,6 +138,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public event ObjectEventHandler ObjectAppended;
         public event ObjectEventHandler ObjectModified;
         public event ObjectErasedEventHandler ObjectErased;
+        /// <summary>Raised when undo or redo brings an object back; there is no undo here.</summary>
+        public event ObjectEventHandler ObjectReappended;
         public event DatabaseIOEventHandler BeginSave;
 
         internal void RaiseModified(DBObject obj) { ObjectModified?.Invoke(this, new ObjectEventArgs(obj)); }
