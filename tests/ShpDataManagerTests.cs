@@ -70,11 +70,44 @@ namespace Tests
         }
 
         [Fact]
+        public void ObjectsMovedToAnotherEventStillCountAsImportedFromTheirShapefile()
+        {
+            var lines = new List<string>
+            {
+                "PropertySetDefinition 50 name=ShapeFileInformation appliesToAll=True def=SHPFileName:Text def=SHPFilePath:Text def=ImportEventName:Text def=SHPFileDate:Text def=ImportDate:Text",
+                "LayerTableRecord 60 name=Locked locked=True", "PointStyle 40 name=Basic",
+            };
+            lines.AddRange(Imported(0x100, "CogoPoint", "number=1 location=0,0,0 style=40", "pts.shp", "Survey 1"));
+            lines.AddRange(Imported(0x110, "CogoPoint", "number=2 location=5,5,0 style=40 layer=Locked", "pts.shp", "Survey 1"));
+            Document doc = Drawing.Open(lines.ToArray());
+            var file = new SHPFile(new SHPImportEvent(new SHPImportEvents(null)) { ImportEventName = "Survey 1" });
+            file.SHPPoints.Points = CivilApplication.ActiveDocument.GetSHPPoints(file.SHPPoints);
+            using (var tr = doc.TransactionManager.StartTransaction())
+            {
+                file.ProcessImportEventNameChange("Survey 2");
+                tr.Commit();
+            }
+
+            Assert.All(CivilApplication.ActiveDocument.GetSHPPoints(file.SHPPoints), p => Assert.Equal("Survey 2", p.ImportEventName));
+            // A later import of the same shapefile finds them, and Erase and Import erases those not on a locked layer.
+            KeyValuePair<string, List<ObjectId>> existing = Assert.Single(AeccSHPImportExportApplication.GetExistingObjectIdsBySHPFile());
+            Assert.Equal(("/data/pts.shp", 2), (existing.Key, existing.Value.Count));
+            AeccSHPImportExportApplication.EraseExistingData(existing.Value);
+            using (doc.TransactionManager.StartTransaction())
+            {
+                Assert.Equal(new[] { "110" }, ShpTrimTests.All<CogoPoint>(doc).Select(p => p.Handle.ToString()));
+            }
+        }
+
+        [Fact]
         public void FileLinksInPropertyValuesAreFoundAroundTheDrawing()
         {
             string root = Path.Combine(Path.GetTempPath(), "links-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "site", "photos"));
             Directory.CreateDirectory(Path.Combine(root, "docs"));
+            Directory.CreateDirectory(Path.Combine(root, "photos"));
+            // A file of the same name one folder above the drawing's is not the one linked.
+            File.WriteAllText(Path.Combine(root, "photos", "tree.jpg"), "");
             File.WriteAllText(Path.Combine(root, "site", "photos", "tree.jpg"), "");
             File.WriteAllText(Path.Combine(root, "docs", "report.pdf"), "");
             string drawing = Path.Combine(root, "site", "site.txt");
@@ -85,20 +118,25 @@ namespace Tests
                 "CogoPoint 100 number=1 location=0,0,0",
                 "PropertySet object=100 definition=50 v.SHPFilePath=" + Path.Combine(root, "shp", "pts.shp"),
                 "PropertySet object=100 definition=51 v.Photo=./photos/tree.jpg v.Docs=\"../docs/report.pdf, missing.pdf\" v.Crew=A",
+                "CogoPoint 101 number=2 location=1,1,0", "PropertySet object=101 definition=51 v.Photo=lost.jpg",
             });
             Document document = Application.DocumentManager.Open(drawing);
 
-            Dictionary<string, List<AeccSHPImportExportApp.Settings.SHPAttribute>> values;
-            using (Transaction tr = document.Database.TransactionManager.StartTransaction())
+            Dictionary<string, List<AeccSHPImportExportApp.Settings.SHPAttribute>> Values(long handle)
             {
-                values = PropertySetTools.GetProperties(tr.GetObject(document.Database.GetObjectId(false, new Handle(0x100), 0), OpenMode.ForRead));
+                using (Transaction tr = document.Database.TransactionManager.StartTransaction())
+                {
+                    return PropertySetTools.GetProperties(tr.GetObject(document.Database.GetObjectId(false, new Handle(handle), 0), OpenMode.ForRead));
+                }
             }
-            var links = new FileLinks(values, "");
+            var links = new FileLinks(Values(0x100), "");
 
             Assert.Equal(new[] { "./photos/tree.jpg", "../docs/report.pdf", "missing.pdf" }, links.FileLinksFound.Select(l => l.SavedFileAndPath));
             Assert.Equal(Path.Combine(root, "site", "photos", "tree.jpg"), links.FileLinksFound[0].URL);
             Assert.Equal(Path.Combine(root, "docs", "report.pdf"), links.FileLinksFound[1].URL);
             Assert.Equal(new[] { true, true, false }, links.FileLinksFound.Select(l => l.IsValid));
+            // An object with no shapefile path: a link found nowhere is listed as missing.
+            Assert.False(Assert.Single(new FileLinks(Values(0x101), "").FileLinksFound).IsValid);
         }
 
         [Fact]

@@ -31,5 +31,19 @@ namespace Tests
             Assert.Single(rows);
             Assert.Equal("", rows[0].QueryOp.Name);
         }
+
+        [Fact]
+        public void DeletingEveryRowOfAQuerySelectsAll()
+        {
+            var holder = new QueryItemHolder("(NAME = \"A\") OR (NAME = \"B\")", null);
+            foreach (QueryItem row in holder.Queries)
+            {
+                row.IsSelected = true;
+            }
+            holder.DeleteRow.Execute(null);
+
+            Assert.Empty(holder.Queries);
+            Assert.Equal("*", holder.Query);
+        }
     }
 }

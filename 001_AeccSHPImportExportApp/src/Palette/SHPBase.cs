@@ -386,8 +386,8 @@ namespace AeccSHPImportExportApp.Palette
         }
 
         /// <summary>
-        /// Writes the new event name both to the property set and through CreatorsBase, and only
-        /// then updates the in-memory value. Invalid or erased objects are skipped, and must run
+        /// Writes the new event name to the property set, and only then updates the in-memory
+        /// value. Invalid or erased objects are skipped, and must run
         /// inside an open transaction.
         /// </summary>
         public void ProcessImportEventNameChange(string newName)
@@ -404,7 +404,6 @@ namespace AeccSHPImportExportApp.Palette
                         //Update the property set using Api calls
                         PropertySetTools.SetValuesFromPropertySetByName("ShapeFileInformation", "ImportEventName",
                             featureLine, newName, Autodesk.Aec.PropertyData.DataType.Text);
-                        CreatorsBase.WriteFileName(ObjId.GetObject(OpenMode.ForWrite, false, true) as Entity, newName);
                         ImportEventName = newName;
                     }
                 }

@@ -128,7 +128,7 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
             {
                 IsRelativePath = true;
                 _url = this.SavedFileAndPath.GetAbsolutePath(
-                    Path.GetDirectoryName((this._parent as FileLinks).DwgPath));
+                    (this._parent as FileLinks).DwgPath);
             }
             else if (this.SavedFileAndPath.IsFullPath())
             {
@@ -211,7 +211,7 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
                 }
             }
 
-            if(!IsValid)
+            if(!IsValid && !string.IsNullOrEmpty(shpPath))
             {
                 // When shpPath is not relative, this search reuses whatever path is left from the
                 // earlier steps.

@@ -136,7 +136,7 @@ namespace AeccSHPImportExportApp.Query
             {
                 if (Queries == null) return _query; // Should never be null
 
-                if (Queries.Any())
+                if (Queries.Any() || UseAll)
                     _query = ToString();
 
                 return _query;
