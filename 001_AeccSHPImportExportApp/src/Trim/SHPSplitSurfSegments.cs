@@ -5,6 +5,15 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace AeccSHPImportExportApp.Trim
 {
+    #region TrimIntersectionPoint
+    public class TrimIntersectionPoint
+    {
+        public double Parameter { get; set; }
+        public Point3d IntersectionPt { get; set; }
+
+    }
+    #endregion
+
     #region TrimSplitSegment
     public class TrimSplitSegment
     {
