@@ -1,25 +1,16 @@
-using System.Text;
+using C3DReportPointAlignTable.Extensions;
 
 namespace AeccSHPImportExportApp.UI.Converters
 {
     /// <summary>
-    /// Turns an enum or member name into words for display: "GreaterThan" gives "Greater Than",
-    /// "Not_Null" gives "Not Null".
+    /// Turns an enum or member name into words for display, through 003's AddSpaces:
+    /// "GreaterThan" gives "Greater Than".
     /// </summary>
     public class HumanizeConverter
     {
         public string Humanize(string name)
         {
-            var words = new StringBuilder();
-            foreach (char c in name.Replace('_', ' '))
-            {
-                if (char.IsUpper(c) && words.Length > 0 && words[words.Length - 1] != ' ')
-                {
-                    words.Append(' ');
-                }
-                words.Append(c);
-            }
-            return words.ToString().Trim();
+            return name.AddSpaces();
         }
     }
 }
