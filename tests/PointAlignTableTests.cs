@@ -50,8 +50,10 @@ namespace Tests
                 Drawing.Answer(string.Join(" ", pointHandles), "0,200");
                 cmdData.ProcessSelectedPoints(cmdData.PickPoints());
                 cmdData.UpdateTable(true, out double scale);
+                var space = (BlockTableRecord)tr.GetObject(doc.Database.CurrentSpaceId, OpenMode.ForRead);
+                ObjectId tableId = space.Cast<ObjectId>().Single(id => tr.GetObject(id, OpenMode.ForRead) is Table);
                 tr.Commit();
-                return cmdData.TableObjectId;
+                return tableId;
             }
         }
 

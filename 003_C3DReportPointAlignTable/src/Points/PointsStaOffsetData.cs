@@ -106,11 +106,6 @@ namespace C3DReportPointAlignTable.Points
             set { _isDynamic = value; NotifyPropertyChanged("IsDynamic"); }
         }
 
-        public ObjectId TableObjectId
-        {
-            get { return _tableObjId; }
-        }
-
         #endregion
 
         #region Constructors
