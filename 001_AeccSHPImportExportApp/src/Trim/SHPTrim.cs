@@ -141,7 +141,7 @@ namespace AeccSHPImportExportApp.Trim
         /// The objects a fence along the boundary crosses, without the boundary itself; with layer
         /// names given, only those on one of the layers.
         /// </summary>
-        public static List<ObjectId> GetObjectsCrossingBoundary(Editor ed, ObjectId boundaryObjId, List<string> layerNames)
+        private static List<ObjectId> GetObjectsCrossingBoundary(Editor ed, ObjectId boundaryObjId, List<string> layerNames)
         {
             return ed.GetObjectIdsByCurve(boundaryObjId)
                 .Where(id => id != boundaryObjId)

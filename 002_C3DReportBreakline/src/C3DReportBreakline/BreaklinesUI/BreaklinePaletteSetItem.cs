@@ -27,7 +27,7 @@ namespace C3DReportBreakline.BreaklinesUI
 
         #region Properties
 
-        public CrossingBreaklinesMainVM MainVM { get; } = new CrossingBreaklinesMainVM();
+        private CrossingBreaklinesMainVM MainVM { get; } = new CrossingBreaklinesMainVM();
 
         #endregion
 
