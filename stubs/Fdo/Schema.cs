@@ -24,8 +24,7 @@ namespace OSGeo.FDO.Schema
     {
         GeometricType_Point = 1,
         GeometricType_Curve = 2,
-        GeometricType_Surface = 4,
-        GeometricType_Solid = 8
+        GeometricType_Surface = 4
     }
 
     public abstract class PropertyDefinition
@@ -33,11 +32,9 @@ namespace OSGeo.FDO.Schema
         protected PropertyDefinition(string name, string description)
         {
             Name = name;
-            Description = description;
         }
 
         public string Name { get; }
-        public string Description { get; }
     }
 
     public class DataPropertyDefinition : PropertyDefinition
@@ -75,11 +72,9 @@ namespace OSGeo.FDO.Schema
         public ClassDefinition(string name, string description)
         {
             Name = name;
-            Description = description;
         }
 
         public string Name { get; }
-        public string Description { get; }
         public PropertyDefinitionCollection Properties { get; } = new PropertyDefinitionCollection();
         public DataPropertyDefinitionCollection IdentityProperties { get; } = new DataPropertyDefinitionCollection();
     }
@@ -102,11 +97,9 @@ namespace OSGeo.FDO.Schema
         public FeatureSchema(string name, string description)
         {
             Name = name;
-            Description = description;
         }
 
         public string Name { get; }
-        public string Description { get; }
         public ClassCollection Classes { get; } = new ClassCollection();
     }
 }

@@ -46,27 +46,18 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public event CommandEventHandler CommandWillStart;
         public event CommandEventHandler CommandEnded;
-        public event CommandEventHandler CommandCancelled;
 
         public DocumentLock LockDocument() { return new DocumentLock(); }
 
         /// <summary>
-        /// Host side: runs one command as the host does, raising CommandWillStart, then CommandEnded,
-        /// or CommandCancelled when the command throws (the exception is passed on).
+        /// Host side: runs one command as the host does, raising CommandWillStart, then CommandEnded
+        /// unless the command throws (the exception is passed on).
         /// </summary>
         public void ExecuteCommand(string globalCommandName, Action command)
         {
             string name = globalCommandName.ToUpperInvariant();
             CommandWillStart?.Invoke(this, new CommandEventArgs(name));
-            try
-            {
-                command();
-            }
-            catch
-            {
-                CommandCancelled?.Invoke(this, new CommandEventArgs(name));
-                throw;
-            }
+            command();
             CommandEnded?.Invoke(this, new CommandEventArgs(name));
         }
     }

@@ -7,19 +7,17 @@ using Autodesk.AutoCAD.GraphicsInterface;
 
 namespace Autodesk.AutoCAD.GraphicsInterface
 {
-    /// <summary>An image as 32-bit blue-green-red-alpha pixels, row by row.</summary>
+    /// <summary>An image of 32-bit blue-green-red-alpha pixels (its pixels are not kept: nothing is drawn).</summary>
     public class ImageBGRA32
     {
-        public ImageBGRA32(int width, int height, byte[] pixels)
+        public ImageBGRA32(int width, int height)
         {
             Width = width;
             Height = height;
-            Pixels = pixels;
         }
 
         public int Width { get; }
         public int Height { get; }
-        public byte[] Pixels { get; }
     }
 }
 

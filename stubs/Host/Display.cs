@@ -31,7 +31,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 {
     public enum TransientDrawingMode
     {
-        Main = 0,
         Highlight = 2
     }
 

@@ -115,26 +115,25 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public abstract class PromptResult
     {
-        protected PromptResult(PromptStatus status, string stringResult) { Status = status; StringResult = stringResult; }
+        protected PromptResult(PromptStatus status) { Status = status; }
         public PromptStatus Status { get; }
-        public string StringResult { get; }
     }
 
     public class PromptEntityResult : PromptResult
     {
-        internal PromptEntityResult(PromptStatus status, ObjectId id) : base(status, "") { ObjectId = id; }
+        internal PromptEntityResult(PromptStatus status, ObjectId id) : base(status) { ObjectId = id; }
         public ObjectId ObjectId { get; }
     }
 
     public class PromptPointResult : PromptResult
     {
-        internal PromptPointResult(PromptStatus status, Point3d value) : base(status, "") { Value = value; }
+        internal PromptPointResult(PromptStatus status, Point3d value) : base(status) { Value = value; }
         public Point3d Value { get; }
     }
 
     public class PromptSelectionResult : PromptResult
     {
-        internal PromptSelectionResult(PromptStatus status, SelectionSet value) : base(status, "") { Value = value; }
+        internal PromptSelectionResult(PromptStatus status, SelectionSet value) : base(status) { Value = value; }
         public SelectionSet Value { get; }
     }
 
@@ -154,7 +153,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptDoubleResult : PromptResult
     {
-        internal PromptDoubleResult(PromptStatus status, double value) : base(status, "") { Value = value; }
+        internal PromptDoubleResult(PromptStatus status, double value) : base(status) { Value = value; }
         public double Value { get; }
     }
 
@@ -349,7 +348,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return result;
         }
 
-        /// <summary>The window steps aside while the user works in the drawing, until disposed.</summary>
         #region Stand-in internals
 
         private static bool Crosses(Curve curve, Point3dCollection fence)

@@ -15,7 +15,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d TransformBy(Matrix3d transform) { return transform.Apply(this); }
         public static Vector3d operator -(Point3d a, Point3d b) { return new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static Point3d operator +(Point3d p, Vector3d v) { return new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z); }
-        public static Point3d operator -(Point3d p, Vector3d v) { return new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z); }
         public static bool operator ==(Point3d a, Point3d b) { return a.Equals(b); }
         public static bool operator !=(Point3d a, Point3d b) { return !a.Equals(b); }
         public bool Equals(Point3d other) { return X == other.X && Y == other.Y && Z == other.Z; }
@@ -36,6 +35,5 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d CrossProduct(Vector3d v) { return new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X); }
         public double DotProduct(Vector3d v) { return X * v.X + Y * v.Y + Z * v.Z; }
         public Vector3d TransformBy(Matrix3d transform) { return new Point3d(X, Y, Z).TransformBy(transform) - Point3d.Origin.TransformBy(transform); }
-        public static Vector3d operator -(Vector3d v) { return new Vector3d(-v.X, -v.Y, -v.Z); }
     }
 }

@@ -172,12 +172,10 @@ namespace Autodesk.AutoCAD.Geometry
     public class CircularArc3d
     {
         private readonly CircularArc2d _arc;
-        private readonly double _z;
 
         internal CircularArc3d(Point3d start, Point3d mid, Point3d end)
         {
             _arc = new CircularArc2d(new Point2d(start.X, start.Y), new Point2d(mid.X, mid.Y), new Point2d(end.X, end.Y));
-            _z = start.Z;
             StartPoint = start;
             EndPoint = end;
         }

@@ -15,22 +15,10 @@ namespace Autodesk.AutoCAD.Internal
 
         public static void ZoomObjects(bool selected) { }
 
-        /// <summary>The bitmap's pixels as the host's images hold them.</summary>
+        /// <summary>The bitmap as the host's images hold it.</summary>
         public static GraphicsInterface.ImageBGRA32 ConvertBitmapToAcGiImageBGRA32(System.Drawing.Bitmap bitmap)
         {
-            var pixels = new byte[bitmap.Width * bitmap.Height * 4];
-            for (int y = 0, i = 0; y < bitmap.Height; y++)
-            {
-                for (int x = 0; x < bitmap.Width; x++, i += 4)
-                {
-                    System.Drawing.Color c = bitmap.GetPixel(x, y);
-                    pixels[i] = c.B;
-                    pixels[i + 1] = c.G;
-                    pixels[i + 2] = c.R;
-                    pixels[i + 3] = c.A;
-                }
-            }
-            return new GraphicsInterface.ImageBGRA32(bitmap.Width, bitmap.Height, pixels);
+            return new GraphicsInterface.ImageBGRA32(bitmap.Width, bitmap.Height);
         }
     }
 }

@@ -28,19 +28,15 @@ namespace Autodesk.AutoCAD.Runtime
     public enum CommandFlags
     {
         Modal = 0,
-        Transparent = 1,
-        UsePickSet = 2,
-        Redraw = 4,
-        Session = 0x200000
+        UsePickSet = 2
     }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class CommandMethodAttribute : Attribute
     {
         public CommandMethodAttribute(string globalName) : this(globalName, CommandFlags.Modal) { }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; Flags = flags; }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; }
         public string GlobalName { get; }
-        public CommandFlags Flags { get; }
     }
 
     public enum ErrorStatus
@@ -53,8 +49,6 @@ namespace Autodesk.AutoCAD.Runtime
         DuplicateKey,
         InvalidInput,
         NoActiveTransactions,
-        NotInDatabase,
-        WrongObjectType,
         PointNotOnEntity,
         NotApplicable
     }

@@ -189,7 +189,7 @@ namespace Autodesk.AECC.Interop.Survey
             IsBreakline = record.GetBool("breakline");
             IsLotLine = record.GetBool("lotline");
             NetworkId = networkId;
-            _vertices = record.Get("vertices").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(DrawingRecord.ParsePoint).ToList();
+            _vertices = Curve.ReadVertices(record).ToList();
             LandXMLXPropertiesRoot = new AeccSurveyLandXMLXPropertiesRoot(landXml);
         }
 

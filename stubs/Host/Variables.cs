@@ -10,7 +10,6 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public enum StorageType
         {
-            Session = 0,
             User = 1,
             Registry = 2,
             PerProfile = 3,
@@ -25,11 +24,10 @@ namespace Autodesk.AutoCAD.Runtime
         Text = 5005
     }
 
-    /// <summary>A registry key: named values and subkeys, in memory.</summary>
+    /// <summary>A registry key: its subkeys, in memory (values set are not kept: nothing reads them).</summary>
     public class RegistryKey
     {
         private readonly Dictionary<string, RegistryKey> _subKeys = new Dictionary<string, RegistryKey>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
 
         public string[] GetSubKeyNames() { return _subKeys.Keys.ToArray(); }
 
@@ -47,9 +45,8 @@ namespace Autodesk.AutoCAD.Runtime
             return key;
         }
 
-        public void SetValue(string name, object value) { _values[name ?? ""] = value; }
-        public void SetValue(string name, object value, Microsoft.Win32.RegistryValueKind valueKind) { SetValue(name, value); }
-        public object GetValue(string name) { return _values.TryGetValue(name ?? "", out object value) ? value : null; }
+        public void SetValue(string name, object value) { }
+        public void SetValue(string name, object value, Microsoft.Win32.RegistryValueKind valueKind) { }
     }
 
     public static class Registry

@@ -34,15 +34,7 @@ namespace Autodesk.Aec.DatabaseServices
             _key = key;
         }
 
-        internal DBDictionary Dictionary
-        {
-            get
-            {
-                var nod = (DBDictionary)_db.NamedObjectsDictionaryId.Target;
-                if (!nod.Contains(_key)) nod.SetAt(_key, new DBDictionary());
-                return (DBDictionary)nod.GetAt(_key).Target;
-            }
-        }
+        internal DBDictionary Dictionary => Civil.ApplicationServices.CivilDocument.CivilDictionary(_db, _key);
 
         public ObjectIdCollection Records => new ObjectIdCollection(Dictionary.Select(e => e.Value).ToArray());
 
@@ -197,12 +189,7 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
         }
 
         internal override string DefaultKey => Handle.ToString();
-        internal override DBObject DefaultOwner(Database db)
-        {
-            var nod = (DBDictionary)db.NamedObjectsDictionaryId.Target;
-            if (!nod.Contains("AEC_PROPERTY_SETS")) nod.SetAt("AEC_PROPERTY_SETS", new DBDictionary());
-            return nod.GetAt("AEC_PROPERTY_SETS").Target;
-        }
+        internal override DBObject DefaultOwner(Database db) { return Civil.ApplicationServices.CivilDocument.CivilDictionary(db, "AEC_PROPERTY_SETS"); }
 
         internal override void WriteFields(DrawingRecord record)
         {

@@ -57,7 +57,7 @@ namespace Autodesk.Civil.ApplicationServices
             return new ObjectIdCollection(db.ModelSpace.Entities.Where(e => e is T && !e.IsErased).Select(e => e.ObjectId).ToArray());
         }
 
-        /// <summary>The named-object dictionary entry that holds one kind of civil object, made on first use.</summary>
+        /// <summary>The named-object dictionary entry that holds one kind of civil (or property-set) object, made on first use.</summary>
         internal static DBDictionary CivilDictionary(Database db, string key)
         {
             var nod = (DBDictionary)db.NamedObjectsDictionaryId.Target;
@@ -419,7 +419,6 @@ namespace Autodesk.Civil.DatabaseServices
         public AlignmentType AlignmentType { get; set; } = AlignmentType.Centerline;
         public List<Point3d> Vertices { get; } = new List<Point3d>();
         public double StartingStation { get; set; }
-        public double ReferencePointStation => StartingStation;
         public double Length => Enumerable.Range(1, Math.Max(0, Vertices.Count - 1)).Sum(i => Plan(Vertices[i - 1], Vertices[i]));
         public double EndingStation => StartingStation + Length;
         public DesignSpeedCollection DesignSpeeds { get; } = new DesignSpeedCollection();
@@ -488,7 +487,7 @@ namespace Autodesk.Civil.DatabaseServices
             Name = record.Get("name");
             AlignmentType = (AlignmentType)Enum.Parse(typeof(AlignmentType), record.Get("type", "Centerline"), true);
             StartingStation = record.GetDouble("start");
-            Vertices.AddRange(record.Get("vertices").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(DrawingRecord.ParsePoint));
+            Vertices.AddRange(Curve.ReadVertices(record));
             foreach (string s in record.Get("speeds").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] v = s.Split(':');

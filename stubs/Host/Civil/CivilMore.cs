@@ -59,7 +59,7 @@ namespace Autodesk.Civil.Settings
         public Property<double> MidOrdinateDistance { get; } = new Property<double>(1.0);
     }
 
-    public enum SettingsObjectLayerType { Alignment = 0, Parcel = 1, Point = 2, PointTable = 3, Surface = 4, Site = 5, FeatureLine = 6 }
+    public enum SettingsObjectLayerType { FeatureLine = 6 }
 
     public class SettingsObjectLayer
     {
@@ -104,7 +104,7 @@ namespace Autodesk.Civil.DatabaseServices.Styles
         }
     }
 
-    public enum StyleConflictResolverType { Override = 0, Rename = 1, OverwriteUnreferencedStyles = 2 }
+    public enum StyleConflictResolverType { OverwriteUnreferencedStyles = 2 }
 
     public enum FeatureLineDisplayStyleProfileType { Vertical = 0, CrossSlopes = 1, LongSlopes = 2, Profile = 3 }
 

@@ -20,7 +20,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum DynamicBlockReferencePropertyUnitsType { NoUnits = 0, Angular = 1, Distance = 2, Area = 3 }
 
-    public enum AnnotativeStates { NotApplicable = 0, False = 1, True = 2 }
+    public enum AnnotativeStates { NotApplicable = 0, False = 1 }
 
     public struct Scale3d
     {
@@ -146,7 +146,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class BlockReference : Entity
     {
         internal readonly List<AttributeReference> Attributes = new List<AttributeReference>();
-        internal readonly List<ObjectContext> Contexts = new List<ObjectContext>();
         private List<DynamicBlockReferenceProperty> _dynamicProperties;
 
         internal BlockReference() { }
@@ -178,7 +177,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public void AddContext(ObjectContext context) { Contexts.Add(context); }
+        public void AddContext(ObjectContext context) { }
 
         public override Extents3d GeometricExtents => new Extents3d(Position, Position);
 

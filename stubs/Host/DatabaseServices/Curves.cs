@@ -1,5 +1,5 @@
 // Stand-in for the CAD host: Autodesk.AutoCAD.DatabaseServices curves (lines, polylines, 3d
-// polylines) and points. A curve is held as its vertices; the parameter of a point is the vertex
+// polylines, circles) and points. A curve is held as its vertices; the parameter of a point is the vertex
 // index plus the fraction along the segment, and arcs of polylines are held as bulges.
 using System;
 using System.Collections.Generic;
@@ -9,9 +9,9 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum SegmentType { Line = 0, Arc = 1, Coincident = 2, Point = 3, Empty = 4 }
+    public enum SegmentType { Line = 0, Arc = 1, Empty = 4 }
 
-    public enum Intersect { OnBothOperands = 0, ExtendThis = 1, ExtendArgument = 2, ExtendBoth = 3 }
+    public enum Intersect { OnBothOperands = 0 }
 
     public struct Extents3d
     {
@@ -347,7 +347,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Circle : Curve
     {
-        public Circle() { }
         public Circle(Point3d center, Vector3d normal, double radius) { Center = center; Radius = radius; }
         public Point3d Center { get; set; }
         public double Radius { get; set; }
@@ -357,7 +356,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override bool IsClosedLoop => true;
     }
 
-    public enum Poly3dType { SimplePoly = 0, QuadSplinePoly = 1, CubicSplinePoly = 2 }
+    public enum Poly3dType { SimplePoly = 0 }
 
     public class Polyline3d : Curve, IEnumerable<ObjectId>
     {

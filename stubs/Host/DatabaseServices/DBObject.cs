@@ -17,7 +17,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId ExtensionDictionary { get; internal set; }
         public bool IsErased { get; internal set; }
         public bool IsWriteEnabled { get; internal set; }
-        public bool IsNewObject => Database == null;
 
         public void CreateExtensionDictionary()
         {
@@ -108,9 +107,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void TransformBy(Geometry.Matrix3d transform) { TransformGeometry(transform); }
         internal virtual void TransformGeometry(Geometry.Matrix3d transform) { }
 
-        public void Highlight() { }
         public void Highlight(FullSubentityPath subId, bool highlightAll) { }
-        public void Unhighlight() { }
         public void Unhighlight(FullSubentityPath subId, bool highlightAll) { }
 
         internal override DBObject DefaultOwner(Database db) { return db.ModelSpace; }
@@ -158,13 +155,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public bool Contains(ObjectId id) { return _entries.Values.Any(o => o.ObjectId == id); }
-
-        public ObjectId Remove(string key)
-        {
-            ObjectId id = GetAt(key);
-            RemoveEntry(id);
-            return id;
-        }
 
         internal void RemoveEntry(ObjectId id)
         {

@@ -58,8 +58,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly SortedDictionary<long, DBObject> _objects = new SortedDictionary<long, DBObject>();
         private long _nextHandle = 1;
 
-        public Database() : this(true, false) { }
-
         public Database(bool buildDefaultDrawing, bool noDocument)
         {
             TransactionManager = new TransactionManager(this);
@@ -93,7 +91,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId TableStyleDictionaryId { get; }
         public ObjectId LayerTableId { get; }
         public ObjectId LinetypeTableId { get; }
-        public ObjectId Clayer { get; set; }
 
         /// <summary>Model-space extents of the drawing's entities.</summary>
         public Geometry.Point3d Extmin => ModelSpaceExtents().MinPoint;
@@ -264,29 +261,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Filename = Path.GetFullPath(fileName);
         }
 
-        internal DBObject GetByHandle(long handle)
-        {
-            return _objects.TryGetValue(handle, out DBObject obj) ? obj : null;
-        }
-
-        internal void Register(DBObject obj, long handle)
-        {
-            AddObject(obj, null, handle);
-        }
-
         #endregion
 
         public void Dispose() { IsDisposed = true; }
     }
 
-    public enum DuplicateRecordCloning { NotApplicable = 0, Ignore = 1, Replace = 2 }
+    public enum DuplicateRecordCloning { NotApplicable = 0, Ignore = 1 }
 
     /// <summary>Source id to copy id, as a clone fills it.</summary>
     public class IdMapping : IEnumerable<KeyValuePair<ObjectId, ObjectId>>, IDisposable
     {
         private readonly Dictionary<ObjectId, ObjectId> _map = new Dictionary<ObjectId, ObjectId>();
         internal void Add(ObjectId source, ObjectId copy) { _map[source] = copy; }
-        public IdPair this[ObjectId source] => new IdPair(source, _map[source], true);
+        public IdPair this[ObjectId source] => new IdPair(source, _map[source]);
         public IEnumerator<KeyValuePair<ObjectId, ObjectId>> GetEnumerator() { return _map.GetEnumerator(); }
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
         public void Dispose() { }
@@ -294,10 +281,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct IdPair
     {
-        public IdPair(ObjectId key, ObjectId value, bool isCloned) { Key = key; Value = value; IsCloned = isCloned; }
+        public IdPair(ObjectId key, ObjectId value) { Key = key; Value = value; }
         public ObjectId Key { get; }
         public ObjectId Value { get; }
-        public bool IsCloned { get; }
     }
 
     public class TransactionManager
@@ -323,7 +309,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _stack.Push(tr);
             return tr;
         }
-        public int NumberOfActiveTransactions => _stack.Count;
 
         public Transaction StartTransaction()
         {

@@ -26,12 +26,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var objects = new Dictionary<DrawingRecord, DBObject>();
             foreach (DrawingRecord record in records.OrderBy(r => r.Handle == 0))
             {
-                DBObject obj = record.Handle == 0 ? null : db.GetByHandle(record.Handle);
+                DBObject obj = record.Handle == 0 ? null : db.GetObjectId(false, new Handle(record.Handle), 0).Target;
                 if (obj == null)
                 {
                     if (!Types.TryGetValue(record.Type, out Type type)) throw new FormatException("Unknown object type in drawing: " + record.Type);
                     obj = (DBObject)Activator.CreateInstance(type, true);
-                    db.Register(obj, record.Handle);
+                    db.AddObject(obj, null, record.Handle);
                 }
                 objects[record] = obj;
             }
@@ -134,7 +134,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId ParseId(string handle)
         {
             long value = long.Parse(handle.Trim(), NumberStyles.HexNumber);
-            return value == 0 ? ObjectId.Null : (_db.GetByHandle(value)?.ObjectId ?? ObjectId.Null);
+            return value == 0 ? ObjectId.Null : _db.GetObjectId(false, new Handle(value), 0);
         }
 
         public static int[] ParseInts(string text)

@@ -42,8 +42,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class LayerTableRecord : SymbolTableRecord
     {
         public bool IsLocked { get; set; }
-        public bool IsFrozen { get; set; }
-        public bool IsOff { get; set; }
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
         private ObjectId _linetypeObjectId;
 
@@ -78,7 +76,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public enum LineWeight { ByLayer = -1, ByBlock = -2, ByLineWeightDefault = -3, LineWeight000 = 0, LineWeight050 = 50 }
+    public enum LineWeight { ByLayer = -1, ByLineWeightDefault = -3, LineWeight050 = 50 }
 
     public class LinetypeTableRecord : SymbolTableRecord
     {

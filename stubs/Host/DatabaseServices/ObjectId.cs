@@ -9,8 +9,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public enum OpenMode
     {
         ForRead = 0,
-        ForWrite = 1,
-        ForNotify = 2
+        ForWrite = 1
     }
 
     /// <summary>A drawing-wide object number, written as hexadecimal.</summary>
@@ -72,9 +71,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int Count => _ids.Count;
         public ObjectId this[int index] { get => _ids[index]; set => _ids[index] = value; }
         public int Add(ObjectId id) { _ids.Add(id); return _ids.Count - 1; }
-        public void Remove(ObjectId id) { _ids.Remove(id); }
         public bool Contains(ObjectId id) { return _ids.Contains(id); }
-        public int IndexOf(ObjectId id) { return _ids.IndexOf(id); }
         public void Clear() { _ids.Clear(); }
         public IEnumerator<ObjectId> GetEnumerator() { return _ids.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }

@@ -14,21 +14,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double ViewTwist { get; set; }
     }
 
-    public enum SubentityType { Null = 0, Face = 1, Edge = 2, Vertex = 3 }
+    public enum SubentityType { Null = 0 }
 
     public struct SubentityId
     {
-        public SubentityId(SubentityType type, IntPtr index) { Type = type; IndexPtr = index; }
+        public SubentityId(SubentityType type, IntPtr index) { Type = type; }
         public SubentityType Type { get; }
-        public IntPtr IndexPtr { get; }
     }
 
     public struct FullSubentityPath
     {
-        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { ObjectIds = objectIds; SubentId = subentId; }
+        public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { ObjectIds = objectIds; }
         public ObjectId[] ObjectIds { get; }
         public ObjectId[] GetObjectIds() { return ObjectIds; }
-        public SubentityId SubentId { get; }
         public static FullSubentityPath Null => default(FullSubentityPath);
 
         public static bool operator ==(FullSubentityPath a, FullSubentityPath b) { return a.Equals(b); }
