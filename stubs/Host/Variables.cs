@@ -1,5 +1,5 @@
 // Stand-in for the CAD host: user variables (Autodesk.AutoCAD.Runtime.Variable storage types) and
-// the host's registry (Autodesk.AutoCAD.Runtime.Registry), held in memory for the session.
+// the host's registry (Autodesk.AutoCAD.Runtime.Registry), its keys held in memory for the session.
 using System;
 using System.Collections.Generic;
 using System.Linq;
