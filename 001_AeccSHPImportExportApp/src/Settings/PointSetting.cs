@@ -6,8 +6,8 @@ namespace AeccSHPImportExportApp.Settings
 {
     /// <summary>
     /// One cogo-point rule for shapefile import: on top of the common rule it chooses the
-    /// description key, label style, raw description and point number templates, whether an
-    /// AutoCAD point or a dynamic block is made, and whether the elevation is zeroed. The Use*
+    /// description key, label style, raw description and point number templates, whether a
+    /// plain point or a dynamic block is made, and whether the elevation is zeroed. The Use*
     /// flags are not serialized and are rebuilt from the saved strings by FillUseValues.
     /// </summary>
     public class PointSetting : SHPSetting
