@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Dynamic;
 using System.IO;
 using System.Linq;
@@ -137,6 +138,20 @@ namespace Tests
             Assert.Equal(new[] { true, true, false }, links.FileLinksFound.Select(l => l.IsValid));
             // An object with no shapefile path: a link found nowhere is listed as missing.
             Assert.False(Assert.Single(new FileLinks(Values(0x101), "").FileLinksFound).IsValid);
+        }
+
+        [Fact]
+        public void DeletedQueryIsGoneFromTheDrawing()
+        {
+            Drawing.Open("PointStyle 40 name=Basic");
+            var queries = new QueryDwgInfos(null) { QueryDwgInfs = new ObservableCollection<QueryDwgInfo>() };
+            queries.QueryDwgInfs.Add(new QueryDwgInfo(queries) { QueryName = "Trees" });
+            queries.QueryDwgInfs.Add(new QueryDwgInfo(queries) { QueryName = "Poles" });
+            QueryDwgInfo.WriteQueriesToDwg(queries.QueryDwgInfs);
+
+            queries.QueryDwgInfs[0].OnDeleteQuery();
+
+            Assert.Equal(new[] { "Poles" }, QueryDwgInfo.ReadQueriesFromDwg(queries).Select(q => q.QueryName));
         }
 
         [Fact]

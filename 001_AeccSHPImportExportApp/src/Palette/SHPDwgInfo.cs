@@ -308,7 +308,7 @@ public class SHPDwgInfo : BaseViewModel
                 file.NeedsRefreshing = false;
                 // A file built from feature lines gets an empty point list. A file that has both
                 // lines and points appears twice under the same event, once from each pass.
-                file.SHPPoints = new SHPPoints(this);
+                file.SHPPoints = new SHPPoints(file);
                 file.SHPFileDate = featureLIndgroup.First().SHPFileDate;
                 file.SHPFileName = featureLIndgroup.First().SHPFileName;
                 file.SHPPathAndFile = shpName;
@@ -352,11 +352,11 @@ public class SHPDwgInfo : BaseViewModel
                     SHPFeatureLines = new SHPFeatureLines(this),
                     ImportDate = pointsIngroup.First().ImportDate,
                     NeedsRefreshing = false,
-                    SHPPoints = new SHPPoints(pointsIngroup, this),
                     SHPFileDate = pointsIngroup.First().SHPFileDate,
                     SHPFileName = pointsIngroup.First().SHPFileName,
                     SHPPathAndFile = shpName,
                 };
+                file.SHPPoints = new SHPPoints(file) { Points = pointsIngroup };
                 SHPImportEvents.SSHPFiles.Add(file);
             }
             if (newFile)

@@ -98,7 +98,7 @@ namespace AeccSHPImportExportApp.Palette
                     // other files never reach this file's grid. This filters the existing
                     // collection rather than the fresh query result, so erased objects are not
                     // dropped here.
-                    SHPFeatureLinesCollection = new ObservableCollection<SHPFeatureLine>(SHPFeatureLinesCollection.Where(f => f.SHPPathAndFile == shpFile.SHPPathAndFile));
+                    SHPFeatureLinesCollection = new ObservableCollection<SHPFeatureLine>(SHPFeatureLinesCollection.Where(f => f.SHPPathAndFile.ToUpper() == shpFile.SHPPathAndFile));
                     // The grid is bound to the new collection object, so it must be reassigned
                     // here; the old binding would keep showing the unfiltered list.
                     shpFile.ParentImportEvent.ParentImportEvents.ParentDwgInfo.DataGridFeatureLineItems = SHPFeatureLinesCollection;

@@ -225,7 +225,7 @@ namespace AeccSHPImportExportApp.Palette
                     // Keeps only points from this parent's shapefile path. Points becomes a new
                     // collection, so the grid is given the new reference and told to refresh.
                     // Anything still holding the old collection sees no change.
-                    Points = new ObservableCollection<SHPPoint>(Points.Where(f => f.SHPPathAndFile == shpFile.SHPPathAndFile));
+                    Points = new ObservableCollection<SHPPoint>(Points.Where(f => f.SHPPathAndFile.ToUpper() == shpFile.SHPPathAndFile));
                     shpFile.ParentImportEvent.ParentImportEvents.ParentDwgInfo.DataGridPointItems = Points;
                     shpFile.ParentImportEvent.ParentImportEvents.ParentDwgInfo.NotifyDataGrids();
                     break;

@@ -560,6 +560,7 @@ public class QueryDwgInfo : BaseViewModel
         try
         {
             ParentQryDwgInfos.QueryDwgInfs.Remove(this);
+            QueryDwgInfo.WriteQueriesToDwg(ParentQryDwgInfos.QueryDwgInfs);
         }
         catch (System.Exception ex)
         {

@@ -211,6 +211,7 @@ namespace AeccSHPImportExportApp.Query
                             QueryObjProperties = shpDwgInfo.QueryDwgObjs.PropertySetProperties;
                             break;
                     }
+                    NotifyPropertyChanged("QueryObjProperties");
                 }
             }
             catch

@@ -60,6 +60,14 @@ namespace AeccSHPImportExportApp.UI.Palettes
       this.Close();
     }
 
+    /// <summary>
+    /// The event chosen in the tree is the one the objects move to.
+    /// </summary>
+    private void ImportEventsTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+    {
+      ((MoveToImportEventModel)this.DataContext).CurrentImportEventTo = e.NewValue as SHPImportEvent;
+    }
+
     private void buttonHelp_Click(object sender, RoutedEventArgs e)
     {
       Autodesk.AutoCAD.ApplicationServices.Application.InvokeHelp(null, "IDH_AECC_SHP_MOVE_TO_DLG");

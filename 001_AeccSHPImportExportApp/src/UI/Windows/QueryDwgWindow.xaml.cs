@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
+using System.Windows.Controls;
 using AeccSHPImportExportApp.Query;
 
 namespace AeccSHPImportExportApp.UI.Windows
@@ -34,6 +35,17 @@ namespace AeccSHPImportExportApp.UI.Windows
                 return;
             }
             DialogResult = true;
+        }
+
+        /// <summary>
+        /// A row the user adds gets its holder, as the rows read from the drawing do, so its
+        /// property list can be filled.
+        /// </summary>
+        private void DataGrid_InitializingNewItem(object sender, InitializingNewItemEventArgs e)
+        {
+            QueryItemDwg item = (QueryItemDwg)e.NewItem;
+            item.ParentQueryItemDwgHolder = _queryDwgInfo.QueryHolder;
+            item.FillProperties();
         }
     }
 }
