@@ -129,6 +129,19 @@ namespace Tests
         }
 
         [Fact]
+        public void DynamicTable_IsRefreshedAfterAnotherDrawingWasActive()
+        {
+            Document doc = OpenDrawing();
+            ObjectId tableId = PlaceTable(doc, true, "200", "201");
+            Drawing.Open();
+            Application.DocumentManager.MdiActiveDocument = doc;
+
+            MovePoint(doc, "200", 60, 4);
+
+            Assert.Equal(new[] { "0+050.00", "0+060.00" }, Column(doc, tableId, 4));
+        }
+
+        [Fact]
         public void StaticTable_IsNotRefreshed()
         {
             Document doc = OpenDrawing();
@@ -137,6 +150,27 @@ namespace Tests
             MovePoint(doc, "200", 60, 4);
 
             Assert.Equal(new[] { "0+020.00", "0+050.00" }, Column(doc, tableId, 4));
+        }
+
+        [Fact]
+        public void SwitchedReportSetting_FillsItsNewColumnForTheAddedPoints()
+        {
+            Document doc = OpenDrawing();
+            using (Transaction tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                PointsStaOffsetData cmdData = NewTableData(tr, doc.Database);
+                Drawing.Answer("201 200", "0,200");
+                cmdData.ProcessSelectedPoints(cmdData.PickPoints());
+                ReportSetting withElevation = cmdData.CurrentReportSetting.GetCopy();
+                withElevation.HeaderInfo.Add(new HeaderInformation(PointsStaOffsetData.PointProperties.Single(p => p.PropertyName == "Elevation")));
+                cmdData.ReportSettings.Add(withElevation);
+                cmdData.CurrentReportSetting = withElevation;
+                cmdData.UpdateTable(true, out double scale);
+
+                var space = (BlockTableRecord)tr.GetObject(doc.Database.CurrentSpaceId, OpenMode.ForRead);
+                Table table = space.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Table>().Single();
+                Assert.Equal(new[] { "10.500", "11.000" }, new[] { table.Cells[2, 6].TextString, table.Cells[3, 6].TextString });
+            }
         }
 
         [Fact]

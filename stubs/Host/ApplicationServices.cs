@@ -66,7 +66,22 @@ namespace Autodesk.AutoCAD.ApplicationServices
     {
         private readonly List<Document> _documents = new List<Document>();
 
-        public Document MdiActiveDocument { get; private set; }
+        private Document _mdiActiveDocument;
+
+        /// <summary>
+        /// Setting it makes an open drawing the active one: DocumentToBeDeactivated for the one before,
+        /// then DocumentActivated.
+        /// </summary>
+        public Document MdiActiveDocument
+        {
+            get { return _mdiActiveDocument; }
+            set
+            {
+                DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(_mdiActiveDocument));
+                _mdiActiveDocument = value;
+                DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(value));
+            }
+        }
         public int Count => _documents.Count;
 
         public event DocumentCollectionEventHandler DocumentCreated;
@@ -87,7 +102,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             var doc = new Document(db, Path.GetFullPath(fileName));
             if (MdiActiveDocument != null) DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(MdiActiveDocument));
             _documents.Add(doc);
-            MdiActiveDocument = doc;
+            _mdiActiveDocument = doc;
             DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             return doc;

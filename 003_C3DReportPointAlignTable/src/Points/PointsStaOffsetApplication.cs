@@ -78,8 +78,25 @@ namespace C3DReportPointAlignTable.Points
             IsNewDocumentLoaded = false;
         }
 
+        /// <summary>
+        /// Writes the links of the drawing being left, as its next activation loads them from the
+        /// drawing, and unsubscribes its events, which that activation subscribes again.
+        /// </summary>
         private static void DocumentManager_DocumentToBeDeactivated(object sender, DocumentCollectionEventArgs e)
         {
+            if (LinkManager != null)
+            {
+                Database db = e.Document.Database;
+                using (e.Document.LockDocument())
+                {
+                    LinkManager.SaveToDatabase(db);
+                }
+                db.ObjectModified -= OnObjectModified;
+                db.ObjectErased -= OnObjectErased;
+                db.ObjectAppended -= OnObjectAppended;
+                db.BeginSave -= OnBeginSave;
+                e.Document.CommandEnded -= OnCommandEnded;
+            }
         }
         /// <summary>
         /// Creates the link manager lazily for callers that run before any document event has

@@ -55,10 +55,22 @@ namespace C3DReportPointAlignTable.Points
 
         public ObservableCollection<ReportSetting> ReportSettings { get; set; }
 
+        /// <summary>
+        /// The rows are rebuilt for the columns of a newly chosen setting; the combo sets no setting
+        /// (null) while its list changes.
+        /// </summary>
         public ReportSetting CurrentReportSetting
         {
             get { return _currentReportSetting; }
-            set { _currentReportSetting = value; NotifyPropertyChanged("CurrentReportSetting"); }
+            set
+            {
+                _currentReportSetting = value;
+                NotifyPropertyChanged("CurrentReportSetting");
+                if (value != null)
+                {
+                    RebuildRows();
+                }
+            }
         }
 
         /// <summary>

@@ -94,7 +94,10 @@ namespace C3DReportPointAlignTable.Points
             // the alignment data is recalculated. The using block ends the override even if
             // UpdateAlignment throws.
             PointsStaOffsetData cmdData = this.DataContext as PointsStaOffsetData;
-            cmdData.PickAlignment(1);
+            using (ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(this))
+            {
+                cmdData.PickAlignment(1);
+            }
             using (new OverrideCursor(System.Windows.Input.Cursors.Wait))
             {
                 cmdData.UpdateAlignment(1);
@@ -104,7 +107,10 @@ namespace C3DReportPointAlignTable.Points
         private void buttonSelectAlign2_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             PointsStaOffsetData cmdData = this.DataContext as PointsStaOffsetData;
-            cmdData.PickAlignment(2);
+            using (ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(this))
+            {
+                cmdData.PickAlignment(2);
+            }
             using (new OverrideCursor(System.Windows.Input.Cursors.Wait))
             {
                 cmdData.UpdateAlignment(2);
@@ -114,7 +120,10 @@ namespace C3DReportPointAlignTable.Points
         private void buttonSelectAlign3_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             PointsStaOffsetData cmdData = this.DataContext as PointsStaOffsetData;
-            cmdData.PickAlignment(3);
+            using (ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(this))
+            {
+                cmdData.PickAlignment(3);
+            }
             using (new OverrideCursor(System.Windows.Input.Cursors.Wait))
             {
                 cmdData.UpdateAlignment(3);
@@ -167,7 +176,11 @@ namespace C3DReportPointAlignTable.Points
         private void buttonBySelection_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             PointsStaOffsetData cmdData = this.DataContext as PointsStaOffsetData;
-            List<Civil3DItem> selectedPtItems = cmdData.PickPoints();
+            List<Civil3DItem> selectedPtItems;
+            using (ApplicationServices.Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(this))
+            {
+                selectedPtItems = cmdData.PickPoints();
+            }
             using (new OverrideCursor(System.Windows.Input.Cursors.Wait))
             {
                 cmdData.ProcessSelectedPoints(selectedPtItems);

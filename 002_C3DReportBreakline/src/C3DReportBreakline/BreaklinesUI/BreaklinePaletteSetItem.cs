@@ -79,8 +79,8 @@ namespace C3DReportBreakline.BreaklinesUI
         }
 
         /// <summary>
-        /// Offers the drawing's surfaces in SelectSurfaceWindow; Select Again picks one on screen and
-        /// offers the window again with it chosen. Null when cancelled or none is chosen.
+        /// Offers the drawing's TIN surfaces in SelectSurfaceWindow; Select Again picks one on screen
+        /// and offers the window again with it chosen. Null when cancelled or none is chosen.
         /// </summary>
         private static ObjectId PickSurface(Document doc)
         {
@@ -89,8 +89,8 @@ namespace C3DReportBreakline.BreaklinesUI
             {
                 foreach (ObjectId surfId in CivilApplication.ActiveDocument.GetSurfaceIds())
                 {
-                    Surface surf = (Surface)tr.GetObject(surfId, OpenMode.ForRead);
-                    surfSelect.SurfaceItms.Add(new SurfaceItem { Name = surf.Name, Description = surf.Description, SurfObjId = surfId });
+                    if (tr.GetObject(surfId, OpenMode.ForRead) is TinSurface surf)
+                        surfSelect.SurfaceItms.Add(new SurfaceItem { Name = surf.Name, Description = surf.Description, SurfObjId = surfId });
                 }
                 tr.Commit();
             }
