@@ -77,7 +77,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             get { return _mdiActiveDocument; }
             set
             {
-                DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(_mdiActiveDocument));
+                if (_mdiActiveDocument != null) DocumentToBeDeactivated?.Invoke(this, new DocumentCollectionEventArgs(_mdiActiveDocument));
                 _mdiActiveDocument = value;
                 DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(value));
             }
