@@ -110,6 +110,9 @@ namespace Tests
             File.WriteAllText(Path.Combine(root, "photos", "tree.jpg"), "");
             File.WriteAllText(Path.Combine(root, "site", "photos", "tree.jpg"), "");
             File.WriteAllText(Path.Combine(root, "docs", "report.pdf"), "");
+            // Beside a shapefile whose path is stored relative to the drawing, outside the drawing's parent folder.
+            Directory.CreateDirectory(root + "-shp");
+            File.WriteAllText(Path.Combine(root + "-shp", "plan.pdf"), "");
             string drawing = Path.Combine(root, "site", "site.txt");
             File.WriteAllLines(drawing, new[]
             {
@@ -119,6 +122,8 @@ namespace Tests
                 "PropertySet object=100 definition=50 v.SHPFilePath=" + Path.Combine(root, "shp", "pts.shp"),
                 "PropertySet object=100 definition=51 v.Photo=./photos/tree.jpg v.Docs=\"../docs/report.pdf, missing.pdf\" v.Crew=A",
                 "CogoPoint 101 number=2 location=1,1,0", "PropertySet object=101 definition=51 v.Photo=lost.jpg",
+                "CogoPoint 102 number=3 location=2,2,0", "PropertySet object=102 definition=50 v.SHPFilePath=../../" + Path.GetFileName(root) + "-shp",
+                "PropertySet object=102 definition=51 v.Docs=./plan.pdf",
             });
             Document document = Application.DocumentManager.Open(drawing);
 
@@ -137,6 +142,7 @@ namespace Tests
             Assert.Equal(new[] { true, true, false }, links.FileLinksFound.Select(l => l.IsValid));
             // An object with no shapefile path: a link found nowhere is listed as missing.
             Assert.False(Assert.Single(new FileLinks(Values(0x101), "").FileLinksFound).IsValid);
+            Assert.Equal(Path.Combine(root + "-shp", "plan.pdf"), Assert.Single(new FileLinks(Values(0x102), "").FileLinksFound).URL);
         }
 
         [Fact]

@@ -40,12 +40,14 @@ namespace Tests
             {
                 "SurveyPoint number=1 name=P1 location=100,200,10 description=TREE",
                 "SurveyPoint number=2 name=P2 location=110,200,11 description=POLE",
-                "SurveyFigure name=EP1 style=EDGE layer=V-EP vertices=0,0,1;10,0,2;20,5,3"
+                "SurveyFigure name=EP1 style=EDGE layer=V-EP vertices=0,0,1;10,0,2;20,5,3 xp.Source=GPS"
             });
             string translation = Path.Combine(folder, "translation.csv");
             File.WriteAllLines(translation, new[] { "%section,Layers", "Survey,Drawing", "V-EP,C-EDGE", "%section,Styles", "Survey,Style,Site", "EDGE,Curb,Roads" });
             CivilApplication.SurveyProjects.WorkingFolder = folder;
-            Document doc = Drawing.Open("FeatureLineStyle name=Standard", "FeatureLineStyle name=Curb", "CogoPoint number=1 name=Old location=0,0,0");
+            // As in a new drawing, points take their style from the all-points group (their palette record names it).
+            Document doc = Drawing.Open("FeatureLineStyle name=Standard", "FeatureLineStyle name=Curb", "PointStyle 10 name=Standard",
+                "PointGroup name=\"All Points\" numbers=* pointstyle=10", "CogoPoint number=1 name=Old location=0,0,0");
 
             var surveyApp = new AeccSurveyApplicationClass();
             surveyApp.Init((Autodesk.AutoCAD.Interop.AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication);
@@ -54,10 +56,11 @@ namespace Tests
             settings.DupIdResolutionSettings = new DuplicateIdentityResolutionSettings();
             typeof(SHPImportSurveyDatabase).GetProperty("SurveyDbImportSttings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, settings);
             var importEvent = new SHPImportEvent(null) { ImportEventName = "Survey" };
+            SHPFile points = new SHPFile(importEvent) { SHPFileName = "Points" }, lines = new SHPFile(importEvent) { SHPFileName = "Lines" };
             using (var tr = doc.TransactionManager.StartTransaction())
             {
-                Import("GetSurveyPointsToCogoPts", surveyDb, CivilApplication.ActiveDocument, surveyDb.Projects[0], new SHPFile(importEvent) { SHPFileName = "Points" });
-                Import("GetSurveyFiguresToFeatureLines", surveyDb, surveyDb.Projects[0], new SurveyImportMappings(translation, false), new SHPFile(importEvent) { SHPFileName = "Lines" });
+                Import("GetSurveyPointsToCogoPts", surveyDb, CivilApplication.ActiveDocument, surveyDb.Projects[0], points);
+                Import("GetSurveyFiguresToFeatureLines", surveyDb, surveyDb.Projects[0], new SurveyImportMappings(translation, false), lines);
                 tr.Commit();
             }
 
@@ -72,6 +75,9 @@ namespace Tests
                 Assert.Equal("Curb", ep.StyleName);
                 Assert.Equal("Roads", ((Site)ep.SiteId.GetObject(OpenMode.ForRead)).Name);
                 Assert.Equal("0,0,1;10,0,2;20,5,3", ShpTrimTests.Points(ep));
+                Assert.Equal("GPS", AeccSHPImportExportApp.PropertySets.PropertySetTools.GetProperties(ep)["Land XML X Properties"].Single().AttributeValue);
+                // The command adds each record that holds objects to the import event.
+                Assert.Equal((2, 1), (points.SHPPoints.Points.Count, lines.SHPFeatureLines.SHPFeatureLinesCollection.Count));
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using AeccSHPImportExportApp.Trim;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -70,6 +71,42 @@ namespace Tests
                 Assert.All(pieces, f => Assert.Equal("Roads", ((Site)f.SiteId.GetObject(OpenMode.ForRead)).Name));
                 Assert.All(pieces, f => Assert.Equal("EDGE", AeccSHPImportExportApp.PropertySets.PropertySetTools.GetProperties(f)["Survey"].Single().AttributeValue));
                 Assert.Equal(new[] { "-5..0", "10..20" }, All<Line>(doc).Select(l => l.StartPoint.Y + ".." + l.EndPoint.Y));
+            }
+        }
+
+        [Fact]
+        public void AutomaticSelectionTrimsAnObjectCrossingOnlyTheClosingEdge()
+        {
+            Document doc = Drawing.Open("Line 21 start=-5,5,0 end=5,5,0");
+            // The jig's boundary: its last edge, from 0,10 back to 0,0, is the only one the line crosses.
+            Drawing.Answer("0,0", "10,0", "10,10", "0,10", "");
+            using (var tr = doc.TransactionManager.StartTransaction())
+            {
+                ObjectId boundaryId = AeccSHPImportExportApp.Jigs.BulgePolyJig.RunBulgePolyJig();
+                var objIds = (List<ObjectId>)typeof(SHPTrim).GetMethod("GetObjectsCrossingBoundary", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { doc.Editor, boundaryId, null });
+                SHPTrim.TrimAtBoundary(boundaryId, objIds, true, true, true);
+                tr.Commit();
+            }
+
+            using (doc.TransactionManager.StartTransaction())
+            {
+                Assert.Equal(new[] { "0..5" }, All<Line>(doc).Select(l => l.StartPoint.X + ".." + l.EndPoint.X));
+            }
+        }
+
+        [Fact]
+        public void AClosed3dPolylineBoundaryTrims()
+        {
+            Document doc = Drawing.Open("Polyline3d 30 vertices=0,0,1;10,0,2;10,10,3;0,10,4 closed=True", "Line 21 start=5,-5,0 end=5,5,0");
+            using (var tr = doc.TransactionManager.StartTransaction())
+            {
+                SHPTrim.TrimAtBoundary(doc.Database.GetObjectId(false, new Handle(0x30), 0), new List<ObjectId> { doc.Database.GetObjectId(false, new Handle(0x21), 0) }, true, true, true);
+                tr.Commit();
+            }
+
+            using (doc.TransactionManager.StartTransaction())
+            {
+                Assert.Equal(new[] { "0..5" }, All<Line>(doc).Select(l => l.StartPoint.Y + ".." + l.EndPoint.Y));
             }
         }
     }

@@ -334,6 +334,7 @@ namespace AeccSHPImportExportApp.Extensions
                     polyline.AddVertexAt(i, vertex.Position.ToPoint2d(), 0, 0, 0);
                     i++;
                 }
+                polyline.Closed = polyline3d.Closed;
                 return polyline;
             }
             return (Polyline)null;

@@ -155,7 +155,7 @@ namespace AeccSHPImportExportApp.Extensions
         /// <summary>
         /// Fences across the drawing along the curve's vertices to find objects it crosses. Only
         /// the vertex positions are used; the fence runs straight between them at elevation zero,
-        /// in UCS.
+        /// in UCS, and on a closed curve back to the first.
         /// </summary>
         public static List<ObjectId> GetObjectIdsByCurve (this Editor ed, ObjectId curveObjId)
             {
@@ -175,6 +175,10 @@ namespace AeccSHPImportExportApp.Extensions
                 {
                 points.Add(new Point3d(xVertice, yVertices[pointsIndex], 0).ToUCS());
                 pointsIndex++;
+                }
+            if (sourceEntity.Closed)
+                {
+                points.Add(points[0]);
                 }
 
             // A fence needs at least two points; a result other than OK is reported and an empty

@@ -218,7 +218,7 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
                 if (shpPath.IsRelativePath())
                 {
                     _url = shpPath.GetAbsolutePath(
-                        Path.GetDirectoryName((this._parent as FileLinks).DwgPath));
+                        (this._parent as FileLinks).DwgPath);
                 }
 
                 if (FindFile(ref file, parent, _url))

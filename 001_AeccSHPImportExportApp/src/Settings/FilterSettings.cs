@@ -67,13 +67,15 @@ namespace AeccSHPImportExportApp.Settings
         #region Alignment
 
         /// <summary>
-        /// The name of an alignment picked in the drawing; "" when cancelled.
+        /// The name of an alignment picked in the drawing, with the window set aside; "" when
+        /// cancelled.
         /// </summary>
-        public static string GetAlignment()
+        public static string GetAlignment(Window window)
         {
             var options = new PromptEntityOptions("\nSelect an alignment: ");
             options.SetRejectMessage("\nThe object is not an alignment.");
             options.AddAllowedClass(typeof(Alignment), true);
+            using var interaction = Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(window);
             PromptEntityResult result = Application.DocumentManager.MdiActiveDocument.Editor.GetEntity(options);
             if (result.Status != PromptStatus.OK)
             {
@@ -89,11 +91,11 @@ namespace AeccSHPImportExportApp.Settings
         /// The station of a picked point on the named alignment, with its station text; NaN when
         /// the pick is cancelled.
         /// </summary>
-        public static double GetStation(string alignmentName, SettingSet settingSet, out string stationText)
+        public static double GetStation(Window window, string alignmentName, SettingSet settingSet, out string stationText)
         {
             stationText = "";
             ObjectId alignmentId = settingSet.DwgSettings.Alignments.First(a => a.AlignmentName == alignmentName).ObjId;
-            if (!PickStationOffset(alignmentId, "\nSpecify station: ", out double station, out double offset))
+            if (!PickStationOffset(window, alignmentId, "\nSpecify station: ", out double station, out double offset))
             {
                 return double.NaN;
             }
@@ -105,11 +107,11 @@ namespace AeccSHPImportExportApp.Settings
         /// The buffer as the distance of a picked point from the named alignment, with its
         /// distance text; NaN when the pick is cancelled.
         /// </summary>
-        public static double GetBufferDistance(SettingSet settingSet, string alignmentName, out string distanceText)
+        public static double GetBufferDistance(Window window, SettingSet settingSet, string alignmentName, out string distanceText)
         {
             distanceText = "";
             ObjectId alignmentId = settingSet.DwgSettings.Alignments.First(a => a.AlignmentName == alignmentName).ObjId;
-            if (!PickStationOffset(alignmentId, "\nSpecify buffer distance from the alignment: ", out double station, out double offset))
+            if (!PickStationOffset(window, alignmentId, "\nSpecify buffer distance from the alignment: ", out double station, out double offset))
             {
                 return double.NaN;
             }
@@ -118,10 +120,11 @@ namespace AeccSHPImportExportApp.Settings
             return buffer;
         }
 
-        private static bool PickStationOffset(ObjectId alignmentId, string message, out double station, out double offset)
+        private static bool PickStationOffset(Window window, ObjectId alignmentId, string message, out double station, out double offset)
         {
             station = 0;
             offset = 0;
+            using var interaction = Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(window);
             PromptPointResult result = Application.DocumentManager.MdiActiveDocument.Editor.GetPoint(new PromptPointOptions(message));
             if (result.Status != PromptStatus.OK)
             {

@@ -384,6 +384,7 @@ namespace AeccSHPImportExportApp.SurveyDatabase
                 // event.
                 PropertySetTools.SetSHPFileProperties(newSrvyPoint.ObjectId, shpFile.SHPFileName, shpFile.SHPFileDate, DataSetObjType.CogoPoint, shpFile.SHPPathAndFile, shpFile.ParentImportEvent.ImportEventName);
                 CreatorsBase.WriteFileName(newSrvyPoint, shpFile.SHPFileName);
+                shpFile.AddPointToPaletteData(DataSetObjType.CogoPoint, ref newPtId);
             }
             catch (Exception ex)
             {
@@ -519,7 +520,7 @@ namespace AeccSHPImportExportApp.SurveyDatabase
                     featLn.LayerId = db.GetLayerObjId(layer);
                     // Restores the elevations captured before the figure was flattened.
                     featLn.AssignFeatureLinePointData(featLinePntData);
-                    AssignPropertySetData(srFig.LandXMLXPropertiesRoot, newSrvyFig);
+                    AssignPropertySetData(srFig.LandXMLXPropertiesRoot, featLn);
                     // The figure information property set is optional and controlled by the
                     // mapping.
                     if(surveyImportMappngs.AssignFeatureLinePropertySet)

@@ -95,7 +95,7 @@ namespace AeccSHPImportExportApp.UI.UserControls
         {
             string sta = "";
             AllSettings sets = this.DataContext as AllSettings;
-            double station = FilterSettings.GetStation((this.comboBoxAlign.SelectedItem as AlignmentItem).AlignmentName, sets.CurrentSettingSet, out sta);
+            double station = FilterSettings.GetStation(Window.GetWindow(this), (this.comboBoxAlign.SelectedItem as AlignmentItem).AlignmentName, sets.CurrentSettingSet, out sta);
             staFormat = sta;
             return station;
         }
@@ -125,7 +125,7 @@ namespace AeccSHPImportExportApp.UI.UserControls
 
         private void buttonSelectAlign_Click(object sender, RoutedEventArgs e)
         {
-            string alignmentName = FilterSettings.GetAlignment();
+            string alignmentName = FilterSettings.GetAlignment(Window.GetWindow(this));
             if (!String.IsNullOrEmpty(alignmentName))
             {
                 AllSettings sets = this.DataContext as AllSettings;
@@ -138,7 +138,7 @@ namespace AeccSHPImportExportApp.UI.UserControls
             AllSettings sets = this.DataContext as AllSettings;
             string alignName = (this.comboBoxAlign.SelectedItem as AlignmentItem).AlignmentName;
             string bufferFormat;
-            double buffer = FilterSettings.GetBufferDistance(sets.CurrentSettingSet, alignName, out bufferFormat);
+            double buffer = FilterSettings.GetBufferDistance(Window.GetWindow(this), sets.CurrentSettingSet, alignName, out bufferFormat);
             // NaN means no buffer distance was picked; the stored buffer is then left as it was.
             if (!double.IsNaN(buffer))
             {

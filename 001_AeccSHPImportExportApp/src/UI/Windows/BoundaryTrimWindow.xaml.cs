@@ -5,7 +5,7 @@ namespace AeccSHPImportExportApp.UI.Windows
 {
     /// <summary>
     /// The boundary trim settings, bound to a BoundaryTrimModel. The model hides the window while
-    /// the boundary is drawn.
+    /// the boundary is drawn or picked and while the objects to trim are picked.
     /// </summary>
     public partial class BoundaryTrimWindow : Window
     {

@@ -26,5 +26,16 @@ namespace AeccSHPImportExportApp.UI.Windows
             }
             DialogResult = true;
         }
+
+        /// <summary>
+        /// A Pick button asks for its distance in the drawing with the window set aside.
+        /// </summary>
+        private void buttonPick_Click(object sender, RoutedEventArgs e)
+        {
+            using (Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(this))
+            {
+                ((SHPExportInformation)DataContext).SelectDistance.Execute(((FrameworkElement)sender).Tag);
+            }
+        }
     }
 }
