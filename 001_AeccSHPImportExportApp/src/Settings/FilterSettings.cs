@@ -75,8 +75,11 @@ namespace AeccSHPImportExportApp.Settings
             var options = new PromptEntityOptions("\nSelect an alignment: ");
             options.SetRejectMessage("\nThe object is not an alignment.");
             options.AddAllowedClass(typeof(Alignment), true);
-            using var interaction = Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(window);
-            PromptEntityResult result = Application.DocumentManager.MdiActiveDocument.Editor.GetEntity(options);
+            PromptEntityResult result;
+            using (Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(window))
+            {
+                result = Application.DocumentManager.MdiActiveDocument.Editor.GetEntity(options);
+            }
             if (result.Status != PromptStatus.OK)
             {
                 return "";
@@ -124,8 +127,11 @@ namespace AeccSHPImportExportApp.Settings
         {
             station = 0;
             offset = 0;
-            using var interaction = Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(window);
-            PromptPointResult result = Application.DocumentManager.MdiActiveDocument.Editor.GetPoint(new PromptPointOptions(message));
+            PromptPointResult result;
+            using (Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(window))
+            {
+                result = Application.DocumentManager.MdiActiveDocument.Editor.GetPoint(new PromptPointOptions(message));
+            }
             if (result.Status != PromptStatus.OK)
             {
                 return false;

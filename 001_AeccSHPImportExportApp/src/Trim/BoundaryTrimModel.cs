@@ -146,9 +146,9 @@ public class BoundaryTrimModel : BaseViewModel
         try
         {
             ErrorMessage = "";
-            using var active = Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(BoundaryTrimWindow);
             // The current boundary is replaced only when a pick succeeds. A cancelled pick keeps
             // the earlier one.
+            using (var active = Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(BoundaryTrimWindow))
             if (SHPTrim.GetBoundaryObjectId(out ObjectId objId))
             {
                 DeletePreviousBoundaryDefinition();
@@ -243,9 +243,12 @@ public class BoundaryTrimModel : BaseViewModel
             // The selection filter is built from all layers in the drawing, not from the
             // LayerNames filter.
             List<TypedValue> filterList = SHPTrim.GetCurveTypedValues(AllLayerNames);
-            using var active = Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(BoundaryTrimWindow);
-            SHPTrim.GetCurves($"\n{Properties.Resources.Select_Feature_Lines_Polylines_lines_or_3D_Polylines_}", $"\n{Properties.Resources.Select_entities_to_remove_}", 
-                filterList, out List<ObjectId> objIdsToTrim);
+            List<ObjectId> objIdsToTrim;
+            using (var active = Application.DocumentManager.MdiActiveDocument.Editor.StartUserInteraction(BoundaryTrimWindow))
+            {
+                SHPTrim.GetCurves($"\n{Properties.Resources.Select_Feature_Lines_Polylines_lines_or_3D_Polylines_}", $"\n{Properties.Resources.Select_entities_to_remove_}", 
+                    filterList, out objIdsToTrim);
+            }
             // A new collection replaces the old one, so each selection overwrites the earlier list
             // instead of adding to it.
             ObjIdsToTrim = new ObservableCollection<ObjectId>(objIdsToTrim);
