@@ -193,6 +193,28 @@ namespace Tests
             Assert.Single(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
         }
 
+        /// <summary>A numeric column with decimals (Decimal to the geodata API) is read as numbers.</summary>
+        [Fact]
+        public void DecimalColumnsAreImportedWithTheirValues()
+        {
+            var doc = Drawing.Open("PointStyle name=Standard", "LabelStyle name=Standard");
+            var file = WriteShapefile("levels.shp",
+                (Factory.CreatePoint(new CoordinateZ(1, 1, 0)), new object[] { "LEVEL", 1.25 }),
+                (Factory.CreatePoint(new CoordinateZ(2, 2, 0)), new object[] { "LEVEL", 7.5 }));
+            var points = new PointSettings();
+            points.CogoPointSettings.Add(new PointSetting { Name = "High", SHPFileNameFormat = "level*", Query = "(LEVEL > 5)", LayerName = "High" });
+
+            Assert.Equal(2.0, Import(doc.Database, file, Settings(points, null))?.PointCount);
+
+            CogoPoint[] made = All<CogoPoint>(doc.Database).OrderBy(p => p.Easting).ToArray();
+            Assert.Equal(new[] { "Points", "High" }, made.Select(p => p.Layer));
+            using (doc.Database.TransactionManager.StartTransaction())
+            {
+                Assert.Equal(7.5, PropertySetTools.GetProperty(made[1], "levels", "LEVEL"));
+            }
+            Assert.Equal(new object[] { 1.25, 7.5 }, AeccSHPImportExportConnection.GetSHPFileInfo(file.PathAndFileName).GetFoundValues("LEVEL", ""));
+        }
+
         /// <summary>
         /// Export gathers the selected objects with the fields ticked in the export window. (Writing them,
         /// SHPExport.CreateSHP, names a WPF message box in its body and can't run under Mono.)

@@ -123,8 +123,11 @@ namespace OSGeo.FDO.Commands.Feature
         bool IsNull(string name);
         byte[] GetGeometry(string name);
         string GetString(string name);
+        byte GetByte(string name);
+        short GetInt16(string name);
         int GetInt32(string name);
         long GetInt64(string name);
+        float GetSingle(string name);
         double GetDouble(string name);
         bool GetBoolean(string name);
         DateTime GetDateTime(string name);
@@ -214,8 +217,11 @@ namespace OSGeo.FDO.Commands.Feature
         public bool IsNull(string name) { return name == _class.GeometryProperty.Name ? Current.Geometry == null : Value(name) == null; }
         public byte[] GetGeometry(string name) { return ShpStore.ToFgf(Current.Geometry); }
         public string GetString(string name) { return (string)Value(name); }
+        public byte GetByte(string name) { return Convert.ToByte(Value(name)); }
+        public short GetInt16(string name) { return Convert.ToInt16(Value(name)); }
         public int GetInt32(string name) { return Convert.ToInt32(Value(name)); }
         public long GetInt64(string name) { return Convert.ToInt64(Value(name)); }
+        public float GetSingle(string name) { return Convert.ToSingle(Value(name)); }
         public double GetDouble(string name) { return Convert.ToDouble(Value(name)); }
         public bool GetBoolean(string name) { return (bool)Value(name); }
         public DateTime GetDateTime(string name) { return (DateTime)Value(name); }

@@ -1,7 +1,8 @@
 // Stand-in for the geodata access API: the SHP provider's file access, handed on to
 // NetTopologySuite.IO.Esri.Shapefile (real .shp/.shx/.dbf files), and the FGF form of its geometries.
 // A feature class is read with the identity property FeatId (the record number, not stored) and the
-// geometry property Geometry; a polyline of one part is a line string.
+// geometry property Geometry; a polyline of one part is a line string. A DBF numeric column with
+// decimals is a Decimal property, an integer one Int32 or Int64.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -168,7 +169,7 @@ namespace OSGeo.FDO
                 case DbfNumericInt32Field _: return DataType.DataType_Int32;
                 case DbfNumericInt64Field _: return DataType.DataType_Int64;
                 case DbfCharacterField _: return DataType.DataType_String;
-                default: return DataType.DataType_Double;
+                default: return DataType.DataType_Decimal;
             }
         }
 
@@ -176,7 +177,7 @@ namespace OSGeo.FDO
         {
             switch (type)
             {
-                case DataType.DataType_Double: return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+                case DataType.DataType_Decimal: return Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 case DataType.DataType_String: return ((string)value).TrimEnd();
                 default: return value;
             }

@@ -281,9 +281,13 @@ namespace AeccSHPImportExportApp.Connections
                     switch (prop.DataType)
                     {
                         case DataType.DataType_Boolean: att.AttributeValue = reader.GetBoolean(prop.Name); break;
+                        case DataType.DataType_Byte: att.AttributeValue = reader.GetByte(prop.Name); break;
                         case DataType.DataType_DateTime: att.AttributeValue = reader.GetDateTime(prop.Name); break;
+                        case DataType.DataType_Int16: att.AttributeValue = reader.GetInt16(prop.Name); break;
                         case DataType.DataType_Int32: att.AttributeValue = reader.GetInt32(prop.Name); break;
                         case DataType.DataType_Int64: att.AttributeValue = reader.GetInt64(prop.Name); break;
+                        case DataType.DataType_Single: att.AttributeValue = reader.GetSingle(prop.Name); break;
+                        case DataType.DataType_Decimal:
                         case DataType.DataType_Double: att.AttributeValue = reader.GetDouble(prop.Name); break;
                         default: att.AttributeValue = reader.GetString(prop.Name); break;
                     }
