@@ -193,6 +193,28 @@ namespace Tests
             Assert.Single(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
         }
 
+        /// <summary>Objects along an alignment: the band between the two stations, the buffer to each side.</summary>
+        [Fact]
+        public void OnlyObjectsInTheBandAlongTheAlignmentAreImported()
+        {
+            var doc = Drawing.Open("Alignment name=Centre vertices=0,0;100,0;100,100", "PointStyle name=Standard", "LabelStyle name=Standard");
+            var file = WriteShapefile("poles.shp",
+                (Factory.CreatePoint(new CoordinateZ(30, 4, 0)), new object[] { "ID", 1 }),
+                (Factory.CreatePoint(new CoordinateZ(97, 10, 0)), new object[] { "ID", 2 }),
+                (Factory.CreatePoint(new CoordinateZ(103, 60, 0)), new object[] { "ID", 3 }),
+                (Factory.CreatePoint(new CoordinateZ(50, 40, 0)), new object[] { "ID", 4 }));
+            AllSettings settings = Settings(null, null);
+            settings.GeoFilter = GeoFilterType.Buffer;
+            settings.AlignmentName = "Centre";
+            settings.StartStation = 20;
+            settings.EndStation = 120;
+            settings.AlignmentBuffer = 5;
+
+            Import(doc.Database, file, settings);
+
+            Assert.Equal(new[] { 30.0, 97.0 }, All<CogoPoint>(doc.Database).Select(p => p.Easting).OrderBy(e => e));
+        }
+
         /// <summary>A numeric column with decimals (Decimal to the geodata API) is read as numbers.</summary>
         [Fact]
         public void DecimalColumnsAreImportedWithTheirValues()

@@ -179,7 +179,8 @@ namespace AeccSHPImportExportApp.Connections
         }
 
         /// <summary>
-        /// The query the setting set holds for this file, and the spatial filter.
+        /// The query the setting set holds for this file, and the spatial filter; for objects along
+        /// an alignment its boundary is the band between the stations, built here.
         /// </summary>
         private static string GetFileFilter(AllSettings cmdSettings, ImportFileInfo fileInfo)
         {
@@ -188,6 +189,11 @@ namespace AeccSHPImportExportApp.Connections
             {
                 filter = cmdSettings.CurrentSettingSet.LogicalQueryHldr.LogicalQueries
                     .Where(q => q.SHPFileName == fileInfo.FileName).Select(q => q.QuerySHP).FirstOrDefault();
+            }
+            if (cmdSettings.GeoFilter == GeoFilterType.Buffer && !string.IsNullOrEmpty(cmdSettings.AlignmentName))
+            {
+                cmdSettings.BufferPointsList = FilterSettings.GetAlignmentBoundary(cmdSettings.AlignmentName, cmdSettings.CurrentSettingSet,
+                    cmdSettings.StartStation, cmdSettings.EndStation, cmdSettings.AlignmentBuffer);
             }
             if (cmdSettings.GeoFilter != GeoFilterType.All && !string.IsNullOrEmpty(cmdSettings.BufferPointsList))
             {

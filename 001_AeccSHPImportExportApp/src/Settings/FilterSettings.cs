@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
@@ -116,6 +117,31 @@ namespace AeccSHPImportExportApp.Settings
             double buffer = Math.Abs(offset);
             distanceText = buffer.FormatDistance();
             return buffer;
+        }
+
+        /// <summary>
+        /// The band along the named alignment between the two stations, the buffer to each side:
+        /// its left edge at a hundred even steps from the start station, then its right edge back.
+        /// </summary>
+        public static string GetAlignmentBoundary(string alignmentName, SettingSet settingSet, double startStation, double endStation, double buffer)
+        {
+            ObjectId alignmentId = settingSet.DwgSettings.Alignments.First(a => a.AlignmentName == alignmentName).ObjId;
+            var ring = new List<Point2d>();
+            using (Transaction tr = alignmentId.Database.TransactionManager.StartTransaction())
+            {
+                var alignment = (Alignment)tr.GetObject(alignmentId, OpenMode.ForRead);
+                foreach (int side in new[] { -1, 1 })
+                {
+                    for (int i = 0; i <= 100; i++)
+                    {
+                        double easting = 0, northing = 0;
+                        alignment.PointLocation(startStation + (endStation - startStation) * (side < 0 ? i : 100 - i) / 100, side * buffer, ref easting, ref northing);
+                        ring.Add(new Point2d(easting, northing));
+                    }
+                }
+            }
+            ring.Add(ring[0]);
+            return string.Join(", ", ring.Select(p => p.X.ToString(CultureInfo.InvariantCulture) + " " + p.Y.ToString(CultureInfo.InvariantCulture)));
         }
 
         private static bool PickStationOffset(ObjectId alignmentId, string message, out double station, out double offset)

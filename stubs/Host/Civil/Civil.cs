@@ -1,7 +1,7 @@
 // Stand-in for the CAD host: Autodesk.Civil.ApplicationServices (the civil application and its
 // per-drawing document) and the civil objects of Autodesk.Civil.DatabaseServices that the plug-ins
 // call: cogo points with user-defined properties, point groups and alignments. Alignments are given by
-// their vertices; station and offset are computed from them.
+// their vertices; station and offset are computed from them, and points from station and offset.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -452,6 +452,29 @@ namespace Autodesk.Civil.DatabaseServices
                 previousLength = len;
             }
             if (best == double.MaxValue) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.PointNotOnEntity);
+        }
+
+        /// <summary>
+        /// The plan point at a station and offset (right positive), beside the tangent the station
+        /// lies on. A station before the start or past the end throws PointNotOnEntity.
+        /// </summary>
+        public void PointLocation(double station, double offset, ref double easting, ref double northing)
+        {
+            double along = station - StartingStation;
+            if (along < -1e-8 || along > Length + 1e-8) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.PointNotOnEntity);
+            for (int i = 1; i < Vertices.Count; i++)
+            {
+                Point3d a = Vertices[i - 1], b = Vertices[i];
+                double len = Plan(a, b);
+                if (along <= len || i == Vertices.Count - 1)
+                {
+                    double dx = (b.X - a.X) / len, dy = (b.Y - a.Y) / len;
+                    easting = a.X + dx * along + dy * offset;
+                    northing = a.Y + dy * along - dx * offset;
+                    return;
+                }
+                along -= len;
+            }
         }
 
         /// <summary>Tangents only: the radius is 0 everywhere.</summary>

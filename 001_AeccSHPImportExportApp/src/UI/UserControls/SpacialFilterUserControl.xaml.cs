@@ -50,8 +50,9 @@ namespace AeccSHPImportExportApp.UI.UserControls
                 Window window = Window.GetWindow(this);
                 AllSettings sets = this.DataContext as AllSettings;
                 // Prompts for a rectangle and stores its boundary; it reuses the Buffer filter
-                // type with that point list.
+                // type with that point list, and no alignment, so the import keeps the rectangle.
                 sets.BufferPointsList = FilterSettings.GetBoundaryFromRectangle(window);
+                sets.AlignmentName = null;
                 sets.GeoFilter = GeoFilterType.Buffer;
             }
             else if (this.radioButtonAll.IsChecked.Value)
