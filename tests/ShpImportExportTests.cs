@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Xml.Serialization;
 using AeccSHPImportExportApp;
 using AeccSHPImportExportApp.Connections;
 using AeccSHPImportExportApp.Export;
@@ -213,6 +214,39 @@ namespace Tests
             Import(doc.Database, file, settings);
 
             Assert.Equal(new[] { 30.0, 97.0 }, All<CogoPoint>(doc.Database).Select(p => p.Easting).OrderBy(e => e));
+        }
+
+        /// <summary>The setting set's property-sets file gives the drawing the definitions it lacks before the objects are made.</summary>
+        [Fact]
+        public void RulesPropertySetsTakeTheirDefinitionsFromThePropertySetsFile()
+        {
+            var source = Drawing.Open("PropertySetDefinition name=Survey appliesToAll=True def=CODE:Integer");
+            string xml = Path.Combine(Path.GetTempPath(), "propsets-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            using (source.Database.TransactionManager.StartTransaction())
+            using (var writer = new StreamWriter(xml))
+            {
+                new XmlSerializer(typeof(PropertySetDWGInfo)).Serialize(writer, source.Database.GetPropertySetInformation("PropSetExport"));
+            }
+            var doc = Drawing.Open("PointStyle name=Standard", "LabelStyle name=Standard");
+            var file = WriteShapefile("codes.shp", (Factory.CreatePoint(new CoordinateZ(1, 1, 0)), new object[] { "CODE", "7" }));
+            var points = new PointSettings();
+            points.CogoPointSettings.Add(new PointSetting
+            {
+                Name = "Codes", SHPFileNameFormat = "code*", Query = "*",
+                PropSetInfo = new List<PropertySetInformation> { new PropertySetInformation { PropertySetName = "Survey", AttributeNames = new List<string> { "CODE" } } }
+            });
+            AllSettings settings = Settings(points, null);
+            settings.CurrentSettingSet.PropertySetsSettingsFileName = xml;
+            settings.LoadPropertySetsSettingsFromFile();
+
+            Import(doc.Database, file, settings);
+
+            using (doc.Database.TransactionManager.StartTransaction())
+            {
+                SHPAttribute code = PropertySetTools.GetProperties(Assert.Single(All<CogoPoint>(doc.Database)))["Survey"].Single(a => a.AttributeName == "CODE");
+                Assert.Equal(Autodesk.Aec.PropertyData.DataType.Integer, code.PropDataType);
+                Assert.Equal("7", code.AttributeValue);
+            }
         }
 
         /// <summary>A numeric column with decimals (Decimal to the geodata API) is read as numbers.</summary>

@@ -9,6 +9,7 @@ using AeccSHPImportExportApp.Palette;
 using AeccSHPImportExportApp.PropertySets;
 using AeccSHPImportExportApp.Query;
 using AeccSHPImportExportApp.Settings;
+using Autodesk.Aec.PropertyData.DatabaseServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using OSGeo.FDO;
 using OSGeo.FDO.ClientServices;
@@ -116,6 +117,7 @@ namespace AeccSHPImportExportApp.Connections
             CreatorsCogoPoint.PointsCreated = new List<ExpandoObject>();
             try
             {
+                AddPropertySetDefinitions(cmdSettings.PropSetsInfo);
                 using (IConnection connection = OpenConnection(fileInfo.PathAndFileName))
                 {
                     string fileFilter = GetFileFilter(cmdSettings, fileInfo);
@@ -257,6 +259,33 @@ namespace AeccSHPImportExportApp.Connections
             catch (Exception ex)
             {
                 Logger.AddErrorMessage("ProcessSHPFile", ex.Message, fileInfo.FileName + " " + shpId);
+            }
+        }
+
+        /// <summary>
+        /// Adds the definitions of the setting set's property-sets file (none without a file) that the
+        /// drawing lacks, as ImportSHPPropertySetFromXML does, so the rules' property sets take them.
+        /// </summary>
+        private static void AddPropertySetDefinitions(PropertySetDWGInfo propSetsInfo)
+        {
+            if (propSetsInfo == null)
+                return;
+            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                using (DictionaryPropertySetDefinitions propDefDict = new DictionaryPropertySetDefinitions(db))
+                {
+                    foreach (PropertySetDwgDefinitionInfo psDef in propSetsInfo.PropSetInfo.Where(p => !propDefDict.Has(p.Name, tr)))
+                    {
+                        using (PropertySetDefinition propertySetDef = new PropertySetDefinition())
+                        {
+                            psDef.AssignDataToPropertySetDefinition(propertySetDef);
+                            propDefDict.AddNewRecord(psDef.Name, propertySetDef);
+                            tr.AddNewlyCreatedDBObject(propertySetDef, true);
+                        }
+                    }
+                }
+                tr.Commit();
             }
         }
 
