@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using AeccSHPImportExportApp.PropertySets;
 using AeccSHPImportExportApp.Settings;
 using Xunit;
 
@@ -56,6 +57,19 @@ namespace Tests
             Assert.Empty(settings.GetCogoPointSettingsByFileName("poles.dbf").CogoPointSettings);
             Assert.Equal("Trees", points.PointGroupSettingsString);
             Assert.Equal(" ( KIND == 'OAK' )", points.PointGroupSettings[0].LinqQuery);
+        }
+
+        /// <summary>A rule's property set that the drawing lacks is listed ticked, so OK in its window keeps it.</summary>
+        [Fact]
+        public void RulePropertySetsMissingFromTheDrawingStayTicked()
+        {
+            var setting = new FeatureLineSetting { PropSetInfo = new List<PropertySetInformation> { new PropertySetInformation { PropertySetName = "Survey", AttributeNames = new List<string> { "CODE" } } } };
+
+            var tree = setting.GetPropSetTreeViewModel(new PropertySetDWGInfo());
+            Assert.True(Assert.Single(tree.PropSetInfo).IsChecked);
+            setting.SetPropSetInfoFromTreeViewModel(tree);
+
+            Assert.Equal(new[] { "CODE" }, Assert.Single(setting.PropSetInfo).AttributeNames);
         }
 
         [Fact]

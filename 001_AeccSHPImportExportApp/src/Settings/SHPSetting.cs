@@ -480,8 +480,8 @@ namespace AeccSHPImportExportApp.Settings
                     PropertySetAttInfoTreeView attView = new PropertySetAttInfoTreeView();
                     attView.Parent = ptv;
                     attView.AttName = psiNotFound;
-                    attView.UseName = true;
                     ptv.PropSetNames.Add(attView);
+                    attView.UseName = true;
                 }
 
                 retval.PropSetInfo.Add(ptv);
