@@ -1126,7 +1126,7 @@ namespace AeccSHPImportExportApp.UI.Windows
             var ptSettings = base.DataContext as PointSettings;
             // The point group editor receives the whole settings object, the found SHP attributes
             // and the drawing settings. On OK, NotifyPtGroupChange refreshes the read-only
-            // PointGroupNames box, which is bound one way.
+            // point groups box, which is bound one way.
             var window = new PointGroupSettingsWindow(ptSettings, ptSettings.ShpAtts, DwgSettings);
             if (WindowUtility.ShowModalWindow(window))
             {
