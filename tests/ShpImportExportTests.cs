@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Xml.Serialization;
 using AeccSHPImportExportApp;
 using AeccSHPImportExportApp.Connections;
 using AeccSHPImportExportApp.Export;
@@ -191,6 +192,83 @@ namespace Tests
             // A file that can't be read gives no palette file and an error in the log.
             Assert.Null(Import(doc.Database, new ImportFileInfo(Path.Combine(Path.GetTempPath(), "missing.shp")), settings));
             Assert.Single(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
+        }
+
+        /// <summary>Objects along an alignment: the band between the two stations, the buffer to each side.</summary>
+        [Fact]
+        public void OnlyObjectsInTheBandAlongTheAlignmentAreImported()
+        {
+            var doc = Drawing.Open("Alignment name=Centre vertices=0,0;100,0;100,100", "PointStyle name=Standard", "LabelStyle name=Standard");
+            var file = WriteShapefile("poles.shp",
+                (Factory.CreatePoint(new CoordinateZ(30, 4, 0)), new object[] { "ID", 1 }),
+                (Factory.CreatePoint(new CoordinateZ(97, 10, 0)), new object[] { "ID", 2 }),
+                (Factory.CreatePoint(new CoordinateZ(103, 60, 0)), new object[] { "ID", 3 }),
+                (Factory.CreatePoint(new CoordinateZ(50, 40, 0)), new object[] { "ID", 4 }));
+            AllSettings settings = Settings(null, null);
+            settings.GeoFilter = GeoFilterType.Buffer;
+            settings.AlignmentName = "Centre";
+            settings.StartStation = 20;
+            settings.EndStation = 120;
+            settings.AlignmentBuffer = 5;
+
+            Import(doc.Database, file, settings);
+
+            Assert.Equal(new[] { 30.0, 97.0 }, All<CogoPoint>(doc.Database).Select(p => p.Easting).OrderBy(e => e));
+        }
+
+        /// <summary>The setting set's property-sets file gives the drawing the definitions it lacks before the objects are made.</summary>
+        [Fact]
+        public void RulesPropertySetsTakeTheirDefinitionsFromThePropertySetsFile()
+        {
+            var source = Drawing.Open("PropertySetDefinition name=Survey appliesToAll=True def=CODE:Integer");
+            string xml = Path.Combine(Path.GetTempPath(), "propsets-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            using (source.Database.TransactionManager.StartTransaction())
+            using (var writer = new StreamWriter(xml))
+            {
+                new XmlSerializer(typeof(PropertySetDWGInfo)).Serialize(writer, source.Database.GetPropertySetInformation("PropSetExport"));
+            }
+            var doc = Drawing.Open("PointStyle name=Standard", "LabelStyle name=Standard");
+            var file = WriteShapefile("codes.shp", (Factory.CreatePoint(new CoordinateZ(1, 1, 0)), new object[] { "CODE", "7" }));
+            var points = new PointSettings();
+            points.CogoPointSettings.Add(new PointSetting
+            {
+                Name = "Codes", SHPFileNameFormat = "code*", Query = "*",
+                PropSetInfo = new List<PropertySetInformation> { new PropertySetInformation { PropertySetName = "Survey", AttributeNames = new List<string> { "CODE" } } }
+            });
+            AllSettings settings = Settings(points, null);
+            settings.CurrentSettingSet.PropertySetsSettingsFileName = xml;
+            settings.LoadPropertySetsSettingsFromFile();
+
+            Import(doc.Database, file, settings);
+
+            using (doc.Database.TransactionManager.StartTransaction())
+            {
+                SHPAttribute code = PropertySetTools.GetProperties(Assert.Single(All<CogoPoint>(doc.Database)))["Survey"].Single(a => a.AttributeName == "CODE");
+                Assert.Equal(Autodesk.Aec.PropertyData.DataType.Integer, code.PropDataType);
+                Assert.Equal("7", code.AttributeValue);
+            }
+        }
+
+        /// <summary>A numeric column with decimals (Decimal to the geodata API) is read as numbers.</summary>
+        [Fact]
+        public void DecimalColumnsAreImportedWithTheirValues()
+        {
+            var doc = Drawing.Open("PointStyle name=Standard", "LabelStyle name=Standard");
+            var file = WriteShapefile("levels.shp",
+                (Factory.CreatePoint(new CoordinateZ(1, 1, 0)), new object[] { "LEVEL", 1.25 }),
+                (Factory.CreatePoint(new CoordinateZ(2, 2, 0)), new object[] { "LEVEL", 7.5 }));
+            var points = new PointSettings();
+            points.CogoPointSettings.Add(new PointSetting { Name = "High", SHPFileNameFormat = "level*", Query = "(LEVEL > 5)", LayerName = "High" });
+
+            Assert.Equal(2.0, Import(doc.Database, file, Settings(points, null))?.PointCount);
+
+            CogoPoint[] made = All<CogoPoint>(doc.Database).OrderBy(p => p.Easting).ToArray();
+            Assert.Equal(new[] { "Points", "High" }, made.Select(p => p.Layer));
+            using (doc.Database.TransactionManager.StartTransaction())
+            {
+                Assert.Equal(7.5, PropertySetTools.GetProperty(made[1], "levels", "LEVEL"));
+            }
+            Assert.Equal(new object[] { 1.25, 7.5 }, AeccSHPImportExportConnection.GetSHPFileInfo(file.PathAndFileName).GetFoundValues("LEVEL", ""));
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using AeccSHPImportExportApp.Palette;
 using AeccSHPImportExportApp.PropertySets;
 using AeccSHPImportExportApp.Query;
 using AeccSHPImportExportApp.Settings;
+using Autodesk.Aec.PropertyData.DatabaseServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using OSGeo.FDO;
 using OSGeo.FDO.ClientServices;
@@ -116,6 +117,7 @@ namespace AeccSHPImportExportApp.Connections
             CreatorsCogoPoint.PointsCreated = new List<ExpandoObject>();
             try
             {
+                AddPropertySetDefinitions(cmdSettings.PropSetsInfo);
                 using (IConnection connection = OpenConnection(fileInfo.PathAndFileName))
                 {
                     string fileFilter = GetFileFilter(cmdSettings, fileInfo);
@@ -179,7 +181,8 @@ namespace AeccSHPImportExportApp.Connections
         }
 
         /// <summary>
-        /// The query the setting set holds for this file, and the spatial filter.
+        /// The query the setting set holds for this file, and the spatial filter; for objects along
+        /// an alignment its boundary is the band between the stations, built here.
         /// </summary>
         private static string GetFileFilter(AllSettings cmdSettings, ImportFileInfo fileInfo)
         {
@@ -188,6 +191,11 @@ namespace AeccSHPImportExportApp.Connections
             {
                 filter = cmdSettings.CurrentSettingSet.LogicalQueryHldr.LogicalQueries
                     .Where(q => q.SHPFileName == fileInfo.FileName).Select(q => q.QuerySHP).FirstOrDefault();
+            }
+            if (cmdSettings.GeoFilter == GeoFilterType.Buffer && !string.IsNullOrEmpty(cmdSettings.AlignmentName))
+            {
+                cmdSettings.BufferPointsList = FilterSettings.GetAlignmentBoundary(cmdSettings.AlignmentName, cmdSettings.CurrentSettingSet,
+                    cmdSettings.StartStation, cmdSettings.EndStation, cmdSettings.AlignmentBuffer);
             }
             if (cmdSettings.GeoFilter != GeoFilterType.All && !string.IsNullOrEmpty(cmdSettings.BufferPointsList))
             {
@@ -254,6 +262,33 @@ namespace AeccSHPImportExportApp.Connections
             }
         }
 
+        /// <summary>
+        /// Adds the definitions of the setting set's property-sets file (none without a file) that the
+        /// drawing lacks, as ImportSHPPropertySetFromXML does, so the rules' property sets take them.
+        /// </summary>
+        private static void AddPropertySetDefinitions(PropertySetDWGInfo propSetsInfo)
+        {
+            if (propSetsInfo == null)
+                return;
+            Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                using (DictionaryPropertySetDefinitions propDefDict = new DictionaryPropertySetDefinitions(db))
+                {
+                    foreach (PropertySetDwgDefinitionInfo psDef in propSetsInfo.PropSetInfo.Where(p => !propDefDict.Has(p.Name, tr)))
+                    {
+                        using (PropertySetDefinition propertySetDef = new PropertySetDefinition())
+                        {
+                            psDef.AssignDataToPropertySetDefinition(propertySetDef);
+                            propDefDict.AddNewRecord(psDef.Name, propertySetDef);
+                            tr.AddNewlyCreatedDBObject(propertySetDef, true);
+                        }
+                    }
+                }
+                tr.Commit();
+            }
+        }
+
         private static void StampProperties(ObjectId objId, List<SHPAttribute> atts, List<PropertySetInformation> propSetInfo, DataSetObjType objType, ImportFileInfo fileInfo)
         {
             PropertySetTools.SetProperties(objId, atts, propSetInfo, objType, Path.GetFileNameWithoutExtension(fileInfo.FileName));
@@ -281,9 +316,13 @@ namespace AeccSHPImportExportApp.Connections
                     switch (prop.DataType)
                     {
                         case DataType.DataType_Boolean: att.AttributeValue = reader.GetBoolean(prop.Name); break;
+                        case DataType.DataType_Byte: att.AttributeValue = reader.GetByte(prop.Name); break;
                         case DataType.DataType_DateTime: att.AttributeValue = reader.GetDateTime(prop.Name); break;
+                        case DataType.DataType_Int16: att.AttributeValue = reader.GetInt16(prop.Name); break;
                         case DataType.DataType_Int32: att.AttributeValue = reader.GetInt32(prop.Name); break;
                         case DataType.DataType_Int64: att.AttributeValue = reader.GetInt64(prop.Name); break;
+                        case DataType.DataType_Single: att.AttributeValue = reader.GetSingle(prop.Name); break;
+                        case DataType.DataType_Decimal:
                         case DataType.DataType_Double: att.AttributeValue = reader.GetDouble(prop.Name); break;
                         default: att.AttributeValue = reader.GetString(prop.Name); break;
                     }

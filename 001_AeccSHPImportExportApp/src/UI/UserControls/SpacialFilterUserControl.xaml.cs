@@ -34,8 +34,8 @@ namespace AeccSHPImportExportApp.UI.UserControls
                 if (this.comboBoxAlign.SelectedIndex == -1)
                 {
                     this.comboBoxAlign.SelectedIndex = 0;
-                    sets.GeoFilter = GeoFilterType.Buffer;
                 }
+                sets.GeoFilter = GeoFilterType.Buffer;
             }
             else if (this.radioButtonDisplay.IsChecked.Value)
             {
@@ -50,8 +50,9 @@ namespace AeccSHPImportExportApp.UI.UserControls
                 Window window = Window.GetWindow(this);
                 AllSettings sets = this.DataContext as AllSettings;
                 // Prompts for a rectangle and stores its boundary; it reuses the Buffer filter
-                // type with that point list.
+                // type with that point list, and no alignment, so the import keeps the rectangle.
                 sets.BufferPointsList = FilterSettings.GetBoundaryFromRectangle(window);
+                sets.AlignmentName = null;
                 sets.GeoFilter = GeoFilterType.Buffer;
             }
             else if (this.radioButtonAll.IsChecked.Value)
@@ -102,11 +103,14 @@ namespace AeccSHPImportExportApp.UI.UserControls
 
         private void comboBoxAlign_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Changing alignment resets the text to its full station range, shown in that
-            // alignment's format.
+            // Changing alignment resets the stations and their text to its full station range,
+            // shown in that alignment's format.
             AlignmentItem sel = this.comboBoxAlign.SelectedItem as AlignmentItem;
             if (sel != null)
             {
+                AllSettings sets = this.DataContext as AllSettings;
+                sets.StartStation = sel.RawStartStation;
+                sets.EndStation = sel.RawEndStation;
                 this.textBoxStartSta.Text = sel.RawStartStation.GetStationString(sel.ObjId);
                 this.textBoxEndSta.Text = sel.RawEndStation.GetStationString(sel.ObjId);
             }
