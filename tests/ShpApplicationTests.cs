@@ -71,9 +71,10 @@ namespace Tests
             Hover(doc);
             Assert.False(new CursorBadgeUtilities().HasSupplementalCursorImage());
 
-            // Tooltips off leaves the hover to the file links; both off ends it.
+            // Tooltips off leaves the hover to the file links, also in a drawing made active then; both off ends it.
             Commands["PropertySetToolTipsOff"].Invoke(null, null);
-            Hover(doc, 0x100);
+            doc = Drawing.Open(lines);
+            Assert.True(Hover(doc, 0x100));
             Assert.True(new CursorBadgeUtilities().HasSupplementalCursorImage());
             Hover(doc);
             Commands["PropertySetFileLinksOff"].Invoke(null, null);

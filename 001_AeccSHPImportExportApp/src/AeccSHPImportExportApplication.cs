@@ -262,8 +262,8 @@ namespace AeccSHPImportExportApp
         private static void DocumentManager_DocumentToBeDeactivated(object sender, DocumentCollectionEventArgs e)
         {
             // Subscriptions belong to the active document's editor. They are moved off before it
-            // deactivates and re-added in DocumentActivated while tooltips are on.
-            if (_shouldShowToolTipsOn)
+            // deactivates and re-added in DocumentActivated while tooltips or file links are on.
+            if (_shouldShowToolTipsOn || _shouldShowCursorBadge)
             {
                 Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.PointMonitor -= Editor_PointMonitor;
                 Autodesk.Windows.ComponentManager.ToolTipOpened -= new EventHandler(ComponentManager_ToolTipOpened);
@@ -275,9 +275,9 @@ namespace AeccSHPImportExportApp
             if (e.Document != null)
             {
                 UI.SHPImportPaletteSetItem.UpdateInstance(e.Document.Name);
-                // Only the tooltip flag is checked here. If only file links are on, the handlers
-                // are not re-attached to the newly active document.
-                if (_shouldShowToolTipsOn)
+                // The handlers are re-attached to the newly active document while tooltips or
+                // file links are on.
+                if (_shouldShowToolTipsOn || _shouldShowCursorBadge)
                 {
                     Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.PointMonitor += Editor_PointMonitor;
                     Autodesk.Windows.ComponentManager.ToolTipOpened += new EventHandler(ComponentManager_ToolTipOpened);
@@ -399,12 +399,12 @@ namespace AeccSHPImportExportApp
             tr.GetObject(oId, OpenMode.ForRead);
             var xrefGraph = doc.Database.GetHostDwgXrefGraph(true);
             Autodesk.AutoCAD.DatabaseServices.GraphNode rootNode = xrefGraph.RootNode;
-            // Only direct children of the root are searched. The path of the first resolved
-            // external reference is returned whatever object was passed, or "" if none is found.
+            // Only direct children of the root are searched. The path of the resolved external
+            // reference whose database holds the object is returned, or "" if none is found.
             for (int i = 0; i < rootNode.NumOut; i++)
             {
                 XrefGraphNode xrefChild = rootNode.Out(i) as XrefGraphNode;
-                if (xrefChild.XrefStatus == XrefStatus.Resolved)
+                if (xrefChild.XrefStatus == XrefStatus.Resolved && xrefChild.Database == oId.Database)
                 {
                     BlockTableRecord btr = tr.GetObject(xrefChild.BlockTableRecordId, OpenMode.ForRead) as BlockTableRecord;
                     if (btr.IsFromExternalReference == true)

@@ -113,7 +113,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var root = new GraphNode();
             foreach (BlockTableRecord block in ((BlockTable)BlockTableId.Target).Records.Values.Where(b => b.IsFromExternalReference && !b.IsErased))
             {
-                root.Outgoing.Add(new XrefGraphNode(block.ObjectId, block.GetXrefDatabase(false) != null ? XrefStatus.Resolved : XrefStatus.FileNotFound));
+                root.Outgoing.Add(new XrefGraphNode(block.ObjectId, block.GetXrefDatabase(false)));
             }
             return new XrefGraph(root);
         }

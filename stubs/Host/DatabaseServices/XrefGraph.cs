@@ -16,10 +16,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class XrefGraphNode : GraphNode
     {
-        internal XrefGraphNode(ObjectId blockTableRecordId, XrefStatus status) { BlockTableRecordId = blockTableRecordId; XrefStatus = status; }
+        internal XrefGraphNode(ObjectId blockTableRecordId, Database database) { BlockTableRecordId = blockTableRecordId; Database = database; }
 
         public ObjectId BlockTableRecordId { get; }
-        public XrefStatus XrefStatus { get; }
+        /// <summary>The xref's drawing; null when its file is not found.</summary>
+        public Database Database { get; }
+        public XrefStatus XrefStatus => Database != null ? XrefStatus.Resolved : XrefStatus.FileNotFound;
     }
 
     public class XrefGraph
