@@ -127,7 +127,7 @@ namespace AeccSHPImportExportApp.Blocks
             string s = null;
             // With tag "NAME" and prompt "NAME:" this gives "NAME:". With prompt "Enter name:" it
             // gives "NAME Enter name:".
-            if ((AttTag == AttPrompt.Replace(":", "")))
+            if (AttPrompt != null && (AttTag == AttPrompt.Replace(":", "")))
             {
                 s = AttPrompt;
             }
@@ -376,7 +376,7 @@ namespace AeccSHPImportExportApp.Blocks
         {
             get
             {
-                if (m_AttTags == null)
+                if (m_AttTags.Count == 0 & !m_AlreadyGotAtts)
                 {
                     GetAttTags();
                 }
