@@ -312,6 +312,7 @@ namespace AeccSHPImportExportApp.Commands
                     doSameDuplicateAction = neverAgain;
                 }
 
+                shouldSkip = false;
                 switch (DuplicateAction)
                 {
                     case "Skip":
