@@ -391,9 +391,8 @@ namespace AeccSHPImportExportApp.Creators
                                     // The member name must match the dynamic property the query
                                     // objects expose for the point number. Points created as plain
                                     // drawing points carry int.MinValue as their number, which is
-                                    // skipped here. A direct uint cast of a boxed int throws, and
-                                    // that is caught per group setting below.
-                                    if ((uint) pt.PointNumberD94BBC098B1C4F0898A8F6AB63E7ABA3 > 0)
+                                    // skipped here because the number is compared before the cast.
+                                    if (pt.PointNumberD94BBC098B1C4F0898A8F6AB63E7ABA3 > 0)
                                         ptNumbers.Add((uint) pt.PointNumberD94BBC098B1C4F0898A8F6AB63E7ABA3);
                                 }
 
@@ -419,7 +418,7 @@ namespace AeccSHPImportExportApp.Creators
 
                                     foreach (dynamic pt in matches)
                                     {
-                                        if ((uint) pt.PointNumberD94BBC098B1C4F0898A8F6AB63E7ABA3 > 0)
+                                        if (pt.PointNumberD94BBC098B1C4F0898A8F6AB63E7ABA3 > 0)
                                             ptNumbers.Add((uint) pt.PointNumberD94BBC098B1C4F0898A8F6AB63E7ABA3);
                                     }
 
@@ -662,10 +661,10 @@ namespace AeccSHPImportExportApp.Creators
             var acBlkTbl = tr.GetObject(acCurDb.BlockTableId, OpenMode.ForRead) as BlockTable;
             using (var acBlkRef = new BlockReference(ptLocation, blkRecId))
             {
-                // This branch is taken when the definition is not annotative, and it adds the
+                // This branch is taken when the definition is annotative, and it adds the
                 // current scale context. Otherwise the reference is scaled by annoScale.
                 if (acBlkTbl[dynBlkSetting.DynBlockMappingsInfo.BlockName].GetObject(OpenMode.ForRead) is
-                        BlockTableRecord blkDef && blkDef.Annotative == AnnotativeStates.False)
+                        BlockTableRecord blkDef && blkDef.Annotative == AnnotativeStates.True)
                 {
                     var scaleList = acCurDb.ObjectContextManager.GetContextCollection("ACDB_ANNOTATIONSCALES");
                     acBlkRef.AddContext(scaleList.CurrentContext);

@@ -20,7 +20,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum DynamicBlockReferencePropertyUnitsType { NoUnits = 0, Angular = 1, Distance = 2, Area = 3 }
 
-    public enum AnnotativeStates { NotApplicable = 0, False = 1 }
+    public enum AnnotativeStates { NotApplicable = 0, False = 1, True = 2 }
 
     public struct Scale3d
     {
