@@ -22,6 +22,8 @@ namespace AeccSHPImportExportApp.Export
 {
     public class SHPExport
     {
+        // Set by CreateSHP once the shape files have been written completely.
+        private static bool shpCreated;
         /// <summary>
         /// Builds the export objects from the stored ids, then writes the shape files and the
         /// projection file, in that order.
@@ -35,7 +37,10 @@ namespace AeccSHPImportExportApp.Export
             exportInfo.ProcessObjIdsToExportObjs();
             List<QueryObjectProperty> propertyFields = new List<QueryObjectProperty>();
             CreateSHP(exportInfo, isPoint);
-            CreatePRJ(exportInfo);
+            if (shpCreated)
+            {
+                CreatePRJ(exportInfo);
+            }
         }
         /// <summary>
         /// Writes one feature class named after the target file into that file's folder, or into
@@ -43,6 +48,7 @@ namespace AeccSHPImportExportApp.Export
         /// </summary>
         private static void CreateSHP(SHPExportInformation exportInfo, bool isPoint)
         {
+            shpCreated = false;
             FileInfo fileInfo = new FileInfo(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.Document.Name);
             string shpFileName = Path.GetFileNameWithoutExtension(exportInfo.ExportPathAndFile);
             string shpDir = Path.GetDirectoryName(exportInfo.ExportPathAndFile);
@@ -181,6 +187,7 @@ namespace AeccSHPImportExportApp.Export
                     foreach (SHPIExportObject shpObject in exportInfo.ExportObjs)
                     {
                         idCount++;
+                        insertCmd.PropertyValues.Clear();
                         if (isPoint)
                         {
                             //shape point.
@@ -249,10 +256,15 @@ namespace AeccSHPImportExportApp.Export
                                         case "System.DateTime":
                                             insertCmd.PropertyValues.Add(new PropertyValue(currentPropNameFixed, new DataValue((DateTime)objVal)));
                                             break;
+                                        case "System.Single":
+                                        case "System.Decimal":
+                                            insertCmd.PropertyValues.Add(new PropertyValue(currentPropNameFixed, new DecimalValue(Math.Round(Convert.ToDouble(objVal), 8))));
+                                            break;
+                                        case "System.Int16":
                                         case "System.UInt32":
                                         case "System.Int32":
                                         case "System.Int64":
-                                            // Int32, UInt32 and Int64 all fit the Int64 fields
+                                            // Int16, Int32, UInt32 and Int64 all fit the Int64 fields
                                             // declared above.
                                             insertCmd.PropertyValues.Add(new PropertyValue(currentPropNameFixed, new Int64Value(Convert.ToInt64(objVal))));
                                             break;
@@ -277,11 +289,12 @@ namespace AeccSHPImportExportApp.Export
                     }
 
                     connection.Close();
+                    shpCreated = true;
                 }
             }
-            catch (OSGeo.FDO.Common.Exception)
+            catch (OSGeo.FDO.Common.Exception e)
             {
-
+                C3DRUtilities.WriteErrorMessage("CreateSHP", e.Message);
             }
         }
         /// <summary>
