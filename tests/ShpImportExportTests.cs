@@ -292,6 +292,8 @@ namespace Tests
             using (doc.Database.TransactionManager.StartTransaction())
             {
                 var points = Gather(true, new[] { 0x100, 0x101 }, Resources.Point_Name, "Crew");
+                // A second export from the same window gathers the same fields once.
+                points.ProcessObjIdsToExportObjs();
                 Assert.Equal(new[] { 4.0, 5.0, 6.0 }, new[] { points.ExportObjs[1].xCoordinates[0], points.ExportObjs[1].yCoordinates[0], points.ExportObjs[1].zCoordinates[0] });
                 // The crew is written only for the point that carries the property set.
                 Assert.Equal(new[] { "P7", "North" }, points.ExportObjs[0].AttributesToExport.Select(a => a.AttributeValue));

@@ -357,9 +357,10 @@ namespace AeccSHPImportExportApp.Export
 
         public void ProcessObjIdsToExportObjs()
         {
-            // Export objects are rebuilt on each run, but PropertyFieldsDictionary is not cleared,
-            // so a second run adds the same fields again as duplicate entries.
+            // Export objects and PropertyFieldsDictionary are rebuilt on each run, so a second run
+            // starts from the fields checked now.
             ExportObjs = new List<SHPIExportObject>();
+            PropertyFieldsDictionary = new Dictionary<string, List<QueryObjectProperty>>();
 
             GetPropertyFields();
 
