@@ -18,9 +18,8 @@ namespace AeccSHPImportExportApp.Extensions
         {
             foreach (ObjectId id in blkTblR)
             {
-                if (id.GetObject(OpenMode.ForRead) is AttributeDefinition)
+                if (id.GetObject(OpenMode.ForRead) is AttributeDefinition attDef && !attDef.Constant)
                 {
-                    AttributeDefinition attDef = id.GetObject(OpenMode.ForRead) as AttributeDefinition;
                     AttributeReference attRef = new AttributeReference();
                     // SetAttributeFromBlock copies the definition's text settings through the
                     // block transform so the attribute takes on the insert's scale and rotation.
