@@ -108,6 +108,9 @@ namespace Autodesk.AutoCAD.ApplicationServices
             return doc;
         }
 
+        /// <summary>The open document of a drawing; null for a drawing read without one.</summary>
+        public Document GetDocument(Database database) { return _documents.Find(d => d.Database == database); }
+
         public IEnumerator GetEnumerator() { return _documents.GetEnumerator(); }
     }
 

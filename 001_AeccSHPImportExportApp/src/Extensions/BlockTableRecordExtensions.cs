@@ -58,10 +58,15 @@ namespace AeccSHPImportExportApp.Extensions
             if (blkTblRec.IsDynamicBlock)
             {
                 // Dynamic parameters can only be read through a reference, so a temporary
-                // reference at the origin is created and disposed without being added to the
-                // database.
+                // reference at the origin is added to model space inside a transaction that is
+                // never committed, so nothing is kept in the database.
+                using (Application.DocumentManager.GetDocument(blkTblRec.Database)?.LockDocument())
+                using (var tr = blkTblRec.Database.TransactionManager.StartTransaction())
                 using (var tempRef = new BlockReference(new Point3d(0, 0, 0), blkTblRec.ObjectId))
                 {
+                    var space = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(blkTblRec.Database), OpenMode.ForWrite);
+                    space.AppendEntity(tempRef);
+                    tr.AddNewlyCreatedDBObject(tempRef, true);
                     using (var dynProps = tempRef.DynamicBlockReferencePropertyCollection)
                     {
                         foreach (DynamicBlockReferenceProperty prop in dynProps)

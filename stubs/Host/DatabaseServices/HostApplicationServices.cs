@@ -1,5 +1,5 @@
 // Stand-in for the CAD host: Autodesk.AutoCAD.DatabaseServices.HostApplicationServices (the working
-// drawing and the product's registry root).
+// drawing and the product's registry root) and SymbolUtilityServices.
 namespace Autodesk.AutoCAD.DatabaseServices
 {
     public class HostApplicationServices
@@ -10,5 +10,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static Database WorkingDatabase => ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Database;
 
         public string MachineRegistryProductRootKey => @"Software\Host\Product";
+    }
+
+    public static class SymbolUtilityServices
+    {
+        public static ObjectId GetBlockModelSpaceId(Database database) { return database.ModelSpace.ObjectId; }
     }
 }
