@@ -62,6 +62,8 @@ namespace AeccSHPImportExportApp.Extensions
             cellInfo = new DataGridCellInfo(dtaGrid.Items[index], dtaGrid.Columns[colIndx]);
 
             DataGridCell cell = dtaGrid.GetDataGridCellHelper(cellInfo);
+            if (cell == null)
+                return null;
 
             // Only a CheckBox inside the cell is looked for, and the result is null if there is
             // none.
@@ -114,9 +116,9 @@ namespace AeccSHPImportExportApp.Extensions
             if (dtaGrid.GetSelectedRows().Contains(currentRow) == false)
             {
                 dtaGrid.SelectedItems.Clear();
-                // A -1 from a click outside any cell would reach MakeRowCurrent, and its Items[-1]
-                // lookup throws.
-                dtaGrid.MakeRowCurrent(currentRow);
+                // A -1 from a click outside any cell only clears the selection.
+                if (currentRow >= 0)
+                    dtaGrid.MakeRowCurrent(currentRow);
                 return;
             }
             currentRow = -1;
