@@ -119,6 +119,7 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d this[int index] { get => _points[index]; set => _points[index] = value; }
         public int Add(Point3d p) { _points.Add(p); return _points.Count - 1; }
         public bool Contains(Point3d p) { return _points.Contains(p); }
+        public int IndexOf(Point3d p) { return _points.IndexOf(p); }
         public void Clear() { _points.Clear(); }
         public void Dispose() { }
         public IEnumerator<Point3d> GetEnumerator() { return _points.GetEnumerator(); }

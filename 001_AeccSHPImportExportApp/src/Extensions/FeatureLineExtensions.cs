@@ -383,10 +383,10 @@ namespace AeccSHPImportExportApp.Extensions
             {
                 try
                 {
-                    // The parameter is cut down to an int to give the vertex index; for example, a
-                    // parameter of 3.7 sets the elevation of vertex 3.
-                    double param = fl.GetParameterAtPoint(pt);
-                    fl.SetPointElevation((int)param, 0.0);
+                    // The point is located among all points of the feature line to give its index,
+                    // so elevation points between vertices are set as well as the vertices.
+                    Point3dCollection allPts = fl.GetPoints(FeatureLinePointType.AllPoints);
+                    fl.SetPointElevation(allPts.IndexOf(pt), 0.0);
                 }
                 catch (Exception)
                 {
