@@ -20,10 +20,11 @@ namespace AeccSHPImportExportApp.Extensions
             var orderBy = orderByString
                               .Split(',')
                               .Select(s => s.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                              .Where(a => a.Length > 0)
                               .Select(a => new OrderClause<string, bool>(a[0], a[1].Equals("desc", StringComparison.InvariantCultureIgnoreCase)))
                               .ToList();
-            // Split always returns at least one part, so this count is never zero and the early
-            // return is not reached.
+            // Blank parts are skipped, so an empty or blank order string gives no clauses and the
+            // data is returned unsorted.
             if (orderBy.Count == 0)
             {
                 return data;
