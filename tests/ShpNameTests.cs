@@ -21,6 +21,7 @@ namespace Tests
         public void TakenNamesGetTheNextNumber()
         {
             Assert.Equal("Pipe2", "Pipe 3".CheckNameAndIncrement(new List<string> { "Pipe 3", "Pipe1" }));
+            Assert.Equal("Copy (2)", "Copy (1)".CheckNameAndIncrement(new List<string> { "Copy (1)" }));
         }
 
         [Fact]

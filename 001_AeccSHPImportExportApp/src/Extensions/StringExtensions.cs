@@ -324,11 +324,11 @@ namespace AeccSHPImportExportApp.Extensions
                 char newChar = testStr[i - 1];
                 if ((newChar == '(') || (!char.IsNumber(newChar)))
                 {
-                    removedEnd = testStr.Substring(0, (int)i).TrimEnd(null);
-                    existNum = testStr.Substring((int)(i)).ToInt();
+                    removedEnd = testStr.Substring(0, ((newChar == '(') && testStr.EndsWith(")")) ? (int)i - 1 : (int)i).TrimEnd(null);
+                    existNum = testStr.Substring((int)(i)).TrimEnd(')').ToInt();
                     return true;
                 }
-                else if (!char.IsNumber(testStr[i]))
+                else if (!char.IsNumber(testStr[i]) && !((testStr[i] == ')') && (i == testStr.Length - 1)))
                 {
                     return false;
                 }
