@@ -23,12 +23,12 @@ namespace AeccSHPImportExportApp.Jigs
 				   //x = 0.0
 				   if (y > 0.0)
 				   {
-					return Math.PI;
+					return Math.PI / 2;
 				   }
 
 				   if (y < 0.0)
 				   {
-					return -Math.PI;
+					return -Math.PI / 2;
 				   }
 
 				   //x = y = 0
