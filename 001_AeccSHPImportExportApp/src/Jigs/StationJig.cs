@@ -44,7 +44,7 @@ namespace AeccSHPImportExportApp.Jigs
 			// Places the line in the current UCS, which is read fresh from the active editor on
 			// each use.
 			Entity.TransformBy(this.UCS);
-			using (Dimension d = new AlignedDimension())
+			Dimension d = new AlignedDimension();
 			{
 				d.SetDatabaseDefaults();
 				d.TransformBy(this.UCS);
