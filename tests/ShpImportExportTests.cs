@@ -135,10 +135,12 @@ namespace Tests
             var doc = Drawing.Open("LayerTableRecord name=Roads", "FeatureLineStyle name=Edge");
             var file = WriteShapefile("roads.shp",
                 (Factory.CreateLineString(new[] { new CoordinateZ(0, 0, 1), new CoordinateZ(10, 0, 2), new CoordinateZ(10, 10, 3) }), new object[] { "TYPE", "EDGE", "ID", 7 }),
-                (Factory.CreateLineString(new[] { new CoordinateZ(0, 5, 1), new CoordinateZ(8, 5, 1) }), new object[] { "TYPE", "KERB", "ID", 8 }));
+                (Factory.CreateLineString(new[] { new CoordinateZ(0, 5, 1), new CoordinateZ(8, 5, 1) }), new object[] { "TYPE", "KERB", "ID", 8 }),
+                (Factory.CreateLineString(new[] { new CoordinateZ(20, 0, 0), new CoordinateZ(23, 4, 10) }), new object[] { "TYPE", "WALL", "ID", 9 }));
             var lines = new FeatureLineSettings();
             lines.FeatLineSettings.Add(new FeatureLineSetting { Name = "Edges", SHPFileNameFormat = "road*", Query = "(TYPE = 'EDGE')", SiteName = "Site A", StyleName = "Edge", LayerName = "Roads", NameFormat = "E-{ID}" });
             lines.FeatLineSettings.Add(new FeatureLineSetting { Name = "Kerbs", SHPFileNameFormat = "road*", Query = "(TYPE = 'KERB')", LayerName = "Kerbs", IsPolyline = true });
+            lines.FeatLineSettings.Add(new FeatureLineSetting { Name = "Walls", SHPFileNameFormat = "road*", Query = "(TYPE = 'WALL')", LayerName = "Walls", IsPolyline = true, Is3dPolyline = true });
 
             SHPFile imported = Import(doc.Database, file, Settings(null, lines));
             Assert.DoesNotContain(Logger.ErrorLogInformation, e => e.ErrorLocation == "ProcessSHPFile");
@@ -155,9 +157,10 @@ namespace Tests
             Polyline kerb = Assert.Single(All<Polyline>(doc.Database));
             Assert.Equal("Kerbs", kerb.Layer);
             Assert.Equal(8.0, kerb.Length, 6);
-            // The 3D polyline the feature line was made from is erased.
-            Assert.Empty(All<Polyline3d>(doc.Database));
-            Assert.Equal(2.0, imported.FeatureLineCount);
+            // The 3D polyline the feature line was made from is erased; the wall's stays, and its row has its 2D length.
+            Polyline3d wall = Assert.Single(All<Polyline3d>(doc.Database));
+            Assert.Equal(5.0.FormatDistance(), imported.SHPFeatureLines.SHPFeatureLinesCollection.Single(r => r.ObjId == wall.ObjectId).Length2D);
+            Assert.Equal(3.0, imported.FeatureLineCount);
             using (doc.Database.TransactionManager.StartTransaction())
             {
                 Assert.Equal("8", PropertySetTools.GetProperty(kerb, "roads", "ID")?.ToString());

@@ -4,6 +4,7 @@ using AeccSHPImportExportApp.Utilities;
 using AeccSHPImportExportApp.Workers;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.Civil.DatabaseServices;
@@ -502,6 +503,9 @@ namespace AeccSHPImportExportApp.Palette
                         poly.GetElevationParameters(out minElev, out maxElev, out minGrade, out maxGrade);
                         layerName = poly.Layer;
                         len3d = poly.Length;
+                        // The 2D length is the length of the polyline projected onto the Z=0 plane.
+                        Curve projected = poly.GetProjectedCurve(new Plane(Point3d.Origin, Vector3d.ZAxis), Vector3d.ZAxis);
+                        len2D = projected.GetDistanceAtParameter(projected.EndParam);
                         // Area is only taken for closed 3D polylines; open ones keep 0.
                         if (poly.Closed)
                             area = poly.Area;
