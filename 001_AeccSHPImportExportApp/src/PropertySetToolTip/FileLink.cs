@@ -147,7 +147,7 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
                         rootPath += "\\";
                 }
 
-                _url = System.IO.Path.Combine(rootPath,
+                _url = System.IO.Path.Combine(rootPath ?? string.Empty,
                     this.SavedFileAndPath);
             }
 
@@ -188,10 +188,10 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
                 }
                 else
                 {
-                    // If the xref path has no parent folder, Parent is null and the exception is
-                    // not caught here.
+                    // If the xref path has no parent folder, Parent is null and this search is
+                    // skipped.
                     var dir = fileObjectXRef.Directory.Parent;
-                    if (FindFile(ref file, parent, dir.FullName))
+                    if (dir != null && FindFile(ref file, parent, dir.FullName))
                     {
                         this.URL = file;
                         IsValid = true;
@@ -204,7 +204,7 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
                 var fileObject1 = new FileInfo(drawingPath);
                 var dir = fileObject1.Directory.Parent;
 
-                if (FindFile(ref file, parent, dir.FullName))
+                if (dir != null && FindFile(ref file, parent, dir.FullName))
                 {
                     this.URL = file;
                     IsValid = true;
