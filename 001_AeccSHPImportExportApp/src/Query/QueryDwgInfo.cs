@@ -364,9 +364,15 @@ public class QueryDwgInfo : BaseViewModel
 
     private static void AddPropertyToDictionary(IDictionary<string, object> cgPtDict, QueryObjectProperty prop, object objToAdd)
     {
-        // The first value stored for a property name wins; a later query item with the same
-        // property name does not overwrite it.
-        if (cgPtDict.ContainsKey(prop.PropertyName)) { return; }
+        // The first real value stored for a property name wins; a later query item with the same
+        // property name only replaces an empty placeholder value.
+        if (cgPtDict.ContainsKey(prop.PropertyName))
+        {
+            var existing = cgPtDict[prop.PropertyName];
+            if (objToAdd != null && (existing == null || (existing is string s && s.Length == 0)))
+                cgPtDict[prop.PropertyName] = objToAdd;
+            return;
+        }
 
         // String-typed properties get an empty string instead of null, so string comparisons in
         // the dynamic Where clause see a value on objects lacking that property; other types keep
@@ -720,7 +726,7 @@ public class QueryDwgInfo : BaseViewModel
         }
         catch (System.Exception ex)
         {
-            var a = ex.Message;
+            Logger.AddErrorMessage("Export Queries", ex.Message);
         }
     }
 
