@@ -19,6 +19,10 @@ namespace Tests
             Assert.Equal(" ( NAME LIKE \"ab*\" ) Or  (( HEIGHT >= 10 )) And  ( KIND IS NOT NULL  )", string.Concat(rows.Select(r => r.ToString())));
             Assert.Equal(" ( NAME.StartsWith(\"ab\") ) ||  (( HEIGHT >= 10 )) &&  ( KIND IS NOT NULL  )", string.Concat(rows.Select(r => r.ToLinqQueryString())));
             Assert.Equal(" ( NAME LIKE \"ab*\" ) OR  (( HEIGHT >= 10 )) AND  ( NOT KIND NULL  )", string.Concat(rows.Select(r => r.ToSHPQueryString())));
+
+            // A first row whose attribute begins with OR has no link to a row before it.
+            QueryItem order = Assert.Single(QueryItemBase.GetQueryItemsFromString("ORDER_NO = 5", out all));
+            Assert.Equal(("ORDER_NO", Operator.None), (order.AttributeName, order.PreOperator));
         }
 
         [Fact]

@@ -292,17 +292,17 @@ namespace AeccSHPImportExportApp.Query
 
         /// <summary>
         /// Only a leading And/Or, in any case, is treated as the link to the previous row. A text
-        /// starting with a word such as "ORDER" also matches Or.
+        /// starting with a word such as "ORDER" does not match Or.
         /// </summary>
         protected static Operator GetPreOperator(string query)
         {
             if (string.IsNullOrEmpty(query))
                 return Operator.None;
 
-            if (query.ToUpper().StartsWith("AND"))
+            if (Regex.IsMatch(query, @"^AND[\s(]", RegexOptions.IgnoreCase))
                 return Operator.And;
 
-            if (query.ToUpper().StartsWith("OR"))
+            if (Regex.IsMatch(query, @"^OR[\s(]", RegexOptions.IgnoreCase))
                 return Operator.Or;
 
             return Operator.None;
