@@ -70,7 +70,7 @@ namespace AeccSHPImportExportApp.Query
             }
 
             var qOperator = QueryOp == null ? "" : QueryOp.Name;
-            var value = SearchValue;
+            var value = SearchValue ?? "";
             if (!string.IsNullOrEmpty(value))
             {
                 if (value.StartsWith("'"))
