@@ -107,12 +107,11 @@ namespace AeccSHPImportExportApp.Settings
                 return true;
             }
 
-            // Any non-double, for example an int or text, goes through a string conversion; this
-            // still returns true, so a caller cannot tell text that failed to parse from a real
-            // number.
+            // Any non-double, for example an int or text, goes through a string conversion; text
+            // that does not parse as a number returns false.
             string strDouble = value.ToString();
             dblValue = strDouble.ToDouble();
-            return true;
+            return double.TryParse(strDouble, out _);
         }
 
         // Try to get text for Block attribute
@@ -132,7 +131,7 @@ namespace AeccSHPImportExportApp.Settings
             }
 
             // Example: Value "ELEV" with point data {ELEV: 12.5} gives "12.5".
-            if (ptInfo.TryGetValue(Value.ToString(), out var obj))
+            if (ptInfo.TryGetValue(Value.ToString(), out var obj) && obj != null)
             {
                 strValue = obj.ToString();
                 return true;
