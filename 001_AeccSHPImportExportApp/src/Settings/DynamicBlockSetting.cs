@@ -46,6 +46,8 @@ namespace AeccSHPImportExportApp.Settings
             set
             {
                 SetProperty(ref _query, value);
+                _linqQuery = null;
+                _searchNames = null;
             }
         }
 
@@ -75,8 +77,8 @@ namespace AeccSHPImportExportApp.Settings
         public ObservableCollection<DynamicBlockMappings> DwgDynamicBlockMappings { get; set; }
 
         /// <summary>
-        /// Built lazily from Query on first read. Setting Query afterwards does not clear the
-        /// cached value, so it stays what the first read produced.
+        /// Built lazily from Query on first read. Setting Query clears the cached value, so the
+        /// next read rebuilds it from the new query.
         /// </summary>
         [XmlIgnore]
         public string LinqQuery
@@ -437,7 +439,7 @@ namespace AeccSHPImportExportApp.Settings
                         IdMapping idMap = new IdMapping();
                         ObjectIdCollection blkRecIds = new ObjectIdCollection();
                         //Get the block record and add it to the IdMap so we can insert into the current drawing.
-                        ObjectId blkDefId = dwgDatabase.GetBlockTableRecordObjectId(DynBlockMappingsInfo.BlockName);
+                        ObjectId blkDefId = dwgDatabase.GetBlockTableRecordObjectId(dynBlkMappingNew.BlockName);
 
                         //If this block was found in the source drawing.
                         if (!blkDefId.IsNull)
@@ -580,9 +582,9 @@ namespace AeccSHPImportExportApp.Settings
                 _searchNames = new Dictionary<string, Type>();
                 foreach (QueryItem qItem in queryItems)
                 {
-                    // Dictionary.Add throws on a repeated attribute name; the catch then leaves an
-                    // empty dictionary and LinqQuery may hold no text at all.
-                    _searchNames.Add(qItem.AttributeName, qItem.QueryOp.QueryObjectType);
+                    // A repeated attribute name, such as a lower and upper bound, keeps a single
+                    // entry.
+                    _searchNames[qItem.AttributeName] = qItem.QueryOp.QueryObjectType;
                 }
 
                 foreach (QueryItem qItem in queryItems)
