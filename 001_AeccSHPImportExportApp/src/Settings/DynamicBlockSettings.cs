@@ -212,7 +212,7 @@ namespace AeccSHPImportExportApp.Settings
         }
 
         /// <summary>
-        /// Processes selected rows top to bottom; two adjacent selected rows both move down, and a
+        /// Processes selected rows bottom to top; two adjacent selected rows both move down, and a
         /// selected row at the bottom is left in place.
         /// </summary>
         private void OnMoveDown()
@@ -222,7 +222,7 @@ namespace AeccSHPImportExportApp.Settings
                 //Loop through all selected dynamicblocksettings and move them down one place in
                 //the DynBlockSettings
                 foreach (DynamicBlockSetting dynBlockSetting in
-                    DynBlockSettings.Where((DynamicBlockSetting d) => { return d.IsSelected; }).ToList())
+                    DynBlockSettings.Where((DynamicBlockSetting d) => { return d.IsSelected; }).Reverse().ToList())
                 {
                     if (dynBlockSetting.IsSelected)
                     {
