@@ -57,6 +57,13 @@ namespace Tests
             Assert.Empty(settings.GetCogoPointSettingsByFileName("poles.dbf").CogoPointSettings);
             Assert.Equal("Trees", points.PointGroupSettingsString);
             Assert.Equal(" ( KIND == 'OAK' )", points.PointGroupSettings[0].LinqQuery);
+
+            // A rule's query edited after the importer read it filters by the new query.
+            PointSetting trees = points.CogoPointSettings[0];
+            trees.Query = "(KIND = 'OAK')";
+            Assert.Contains("OAK", trees.SHPQuery);
+            trees.Query = "(KIND = 'ASH')";
+            Assert.Contains("ASH", trees.SHPQuery);
         }
 
         /// <summary>A rule's property set that the drawing lacks is listed ticked, so OK in its window keeps it.</summary>

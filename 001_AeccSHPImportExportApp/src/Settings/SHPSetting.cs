@@ -191,6 +191,7 @@ namespace AeccSHPImportExportApp.Settings
             set
             {
                 this._query = value;
+                this._shpQuery = null;
 
                 NotifyPropertyChanged("Query");
             }
@@ -201,8 +202,8 @@ namespace AeccSHPImportExportApp.Settings
         {
             get
             {
-                // The translated query is built once and cached while it is non-empty, so later
-                // changes to Query are not picked up.
+                // The translated query is built once and cached while it is non-empty; setting
+                // Query clears the cache.
                 if (string.IsNullOrEmpty(this._shpQuery))
                 {
                     QueryItemHolder qih = new QueryItemHolder(this.Query, null);
