@@ -99,9 +99,9 @@ namespace AeccSHPImportExportApp.SurveyDatabase
 
       public void SaveCheckBoxSettings()
       {
-         // The storage types here do not all match the per-profile storage used when these values
+         // The storage types here match the per-profile storage used when these values
          // are read in the constructor.
-         CommandSettings.SetValue(SHPImportSurveyDatabaseUseTranslationKey, UseTranslationFile.ToString(), Variable.StorageType.PerDatabase);
+         CommandSettings.SetValue(SHPImportSurveyDatabaseUseTranslationKey, UseTranslationFile.ToString(), Variable.StorageType.PerProfile);
          CommandSettings.SetValue(SHPImportSurveyDatabaseAssignFeatureLinePSKey, AssignFeatureLinePropertySetData.ToString(), Variable.StorageType.PerProfile);
       }
 
