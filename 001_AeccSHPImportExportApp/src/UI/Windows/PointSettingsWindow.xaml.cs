@@ -981,12 +981,13 @@ namespace AeccSHPImportExportApp.UI.Windows
                 int selectedRowIndex = -1;
                 this.dataGridPtSettings.FixRowSelection(e.OriginalSource as DependencyObject, out selectedRowIndex);
                 // After the picker closes, the clicked row's layer is copied to every selected
-                // row. This copy also runs when the picker was cancelled.
+                // row only when it changed, so a cancelled picker leaves the rows as they were.
+                string prevLayerName = data.LayerName;
                 GetLayerName(data);
                 foreach (var item in this.dataGridPtSettings.SelectedItems)
                 {
                     var dataItem = item as PointSetting;
-                    if (dataItem != null)
+                    if (dataItem != null && data.LayerName != prevLayerName)
                     {
                         dataItem.LayerName = data.LayerName;
                     }
