@@ -20,6 +20,7 @@ namespace Autodesk.AutoCAD.Runtime
 
     public enum LispDataType
     {
+        Double = 5001,
         Int16 = 5003,
         Text = 5005
     }

@@ -100,7 +100,7 @@ namespace AeccSHPImportExportApp.Utilities
                     switch (defaultValue.GetType().ToString())
                     {
                         case "System.Double":
-                            subKey.SetValue("PrimaryType", (int)Autodesk.AutoCAD.Runtime.LispDataType.Int16, Microsoft.Win32.RegistryValueKind.DWord);
+                            subKey.SetValue("PrimaryType", (int)Autodesk.AutoCAD.Runtime.LispDataType.Double, Microsoft.Win32.RegistryValueKind.DWord);
                             break;
                         case "System.String":
                             subKey.SetValue("PrimaryType", (int)Autodesk.AutoCAD.Runtime.LispDataType.Text, Microsoft.Win32.RegistryValueKind.String);
