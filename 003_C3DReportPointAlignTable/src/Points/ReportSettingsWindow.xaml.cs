@@ -80,7 +80,7 @@ namespace C3DReportPointAlignTable.Points
 			// Move all highlighted rows down 1
 			DataGrid dg = this.dataGridHeaderInfo;
 			ReportSetting setting = this.DataContext as ReportSetting;
-			foreach (HeaderInformation header in dg.SelectedItems)
+			foreach (HeaderInformation header in dg.SelectedItems.Cast<HeaderInformation>().OrderByDescending(h => setting.HeaderInfo.IndexOf(h)).ToList())
 			{
 				int idx = setting.HeaderInfo.IndexOf(header);
 				if (idx != -1 && idx < setting.HeaderInfo.Count - 1)
