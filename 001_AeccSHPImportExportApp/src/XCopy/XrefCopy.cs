@@ -499,26 +499,26 @@ namespace AeccSHPImportExportApp.XCopy
             Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 
             // Get the cogo point we're copying
-            CogoPoint hostPt = objId.GetObject(OpenMode.ForWrite, false, true) as CogoPoint;
+            CogoPoint sourcePt = objId.GetObject(OpenMode.ForWrite, false, true) as CogoPoint;
 
             // Get the current CivilDocument and add the new point
             CivilDocument civDocHost = CivilApplication.ActiveDocument;
             // A new point gets a fresh point number here; the source number is restored by
             // Renumber below.
-            ObjectId neId = civDocHost.CogoPoints.Add(hostPt.Location, hostPt.RawDescription, true);
+            ObjectId copiedPtId = civDocHost.CogoPoints.Add(sourcePt.Location, sourcePt.RawDescription, true);
 
             // Get the new point and set its properties to match the source
-            CogoPoint xrefPt = neId.GetObject(OpenMode.ForWrite, false, true) as CogoPoint;
-            xrefPt.DescriptionFormat = hostPt.DescriptionFormat;
-            xrefPt.LabelLocation = hostPt.LabelLocation;
-            xrefPt.LabelRotation = hostPt.LabelRotation;
+            CogoPoint copiedPt = copiedPtId.GetObject(OpenMode.ForWrite, false, true) as CogoPoint;
+            copiedPt.DescriptionFormat = sourcePt.DescriptionFormat;
+            copiedPt.LabelLocation = sourcePt.LabelLocation;
+            copiedPt.LabelRotation = sourcePt.LabelRotation;
 
-            if (hostPt.StyleId != ObjectId.Null)
+            if (sourcePt.StyleId != ObjectId.Null)
             {
                 using (Transaction tr = acDoc.TransactionManager.StartTransaction())
                 {
-                    StyleBase pointStyle = tr.GetObject(hostPt.StyleId, OpenMode.ForRead) as StyleBase;
-                    StyleBase pointLabelStyle = tr.GetObject(hostPt.LabelStyleId, OpenMode.ForRead) as StyleBase;
+                    StyleBase pointStyle = tr.GetObject(sourcePt.StyleId, OpenMode.ForRead) as StyleBase;
+                    StyleBase pointLabelStyle = tr.GetObject(sourcePt.LabelStyleId, OpenMode.ForRead) as StyleBase;
                     string styleName = pointStyle.Name;
                     ObjectId flsty = ObjectId.Null;
                     // The styles are exported from the xref file only when one of the two names is
@@ -539,7 +539,7 @@ namespace AeccSHPImportExportApp.XCopy
                         PointStyle pointStyle1 = tr.GetObject(plsty, OpenMode.ForRead) as PointStyle;
                         if (pointStyle1.Name == pointStyle.Name)
                         {
-                            xrefPt.StyleId = plsty;
+                            copiedPt.StyleId = plsty;
                             break;
                         }
 
@@ -551,7 +551,7 @@ namespace AeccSHPImportExportApp.XCopy
                         LabelStyle pointLabelStyle1 = tr.GetObject(plsty, OpenMode.ForRead) as LabelStyle;
                         if (pointLabelStyle1.Name == pointLabelStyle.Name)
                         {
-                            xrefPt.LabelStyleId = plsty;
+                            copiedPt.LabelStyleId = plsty;
                             break;
                         }
 
@@ -559,7 +559,7 @@ namespace AeccSHPImportExportApp.XCopy
                     tr.Commit();
                 }
             }
-            xrefPt.MarkerRotation = hostPt.MarkerRotation;
+            copiedPt.MarkerRotation = sourcePt.MarkerRotation;
             // NOTE: I would have thought this would set the name based on the description key
             //with the exception of the error trap, but it doesn't appear to which necessitates
             // the subsequent call to "Renumber".
@@ -567,29 +567,29 @@ namespace AeccSHPImportExportApp.XCopy
             {
                 // Setting the name can throw, for example when that name is already taken in the
                 // host, so a failure is ignored and the point keeps its generated name.
-                xrefPt.PointName = hostPt.PointName;
+                copiedPt.PointName = sourcePt.PointName;
             }
             catch (Exception ex)
             {
             }
             // Asking for the source number and bumping it to the next free one avoids a clash: if
             // 100 is taken, the point gets the next free number above 100.
-            xrefPt.Renumber(hostPt.PointNumber, PointNumberResolveType.IncrementToAvoidDuplicate);
-            xrefPt.RawDescription = hostPt.RawDescription;
+            copiedPt.Renumber(sourcePt.PointNumber, PointNumberResolveType.IncrementToAvoidDuplicate);
+            copiedPt.RawDescription = sourcePt.RawDescription;
             // Description keys are run again after the raw description is set so key-driven style
             // and layer settings apply in the host.
-            xrefPt.ApplyDescriptionKeys();
-            xrefPt.ScaleXY = hostPt.ScaleXY;
-            xrefPt.ScaleZ = hostPt.ScaleZ;
-            xrefPt.ShowToolTip = hostPt.ShowToolTip;
-            TransferUDPData(civDocHost, xrefPt, hostPt);
-            TransferPropertySetData(xrefPt, hostPt, DataSetObjType.CogoPoint);
-            xrefPt.Color = hostPt.Color;
-            xrefPt.ColorIndex = hostPt.ColorIndex;
-            xrefPt.Linetype = hostPt.Linetype;
-            xrefPt.LinetypeScale = hostPt.LinetypeScale;
-            xrefPt.LineWeight = hostPt.LineWeight;
-            xrefPt.Material = hostPt.Material;
+            copiedPt.ApplyDescriptionKeys();
+            copiedPt.ScaleXY = sourcePt.ScaleXY;
+            copiedPt.ScaleZ = sourcePt.ScaleZ;
+            copiedPt.ShowToolTip = sourcePt.ShowToolTip;
+            TransferUDPData(civDocHost, copiedPt, sourcePt);
+            TransferPropertySetData(copiedPt, sourcePt, DataSetObjType.CogoPoint);
+            copiedPt.Color = sourcePt.Color;
+            copiedPt.ColorIndex = sourcePt.ColorIndex;
+            copiedPt.Linetype = sourcePt.Linetype;
+            copiedPt.LinetypeScale = sourcePt.LinetypeScale;
+            copiedPt.LineWeight = sourcePt.LineWeight;
+            copiedPt.Material = sourcePt.Material;
 
             // The plot style name is copied only in named plot style mode; the setter can throw
             // when the name is missing in the host, which is ignored.
@@ -598,21 +598,21 @@ namespace AeccSHPImportExportApp.XCopy
                 // if PSTYLEMODE is 0 then set the name of the plot style
                 try
                 {
-                    xrefPt.PlotStyleName = hostPt.PlotStyleName;
+                    copiedPt.PlotStyleName = sourcePt.PlotStyleName;
                 }
                 catch (Exception Exc)
                 {
                 }
             }
-            xrefPt.Transparency = hostPt.Transparency;
+            copiedPt.Transparency = sourcePt.Transparency;
 
             // Transfer the layer
-            string layerName = hostPt.Layer.GetXREFLayerNameRoot();
-            dbHost.CheckXREFLayer(layerName, hostPt.LayerId, dbXref);
+            string layerName = sourcePt.Layer.GetXREFLayerNameRoot();
+            dbHost.CheckXREFLayer(layerName, sourcePt.LayerId, dbXref);
             if (dbHost.HasLayer(layerName))
-                xrefPt.Layer = layerName;
+                copiedPt.Layer = layerName;
         }
-        private static void CloneStyle(Database xdb, Handle hn, Handle hn1)
+        private static void CloneStyle(Database xdb, Handle pointStyleHandle, Handle labelStyleHandle)
         {
             Document activeDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database dbHost = activeDoc.Database;
@@ -623,7 +623,7 @@ namespace AeccSHPImportExportApp.XCopy
             {
                 if (doc.Name == xdb.Filename)
                 {
-                    CloneStyleImp(hn, hn1, activeDoc, dbHost, doc.Database);
+                    CloneStyleImp(pointStyleHandle, labelStyleHandle, activeDoc, dbHost, doc.Database);
                     return;
                 }
             }
@@ -643,33 +643,33 @@ namespace AeccSHPImportExportApp.XCopy
                 {
                     return;
                 }
-                CloneStyleImp(hn, hn1, activeDoc, dbHost, xrefDb);
+                CloneStyleImp(pointStyleHandle, labelStyleHandle, activeDoc, dbHost, xrefDb);
             }
         }
-        private static void CloneStyleImp(Handle hn, Handle hn1, Document doc, Database currentDb, Database sourceDb)
+        private static void CloneStyleImp(Handle pointStyleHandle, Handle labelStyleHandle, Document doc, Database currentDb, Database sourceDb)
         {
             using (Transaction tr = sourceDb.TransactionManager.StartTransaction())
             {
                 // Handles are stable between loads of the same drawing, so the handle taken from
                 // the xref copy finds the same style in the other database.
-                ObjectId styId = sourceDb.GetObjectId(false, hn, 0);
+                ObjectId pointStyleId = sourceDb.GetObjectId(false, pointStyleHandle, 0);
 
-                StyleBase styleStel0c = tr.GetObject(styId,
+                StyleBase pointStyle = tr.GetObject(pointStyleId,
                             OpenMode.ForRead) as StyleBase;
-                if (styleStel0c != null)
+                if (pointStyle != null)
                 {
                     // OverwriteUnreferencedStyles replaces a host style of the same name only when
                     // nothing in the host uses it.
-                    styleStel0c.ExportTo(currentDb, StyleConflictResolverType.OverwriteUnreferencedStyles);
+                    pointStyle.ExportTo(currentDb, StyleConflictResolverType.OverwriteUnreferencedStyles);
                 }
                 // A zero handle means no label style to export.
-                if (hn1 != new Handle(0))
+                if (labelStyleHandle != new Handle(0))
                 {
-                    ObjectId styId1 = sourceDb.GetObjectId(false, hn1, 0);
-                    StyleBase styleStel0b = tr.GetObject(styId1, OpenMode.ForRead) as StyleBase;
-                    if (styleStel0b != null)
+                    ObjectId labelStyleId = sourceDb.GetObjectId(false, labelStyleHandle, 0);
+                    StyleBase labelStyle = tr.GetObject(labelStyleId, OpenMode.ForRead) as StyleBase;
+                    if (labelStyle != null)
                     {
-                        styleStel0b.ExportTo(currentDb, StyleConflictResolverType.OverwriteUnreferencedStyles);
+                        labelStyle.ExportTo(currentDb, StyleConflictResolverType.OverwriteUnreferencedStyles);
                     }
                 }
 
@@ -677,8 +677,8 @@ namespace AeccSHPImportExportApp.XCopy
             }
         }
         /// <summary>
-        /// The parameter names are reversed against the call: values are read from the third
-        /// argument (the xref point) and written to the second (the new host point).
+        /// Values are read from the third argument (the xref point) and written to the second (the
+        /// new host point).
         /// </summary>
         private static void TransferUDPData(CivilDocument civDocHost, CogoPoint hostCogoPt, CogoPoint xrefCogoPt)
         {
