@@ -51,7 +51,7 @@ namespace AeccSHPImportExportApp
         private static Autodesk.AutoCAD.GraphicsInterface.ImageBGRA32 _cursorBadgeImg;
         private static bool _shouldShowToolTipsOn = false;
         private static bool _shouldShowCursorBadge = false;
-        private static MyMessageFilter _altKeyfilter;
+        private static MyMessageFilter _ctrlClickFilter;
 
         #endregion
         #region Properties
@@ -327,18 +327,18 @@ namespace AeccSHPImportExportApp
             // The filter sets these flags from raw window messages, and this handler reads them on
             // the next cursor move. Both must be set for a Ctrl+click to open links. Both are
             // cleared afterwards so one click opens links only once.
-            if (_altKeyfilter !=null && _altKeyfilter.UserPressedCtrl == true && _altKeyfilter.UserPressedLeftMouseButton == true)
+            if (_ctrlClickFilter !=null && _ctrlClickFilter.UserPressedCtrl == true && _ctrlClickFilter.UserPressedLeftMouseButton == true)
             {
                 //open file here
                 ShowFileLinks(e);
-                _altKeyfilter.UserPressedCtrl = false;
-                _altKeyfilter.UserPressedLeftMouseButton = false;
+                _ctrlClickFilter.UserPressedCtrl = false;
+                _ctrlClickFilter.UserPressedLeftMouseButton = false;
              }
             // A plain click without Ctrl still sets the mouse flag. It is cleared here so that
             // pressing Ctrl later does not combine with an old click and open links unasked.
-            if (_altKeyfilter != null && _altKeyfilter.UserPressedLeftMouseButton == true)
+            if (_ctrlClickFilter != null && _ctrlClickFilter.UserPressedLeftMouseButton == true)
             {
-                _altKeyfilter.UserPressedLeftMouseButton = false;
+                _ctrlClickFilter.UserPressedLeftMouseButton = false;
             }
 
             // This runs on every hover, whether or not links were just opened, so the tooltip
@@ -358,7 +358,7 @@ namespace AeccSHPImportExportApp
                     var ed = doc.Editor;
                     using (Autodesk.AutoCAD.DatabaseServices.Transaction tr = doc.TransactionManager.StartTransaction())
                     {
-                        ObjectIdCollection objIds = GetObjectIdFromEventArgs1(e);
+                        ObjectIdCollection objIds = GetPickedObjectIds(e);
                         if (objIds != null)
                         {
                             foreach (ObjectId id in objIds)
@@ -436,7 +436,7 @@ namespace AeccSHPImportExportApp
             {
                 return;
             }
-            ObjectIdCollection objIds = GetObjectIdFromEventArgs1(e);
+            ObjectIdCollection objIds = GetPickedObjectIds(e);
             if (objIds == null)
             {
                 RemoveCursorBadge();
@@ -468,7 +468,7 @@ namespace AeccSHPImportExportApp
             }
         }
 
-        private static ObjectIdCollection GetObjectIdFromEventArgs1(PointMonitorEventArgs e)
+        private static ObjectIdCollection GetPickedObjectIds(PointMonitorEventArgs e)
         {
             // A null or empty pick gives null rather than an empty collection, and callers test
             // for null. Ids that are invalid or erased are skipped, so the result can still be
@@ -832,9 +832,9 @@ namespace AeccSHPImportExportApp
 
         private static void RemoveMessageFilter()
         {
-            if (_altKeyfilter != null)
+            if (_ctrlClickFilter != null)
             {
-                System.Windows.Forms.Application.RemoveMessageFilter(_altKeyfilter);
+                System.Windows.Forms.Application.RemoveMessageFilter(_ctrlClickFilter);
             }
         }
 
@@ -876,10 +876,10 @@ namespace AeccSHPImportExportApp
         {
             _shouldShowCursorBadge = true;
             // Only one message filter is ever registered. Turning links on again reuses it.
-            if (_altKeyfilter == null)
+            if (_ctrlClickFilter == null)
             {
-                _altKeyfilter = new MyMessageFilter();
-                System.Windows.Forms.Application.AddMessageFilter(_altKeyfilter);
+                _ctrlClickFilter = new MyMessageFilter();
+                System.Windows.Forms.Application.AddMessageFilter(_ctrlClickFilter);
             }
             if (!_shouldShowToolTipsOn)
             {
@@ -895,7 +895,7 @@ namespace AeccSHPImportExportApp
             // The field is nulled after the filter is removed, so the next PropertySetFileLinksOn
             // registers a fresh filter. Editor_PointMonitor also sees null and skips link
             // handling.
-            _altKeyfilter=null;
+            _ctrlClickFilter=null;
             if (!_shouldShowToolTipsOn)
             {  //dont do anything if the previous function handled it and turned off ctrl
                 var ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
