@@ -31,7 +31,7 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
         /// Upper-case list of extensions that mark an attribute value as a file reference; callers
         /// must upper-case the value before matching.
         /// </summary>
-        public static readonly string[] ImageExtensions = new string[]
+        public static readonly string[] FileReferenceExtensions = new string[]
         {
             ".ADF", ".ASC", ".BIL", ".BIP", ".BMP", ".BSQ", ".CAL", ".CALS", ".CATD",
             ".CG4", ".CSV", ".DDF", ".DDS", ".DEM", ".DGN", ".DIB", ".DOC", ".DOCM",
@@ -356,7 +356,7 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
         /// </summary>
         public static bool HasReference(string f)
         {
-            return ImageExtensions.Any(x => f.EndsWith(x));
+            return FileReferenceExtensions.Any(x => f.EndsWith(x));
         }
 
         private void OnGoToUrl()

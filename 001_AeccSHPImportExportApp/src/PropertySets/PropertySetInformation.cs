@@ -380,10 +380,10 @@ namespace AeccSHPImportExportApp.PropertySets
 
         public override int GetHashCode()
         {
-            const int a = 27;
+            const int seed = 27;
             const int multiplier = 7;
 
-            int hash = a;
+            int hash = seed;
 
             // The hash may overflow; unchecked lets it wrap instead of throwing, e.g. 27*7 = 189
             // before the name hash is added.

@@ -513,10 +513,10 @@ namespace AeccSHPImportExportApp.PropertySets
         }
 
         /// <summary>
-        /// Writes the text value v3 to property v2 of the first attached set named propertySetName.
+        /// Writes the text value to property propertyName of the first attached set named propertySetName.
         /// No type conversion is done, and the value is written as given.
         /// </summary>
-        public static void SetProperty(ObjectId oId, string propertySetName, string v2, string v3)
+        public static void SetProperty(ObjectId oId, string propertySetName, string propertyName, string value)
         {
             Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = doc.Database;
@@ -529,8 +529,8 @@ namespace AeccSHPImportExportApp.PropertySets
                     PropertySet ps = trans.GetObject(psId, OpenMode.ForWrite) as PropertySet;
                     if (ps.PropertySetDefinitionName == propertySetName)
                     {
-                        int pid = ps.PropertyNameToId(v2);
-                        ps.SetAt(pid, v3);
+                        int pid = ps.PropertyNameToId(propertyName);
+                        ps.SetAt(pid, value);
                         break;
                     }
                 }
