@@ -249,7 +249,7 @@ namespace AeccSHPImportExportApp.Extensions
             //----- second add the middle params
             while (dist < endDist)
             {
-                double param = fLine.GetParameterAtDistanceBugFix(dist);
+                double param = fLine.GetParameterAtDistanceViaPoint(dist);
                 if (!paramDict.Keys.Contains(param))
                 {
                     Point3d pt = fLine.GetPointAtDist(dist);
@@ -265,7 +265,7 @@ namespace AeccSHPImportExportApp.Extensions
             }
         }
 
-        public static double GetParameterAtDistanceBugFix(this Curve oCurve, double dist)
+        public static double GetParameterAtDistanceViaPoint(this Curve oCurve, double dist)
         {
             double parameter = double.NaN;
             // A distance of zero returns parameter 0 directly, without going through a point
