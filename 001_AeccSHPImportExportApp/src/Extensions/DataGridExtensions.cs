@@ -67,8 +67,7 @@ namespace AeccSHPImportExportApp.Extensions
 
             // Only a CheckBox inside the cell is looked for, and the result is null if there is
             // none.
-            DependencyObject chkBox = dtaGrid.FindVisualChildHelper<CheckBox>(cell);
-            return chkBox;
+            return dtaGrid.FindVisualChildHelper<CheckBox>(cell);
         }
 
         public static List<int> GetSelectedRows(this DataGrid dtaGrid)

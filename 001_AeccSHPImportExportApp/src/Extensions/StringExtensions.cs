@@ -319,13 +319,13 @@ namespace AeccSHPImportExportApp.Extensions
                 return false;
             }
             useParentheses = testStr.Contains(")");
-            for (int i = ((int)((long)(testStr.Count()) - 1L)); (i >= 1); i = ((int)((long)(i) - 1L)))
+            for (int i = testStr.Length - 1; i >= 1; i--)
             {
                 char newChar = testStr[i - 1];
                 if ((newChar == '(') || (!char.IsNumber(newChar)))
                 {
-                    removedEnd = testStr.Substring(0, ((newChar == '(') && testStr.EndsWith(")")) ? (int)i - 1 : (int)i).TrimEnd(null);
-                    existNum = testStr.Substring((int)(i)).TrimEnd(')').ToInt();
+                    removedEnd = testStr.Substring(0, ((newChar == '(') && testStr.EndsWith(")")) ? i - 1 : i).TrimEnd(null);
+                    existNum = testStr.Substring(i).TrimEnd(')').ToInt();
                     return true;
                 }
                 else if (!char.IsNumber(testStr[i]) && !((testStr[i] == ')') && (i == testStr.Length - 1)))

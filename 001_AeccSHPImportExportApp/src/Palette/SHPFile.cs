@@ -459,8 +459,7 @@ namespace AeccSHPImportExportApp.Palette
         {
             get
             {
-                var flObjIds = SHPFeatureLines.GetAllObjectIds();
-                return flObjIds;
+                return SHPFeatureLines.GetAllObjectIds();
             }
         }
 

@@ -518,7 +518,7 @@ namespace AeccSHPImportExportApp.Settings
             {
                 return false;
             }
-            return DwgSettings.Alignments.Count > 0 ? true : false;
+            return DwgSettings.Alignments.Count > 0;
         }
         /// <summary>
         /// Adds an empty query for each chosen file that has none yet. Existing queries keep their
