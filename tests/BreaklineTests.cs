@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Part 002: the crossings of a surface's breaklines (J15), their filter, markers and pan.</summary>
+    /// <summary>Part 002: the crossings of a surface's breaklines, their filter, markers and pan.</summary>
     public class BreaklineTests
     {
         /// <summary>

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Part 003: the point/alignment table (J16), its refresh (J17) and report settings (J18).</summary>
+    /// <summary>Part 003: the point/alignment table, its refresh and report settings.</summary>
     public class PointAlignTableTests
     {
         private static readonly string Station1 = HeaderInformation.Align1PropPrefix + "Station";
