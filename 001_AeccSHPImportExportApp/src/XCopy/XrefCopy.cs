@@ -71,7 +71,7 @@ namespace AeccSHPImportExportApp.XCopy
             string layerName = "";
 
             Entity entity = null;
-            Entity entity1 = null;
+            Entity sourceEntity = null;
 
             try
             {
@@ -104,9 +104,9 @@ namespace AeccSHPImportExportApp.XCopy
                             objId = obj.OwnerId;
                             obj = tr.GetObject(objId, OpenMode.ForRead);
                         }
-                        entity1 = obj as Entity;
-                        if (entity1 == null) return;
-                        LayerTableRecord ltr = tr.GetObject(entity1.LayerId, OpenMode.ForRead) as LayerTableRecord;
+                        sourceEntity = obj as Entity;
+                        if (sourceEntity == null) return;
+                        LayerTableRecord ltr = tr.GetObject(sourceEntity.LayerId, OpenMode.ForRead) as LayerTableRecord;
                         layerName = ltr.Name.GetXREFLayerNameRoot();
                         // Only POINT, LWPOLYLINE and POLYLINE (3D) are rebuilt; any other class,
                         // such as a 2D polyline reached through a Vertex2d, ends with a message
@@ -114,10 +114,10 @@ namespace AeccSHPImportExportApp.XCopy
                         switch (objId.ObjectClass.DxfName)
                         {
                             case "POINT":
-                                entity = new DBPoint(((DBPoint)entity1).Position);
+                                entity = new DBPoint(((DBPoint)sourceEntity).Position);
                                 break;
                             case "LWPOLYLINE":
-                                Polyline poly = ((Polyline)entity1);
+                                Polyline poly = ((Polyline)sourceEntity);
                                 // Vertices are copied one by one with bulge and widths so arcs and
                                 // widths survive; the constructor argument only sets the capacity.
                                 Polyline newPoly = new Polyline(poly.NumberOfVertices);
@@ -128,7 +128,7 @@ namespace AeccSHPImportExportApp.XCopy
                                 entity = newPoly;
                                 break;
                             case "POLYLINE":
-                                Polyline3d pol = ((Polyline3d)entity1);
+                                Polyline3d pol = ((Polyline3d)sourceEntity);
                                 Point3dCollection pcol = new Point3dCollection();
                                 foreach (ObjectId vId in pol)
                                 {
@@ -172,11 +172,11 @@ namespace AeccSHPImportExportApp.XCopy
                             // polyline as a FeatureLine type.
                             if (objId.ObjectClass == RXObject.GetClass(typeof(DBPoint)))
                             {
-                                TransferPropertySetData(entity, entity1, DataSetObjType.CogoPoint);
+                                TransferPropertySetData(entity, sourceEntity, DataSetObjType.CogoPoint);
                             }
                             else
                             {
-                                TransferPropertySetData(entity, entity1, DataSetObjType.FeatureLine);
+                                TransferPropertySetData(entity, sourceEntity, DataSetObjType.FeatureLine);
                             }
                             tr0.Commit();
                         }
@@ -295,21 +295,21 @@ namespace AeccSHPImportExportApp.XCopy
                 // The temporary curve is erased once the feature line exists, leaving only the
                 // feature line in the host.
                 entity.Erase();
-                FeatureLine fline1 = newFLine.GetObject(OpenMode.ForWrite, false, true) as FeatureLine;
-                fline1.Description = fLine.Description;
-                fline1.Color = fLine.Color;
-                fline1.ColorIndex = fLine.ColorIndex;
-                fline1.Linetype = fLine.Linetype;
-                fline1.LinetypeScale = fLine.LinetypeScale;
-                fline1.LineWeight = fLine.LineWeight;
-                fline1.Material = fLine.Material;
+                FeatureLine copiedFLine = newFLine.GetObject(OpenMode.ForWrite, false, true) as FeatureLine;
+                copiedFLine.Description = fLine.Description;
+                copiedFLine.Color = fLine.Color;
+                copiedFLine.ColorIndex = fLine.ColorIndex;
+                copiedFLine.Linetype = fLine.Linetype;
+                copiedFLine.LinetypeScale = fLine.LinetypeScale;
+                copiedFLine.LineWeight = fLine.LineWeight;
+                copiedFLine.Material = fLine.Material;
                 //
                 if (Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("PSTYLEMODE").ToString().Equals("1"))
                 {
                     // if PSTYLEMODE is 1 then set the name of the plot style
                     try
                     {
-                        fline1.PlotStyleName = fLine.PlotStyleName;
+                        copiedFLine.PlotStyleName = fLine.PlotStyleName;
                     }
                     catch (Exception Exc)
                     {
@@ -466,7 +466,7 @@ namespace AeccSHPImportExportApp.XCopy
                         ObjectId flId = civDocHost.Styles.FeatureLineStyles[styleName];
                         if (flId != ObjectId.Null)
                         {
-                            fline1.StyleId = flId;
+                            copiedFLine.StyleId = flId;
                         }
                         trs.Commit();
                     }
@@ -484,13 +484,13 @@ namespace AeccSHPImportExportApp.XCopy
                     dbHost.CheckXREFLayer(fllayerName, fLine.LayerId, dbXref);
                     LayerTable ltf = (LayerTable)tr.GetObject(dbHost.LayerTableId, OpenMode.ForRead);
                     if (dbHost.HasLayer(fllayerName))
-                        fline1.LayerId = ltf[fllayerName];
+                        copiedFLine.LayerId = ltf[fllayerName];
                     //
                     tr.Commit();
                 }
 
                 //Transfer Property Sets    
-                TransferPropertySetData(fline1, fLine, DataSetObjType.FeatureLine);
+                TransferPropertySetData(copiedFLine, fLine, DataSetObjType.FeatureLine);
                 otr.Commit();
             }
         }
