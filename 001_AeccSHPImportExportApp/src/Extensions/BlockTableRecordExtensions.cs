@@ -71,9 +71,9 @@ namespace AeccSHPImportExportApp.Extensions
                     {
                         foreach (DynamicBlockReferenceProperty prop in dynProps)
                         {
-                            // Properties with type code 12 are left out of the list offered for
-                            // mapping.
-                            if (prop.PropertyTypeCode != 12)
+                            // Properties with type code 12 (three reals, a point) are left out of
+                            // the list offered for mapping.
+                            if (prop.PropertyTypeCode != (short)DwgDataType.kDwg3Real)
                             {
                                 // The raw type code is cast straight to DwgDataType, so the two
                                 // must share the same numbering.
