@@ -138,7 +138,7 @@ namespace C3DReportPointAlignTable.Points
                     }
 
                     //get all the tbl ids.
-                    NODHelper.WriteObjectIdCollection(nod, tr, "PointAlignReportTableObjIdsKey", m_dict.Keys.ToList().ToObjectIdCollection());
+                    NODHelper.WriteObjectIdCollection(nod, tr, Defaults.kPointAlignReportTableObjIdsKey, m_dict.Keys.ToList().ToObjectIdCollection());
                     
                     //Need to save if your transaction saved the database.
                     tr.Commit();
@@ -166,7 +166,7 @@ namespace C3DReportPointAlignTable.Points
                 }
 
                 //get all the table ids.
-                ObjectIdCollection tblObjIds = NODHelper.ReadObjectIdCollection(nod, tr, "PointAlignReportTableObjIdsKey");
+                ObjectIdCollection tblObjIds = NODHelper.ReadObjectIdCollection(nod, tr, Defaults.kPointAlignReportTableObjIdsKey);
 
                 // Each table is read in its own try block, so one that is erased or lacks its
                 // extension dictionary is skipped without stopping the rest.
@@ -177,7 +177,7 @@ namespace C3DReportPointAlignTable.Points
                         var tble = tbleObjId.GetObject(OpenMode.ForRead) as Entity;
                         var tbleDict = tble.GetApplicationExtensionDictionary(tr);
                         //Get the objIds that are tied to this table.
-                        ObjectIdCollection watchObjIds = NODHelper.ReadObjectIdCollection(tbleDict, tr, "PointAlignReportTableLinkedObjIdsKey");
+                        ObjectIdCollection watchObjIds = NODHelper.ReadObjectIdCollection(tbleDict, tr, Defaults.kPointAlignReportTableLinkedObjIdsKey);
 
                         AddValidatedLinks(db, tbleObjId, watchObjIds);
                     }
