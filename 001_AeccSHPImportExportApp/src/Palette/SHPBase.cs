@@ -402,7 +402,7 @@ namespace AeccSHPImportExportApp.Palette
                         // locked layer.
                         DBObject featureLine = ObjId.GetObject(OpenMode.ForWrite, false, true);
                         //Update the property set using Api calls
-                        PropertySetTools.SetValuesFromPropertySetByName("ShapeFileInformation", "ImportEventName",
+                        PropertySetTools.SetValuesFromPropertySetByName(PropertySetTools.ShapeFileInformationPropertySetName, PropertySetTools.ImportEventNamePropertyName,
                             featureLine, newName, Autodesk.Aec.PropertyData.DataType.Text);
                         ImportEventName = newName;
                     }

@@ -1,4 +1,5 @@
 using AeccSHPImportExportApp.Extensions;
+using AeccSHPImportExportApp.PropertySets;
 using AeccSHPImportExportApp.Settings;
 using AeccSHPImportExportApp.Utilities;
 using Autodesk.AutoCAD.ApplicationServices.Core;
@@ -65,11 +66,11 @@ namespace AeccSHPImportExportApp.PropertySetToolTip
             ShpPath = "";
             foreach (var s in propSetInfo)
             {
-                if (s.Key == "ShapeFileInformation")
+                if (s.Key == PropertySetTools.ShapeFileInformationPropertySetName)
                 {
                     foreach (var att in s.Value)
                     {
-                        if (att.AttributeName == "SHPFilePath")
+                        if (att.AttributeName == PropertySetTools.SHPFilePathPropertyName)
                         {
                             ShpPath = att.AttributeValue.ToString();
                             break;
