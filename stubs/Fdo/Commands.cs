@@ -149,8 +149,8 @@ namespace OSGeo.FDO.Commands.Feature
     }
 
     /// <summary>
-    /// Adds one feature from the property values (the geometry as FGF); the values are used up by
-    /// the insert. The features are written when the connection closes.
+    /// Adds one feature from the property values (the geometry as FGF). The features are written
+    /// when the connection closes.
     /// </summary>
     internal class InsertCommand : IInsert
     {
@@ -171,7 +171,6 @@ namespace OSGeo.FDO.Commands.Feature
                 if (value.Value is GeometryValue) feature.Geometry = ShpStore.FromFgf((byte[])value.Value.Value);
                 else feature.Values[value.Name] = value.Value.Value;
             }
-            PropertyValues.Clear();
             _connection.AddInserted(_className, feature);
         }
     }
