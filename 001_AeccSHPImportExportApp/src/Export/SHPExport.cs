@@ -22,8 +22,6 @@ namespace AeccSHPImportExportApp.Export
 {
     public class SHPExport
     {
-        // Set by CreateSHP once the shape files have been written completely.
-        private static bool shpCreated;
         /// <summary>
         /// Builds the export objects from the stored ids, then writes the shape files and the
         /// projection file, in that order.
@@ -36,19 +34,18 @@ namespace AeccSHPImportExportApp.Export
             }
             exportInfo.ProcessObjIdsToExportObjs();
             List<QueryObjectProperty> propertyFields = new List<QueryObjectProperty>();
-            CreateSHP(exportInfo, isPoint);
-            if (shpCreated)
+            if (CreateSHP(exportInfo, isPoint))
             {
                 CreatePRJ(exportInfo);
             }
         }
         /// <summary>
         /// Writes one feature class named after the target file into that file's folder, or into
-        /// the active drawing's folder when the path has none. Needs an active document.
+        /// the active drawing's folder when the path has none. Needs an active document. False when
+        /// the user keeps an existing file or the provider fails.
         /// </summary>
-        private static void CreateSHP(SHPExportInformation exportInfo, bool isPoint)
+        private static bool CreateSHP(SHPExportInformation exportInfo, bool isPoint)
         {
-            shpCreated = false;
             FileInfo fileInfo = new FileInfo(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.Document.Name);
             string shpFileName = Path.GetFileNameWithoutExtension(exportInfo.ExportPathAndFile);
             string shpDir = Path.GetDirectoryName(exportInfo.ExportPathAndFile);
@@ -72,7 +69,7 @@ namespace AeccSHPImportExportApp.Export
                     }
                     else
                     {
-                        return;
+                        return false;
                     }
                 }
                 
@@ -289,12 +286,13 @@ namespace AeccSHPImportExportApp.Export
                     }
 
                     connection.Close();
-                    shpCreated = true;
                 }
+                return true;
             }
             catch (OSGeo.FDO.Common.Exception e)
             {
                 C3DRUtilities.WriteErrorMessage("CreateSHP", e.Message);
+                return false;
             }
         }
         /// <summary>
