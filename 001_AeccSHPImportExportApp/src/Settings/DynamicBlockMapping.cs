@@ -109,9 +109,7 @@ namespace AeccSHPImportExportApp.Settings
 
             // Any non-double, for example an int or text, goes through a string conversion; text
             // that does not parse as a number returns false.
-            string strDouble = value.ToString();
-            dblValue = strDouble.ToDouble();
-            return double.TryParse(strDouble, out _);
+            return double.TryParse(value.ToString(), out dblValue);
         }
 
         // Try to get text for Block attribute
