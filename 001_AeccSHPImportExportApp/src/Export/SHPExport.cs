@@ -55,14 +55,14 @@ namespace AeccSHPImportExportApp.Export
             }
             try
             {
-                // Overwriting deletes every file named shpFileName.* in the folder, not only the
-                // .shp; declining returns before anything is written.
+                // Overwriting deletes the files of the shapefile set named shpFileName, and no other
+                // file of that base name; declining returns before anything is written.
                 if (File.Exists(shpDir + @"\" + shpFileName + ".shp"))
                 {
                     if (MessageBox.Show(string.Format(Properties.Resources._0shp_exists_Overwrite, shpFileName), Properties.Resources.Shape_File_Exists, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
                         DirectoryInfo removeDir = new DirectoryInfo(shpDir);
-                        foreach (FileInfo tmpFile in removeDir.EnumerateFiles(shpFileName + ".*"))
+                        foreach (FileInfo tmpFile in removeDir.EnumerateFiles(shpFileName + ".*").Where(f => new[] { ".shp", ".shx", ".dbf", ".prj", ".cpg", ".idx" }.Contains(f.Extension.ToLowerInvariant())))
                         {
                             tmpFile.Delete();
                         }
