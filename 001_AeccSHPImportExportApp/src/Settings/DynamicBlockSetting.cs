@@ -244,9 +244,9 @@ namespace AeccSHPImportExportApp.Settings
             {
                 DwgDynamicBlockMappings = new ObservableCollection<DynamicBlockMappings>(
                     DwgDynamicBlockMappings.Select((DynamicBlockMappings b) => { return b; }).OrderBy((DynamicBlockMappings x) => { return x.BlockName; }));
-                // Selects the first block alphabetically when nothing was saved. Throws if the
-                // drawing has no block references; callers catch and log it.
-                DynBlockMappingsInfo = DwgDynamicBlockMappings[0];
+                // Selects the first block alphabetically when nothing was saved, and none when the
+                // drawing has no block references.
+                DynBlockMappingsInfo = DwgDynamicBlockMappings.FirstOrDefault();
             }
         }
 

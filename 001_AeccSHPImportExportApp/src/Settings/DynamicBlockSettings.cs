@@ -50,8 +50,7 @@ namespace AeccSHPImportExportApp.Settings
         {
             try
             {
-                // Each new row reads the block references from DwgSettings, so a drawing with no
-                // blocks makes this fail and only logs the error.
+                // Each new row reads the block references from DwgSettings.
                 DynamicBlockSetting dynBlockSetting = new DynamicBlockSetting(this, DwgSettings);
                 DynBlockSettings.Add(dynBlockSetting);
             }
