@@ -23,6 +23,10 @@ namespace Tests
             // A first row whose attribute begins with OR has no link to a row before it.
             QueryItem order = Assert.Single(QueryItemBase.GetQueryItemsFromString("ORDER_NO = 5", out all));
             Assert.Equal(("ORDER_NO", Operator.None), (order.AttributeName, order.PreOperator));
+
+            // An IN row without brackets of its own ends at its value list's bracket.
+            rows = QueryItemBase.GetQueryItemsFromString("KIND IN ('OAK','ASH') OR (HEIGHT > 3)", out all);
+            Assert.Equal(new[] { "KIND|IN|('OAK','ASH')|None", "HEIGHT|>|3|OneParen" }, rows.Select(r => string.Join("|", r.AttributeName, r.QueryOp.Name, r.SearchValue, r.ParenthesisRight)));
         }
 
         [Fact]

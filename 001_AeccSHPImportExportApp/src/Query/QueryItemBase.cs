@@ -384,9 +384,10 @@ namespace AeccSHPImportExportApp.Query
             // that far into the shortened string.
             var parenPos = query.IndexOf(')', startLocation);
             // A '(' before the first ')' belongs to a bracket inside the value, e.g. IN (a,b), so
-            // the next ')' is taken as the row's closing bracket.
+            // the next ')' is taken as the row's closing bracket; a row without an opening
+            // bracket ends just after the value's ')' instead.
             if (parenPos > -1 && query.Substring(0, parenPos).Contains('('))
-                parenPos = query.IndexOf(')', parenPos + 1);
+                parenPos = queryItem.ParenthesisLeft == Parenthesis.None ? parenPos + 1 : query.IndexOf(')', parenPos + 1);
 
             string subQuery = ""; // Main query word
             if (parenPos > -1)
