@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using AeccSHPImportExportApp.Query;
 using Xunit;
@@ -48,10 +49,18 @@ namespace Tests
             {
                 row.IsSelected = true;
             }
+            var changed = new List<string>();
+            holder.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
             holder.DeleteRow.Execute(null);
 
             Assert.Empty(holder.Queries);
             Assert.Equal("*", holder.Query);
+            Assert.Contains("Query", changed);
+
+            // Empty text after select-all selects nothing.
+            holder.Query = "";
+            Assert.False(holder.UseAll);
+            Assert.Equal("", holder.Query);
         }
     }
 }

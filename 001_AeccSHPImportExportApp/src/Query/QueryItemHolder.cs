@@ -99,6 +99,7 @@ namespace AeccSHPImportExportApp.Query
                 // Removing every row falls back to selecting all.
                 if (Queries.Count == 0)
                     UseAll = true;
+                UpdateQueryEvent();
             }
             catch (Exception ex)
             {
@@ -117,7 +118,7 @@ namespace AeccSHPImportExportApp.Query
             // empty text.
             if (string.IsNullOrEmpty(query))
             {
-                UseAll = false;
+                UseAll = useSelectAll = false;
                 Queries = new ObservableCollection<QueryItem>();
                 return;
             }
