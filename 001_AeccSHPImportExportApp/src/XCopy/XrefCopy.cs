@@ -125,6 +125,7 @@ namespace AeccSHPImportExportApp.XCopy
                                 {
                                     newPoly.AddVertexAt(i, poly.GetPoint2dAt(i), poly.GetBulgeAt(i), poly.GetStartWidthAt(i), poly.GetEndWidthAt(i));
                                 }
+                                newPoly.Closed = poly.Closed;
                                 entity = newPoly;
                                 break;
                             case "POLYLINE":
