@@ -407,7 +407,8 @@ namespace AeccSHPImportExportApp.XCopy
                                                         break;
                                                     }
                                                 }
-                                                lst.UpgradeOpen();
+                                                if (!lst.IsWriteEnabled)
+                                                    lst.UpgradeOpen();
                                                 lst.Add(ltr1);
                                                 // Description and transparency are set after Add
                                                 // because these properties need the record to belong
@@ -434,7 +435,8 @@ namespace AeccSHPImportExportApp.XCopy
                                                 {
                                                     LinetypeTableRecord ltr1 = ltr0.Clone() as LinetypeTableRecord;
                                                     ltr1.Name = linetypeNames[i];
-                                                    ltt.UpgradeOpen();
+                                                    if (!ltt.IsWriteEnabled)
+                                                        ltt.UpgradeOpen();
                                                     ltt.Add(ltr1);
                                                     trx.AddNewlyCreatedDBObject(ltr1, true);
                                                     break;
