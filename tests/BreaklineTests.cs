@@ -68,9 +68,12 @@ namespace Tests
             Assert.Equal(new[] { 60.0, 40.0, 20.0, 20.0 }, new[] { View().CenterPoint.X, View().CenterPoint.Y, View().Width, View().Height });
 
             mainVM.CrossingDatas[0].IsSelected = false;
+            mainVM.CrossingDatas[1].IsSelected = true;
             Assert.Equal(before + 1, shown.Count);
             mainVM.PanToSelection.Execute(null);
             Assert.Equal(new[] { 70.0, 30.0, 20.0 }, new[] { View().CenterPoint.X, View().CenterPoint.Y, View().Width });
+            mainVM.CrossingDatas[1].IsSelected = false;
+            Assert.Equal(before, shown.Count);
         }
     }
 }

@@ -55,11 +55,10 @@ namespace C3DReportBreakline.Models
             get { return _isSelected; }
             set
             {
-                // Runs on every set, even when the value does not change, so setting true twice
-                // adds a second circle.
-                if (value)
+                // A crossing selected again keeps its one circle.
+                if (value && !_isSelected)
                     AddMarker();
-                else
+                else if (!value)
                     RemoveMarker();
 
                 SetProperty(ref _isSelected, value); 
