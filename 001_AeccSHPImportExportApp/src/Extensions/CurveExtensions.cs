@@ -39,7 +39,7 @@ namespace AeccSHPImportExportApp.Extensions
                     // disposed as soon as the points have been taken.
                     using (Polyline newPolyline = new Polyline())
                     {
-                        newPolyline.ConvertFrom(pline2d, true);
+                        newPolyline.ConvertFrom(pline2d, false);
                         ProcessPolyline(newPolyline, exportInfo, xCoordList, yCoordList, zCoordList);
                     }
 
