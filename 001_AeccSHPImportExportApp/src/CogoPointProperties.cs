@@ -83,13 +83,11 @@ public class CogoPointProperties
     public void ApplyPropertiesToPoint(CogoPoint cogoPt, List<string> existingPointNames )
     {
         CivilDocument d = CivilApplication.ActiveDocument;
-        // The key code is assigned first and then overwritten by RawDescription before
-        // ApplyDescriptionKeys runs, so the keys are matched against RawDescription.
+        // The key code is assigned first, so ApplyDescriptionKeys matches the chosen key.
         if(UseDescriptionKey && RawDescriptionKeyValue != null)
         {
             cogoPt.RawDescription = RawDescriptionKeyValue;
 
-            cogoPt.RawDescription = RawDescription ;
             cogoPt.ApplyDescriptionKeys();
         }
         // A non-empty RawDescription always wins, even after description keys were applied above.
