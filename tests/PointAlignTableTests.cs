@@ -30,7 +30,9 @@ namespace Tests
                 "CogoPoint 201 number=2 location=50,-3,11 raw=POLE",
                 "CogoPoint 202 number=3 location=150,60,12 raw=TREE",
                 "CogoPoint 203 number=4 location=250,200,9 raw=MH",
-                "PointGroup 300 name=Trees descriptions=TREE*");
+                "PointGroup 300 name=Trees descriptions=TREE*",
+                "PropertySetDefinition 60 name=Survey appliesToAll=True def=Grade:Real:Slope",
+                "PropertySet object=200 definition=60 v.Grade=0.025");
         }
 
         private static PointsStaOffsetData NewTableData(Transaction tr, Database db)
@@ -163,6 +165,7 @@ namespace Tests
                 cmdData.ProcessSelectedPoints(cmdData.PickPoints());
                 ReportSetting withElevation = cmdData.CurrentReportSetting.GetCopy();
                 withElevation.HeaderInfo.Add(new HeaderInformation(PointsStaOffsetData.PointProperties.Single(p => p.PropertyName == "Elevation")));
+                withElevation.HeaderInfo.Add(new HeaderInformation(PointsStaOffsetData.PointProperties.Single(p => p.PropertyName == "Grade")));
                 cmdData.ReportSettings.Add(withElevation);
                 cmdData.CurrentReportSetting = withElevation;
                 cmdData.UpdateTable(true, out double scale);
@@ -170,6 +173,8 @@ namespace Tests
                 var space = (BlockTableRecord)tr.GetObject(doc.Database.CurrentSpaceId, OpenMode.ForRead);
                 Table table = space.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Table>().Single();
                 Assert.Equal(new[] { "10.500", "11.000" }, new[] { table.Cells[2, 6].TextString, table.Cells[3, 6].TextString });
+                // A slope property is given in the drawing's grade format.
+                Assert.Equal("2.50%", table.Cells[2, 7].TextString);
             }
         }
 

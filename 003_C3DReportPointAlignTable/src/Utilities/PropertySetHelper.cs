@@ -112,8 +112,7 @@ namespace C3DReportPointAlignTable.Utilities
                                             break;
                                         // Slope
                                         case (BuiltInType.Slope):
-                                            // Slope values are formatted with the speed format.
-                                            retOut = ptSettings.GetSpeedFormat(dblPropValue);
+                                            retOut = ptSettings.GetGradeSlopeFormat(dblPropValue);
                                             break;
                                         // Volume
                                         case (BuiltInType.Volume):
