@@ -92,7 +92,7 @@ namespace Tests
             points.CogoPointSettings.Add(new PointSetting { Name = "Any tree", SHPFileNameFormat = "tree*", Query = "*", Priority = 2, LayerName = "Trees", ShouldCreateAcadPoint = true });
             points.CogoPointSettings.Add(new PointSetting
             {
-                Name = "Oaks", SHPFileNameFormat = "tree*", Query = "(KIND = 'OAK')", Priority = 1, LayerName = "Trees", StyleName = "Tree", NameFormat = "OAK-{NAME}",
+                Name = "Oaks", SHPFileNameFormat = "tree*", Query = "(KIND = 'OAK')", Priority = 1, LayerName = "Trees", StyleName = "Tree", NameFormat = "OAK-{NAME}", PointNumberFormat = "1",
                 PropSetInfo = new List<PropertySetInformation> { new PropertySetInformation { PropertySetName = "Survey", AttributeNames = new List<string> { "HEIGHT" } } }
             });
             points.PointGroupSettings.Add(new PointGroupSetting { PointGroupName = "Oaks", Query = "(KIND = 'OAK')" });
@@ -102,6 +102,8 @@ namespace Tests
 
             CogoPoint[] made = All<CogoPoint>(doc.Database).OrderBy(p => p.Easting).ToArray();
             Assert.Equal(new[] { "OAK-T1", "OAK-T3" }, made.Select(p => p.PointName));
+            // Number 1 is free for the first oak; the second takes the next free one.
+            Assert.Equal(new[] { 1u, 2u }, made.Select(p => p.PointNumber));
             Assert.Equal(new[] { "Trees", "Trees" }, made.Select(p => p.Layer));
             Assert.Equal(7.0, made[1].Elevation);
             DBPoint ash = Assert.Single(All<DBPoint>(doc.Database));

@@ -97,18 +97,19 @@ public class CogoPointProperties
         }
         
         // The property is advanced past numbers already taken, so the next point in the same run
-        // starts searching from the last number used rather than from the original value.
+        // starts searching from the last number used rather than from the original value. The
+        // number the new point was given on creation counts as free.
         if(this.PointNumber > 0 )
         {
             // Increment Pt number till we find an unused one
 
-            if(!d.CogoPoints.Contains((uint)PointNumber))
+            if(cogoPt.PointNumber == (uint)PointNumber || !d.CogoPoints.Contains((uint)PointNumber))
             {
                 cogoPt.PointNumber = (uint)PointNumber;
             }
             else
             {
-                while(d.CogoPoints.Contains((uint)PointNumber))
+                while(cogoPt.PointNumber != (uint)PointNumber && d.CogoPoints.Contains((uint)PointNumber))
                 {
                     PointNumber++;
                 }
