@@ -40,6 +40,7 @@ namespace Tests
             {
                 "SurveyPoint number=1 name=P1 location=100,200,10 description=TREE",
                 "SurveyPoint number=2 name=P2 location=110,200,11 description=POLE",
+                "SurveyPoint number=3 location=120,200,12 description=STUMP", "SurveyPoint number=4 location=130,200,13 description=STUMP",
                 "SurveyFigure name=EP1 style=EDGE layer=V-EP vertices=0,0,1;10,0,2;20,5,3 xp.Source=GPS"
             });
             string translation = Path.Combine(folder, "translation.csv");
@@ -66,8 +67,8 @@ namespace Tests
 
             using (doc.TransactionManager.StartTransaction())
             {
-                // Point 1 is taken, so P1 takes the next free number.
-                Assert.Equal(new[] { "Old 1", "P1 3 TREE", "P2 2 POLE" }, ShpTrimTests.All<CogoPoint>(doc).Select(p => (p.PointName + " " + p.PointNumber + " " + p.RawDescription).Trim()));
+                // Point 1 is taken, so P1 takes the next free number, and so on; unnamed points stay unnamed.
+                Assert.Equal(new[] { "Old 1", "P1 2 TREE", "P2 3 POLE", "4 STUMP", "5 STUMP" }, ShpTrimTests.All<CogoPoint>(doc).Select(p => (p.PointName + " " + p.PointNumber + " " + p.RawDescription).Trim()));
                 FeatureLine ep = ShpTrimTests.All<FeatureLine>(doc).Single();
                 Assert.IsNotType<SurveyFigure>(ep);
                 Assert.Equal("EP1", ep.Name);
@@ -77,7 +78,7 @@ namespace Tests
                 Assert.Equal("0,0,1;10,0,2;20,5,3", ShpTrimTests.Points(ep));
                 Assert.Equal("GPS", AeccSHPImportExportApp.PropertySets.PropertySetTools.GetProperties(ep)["Land XML X Properties"].Single().AttributeValue);
                 // The command adds each record that holds objects to the import event.
-                Assert.Equal((2, 1), (points.SHPPoints.Points.Count, lines.SHPFeatureLines.SHPFeatureLinesCollection.Count));
+                Assert.Equal((4, 1), (points.SHPPoints.Points.Count, lines.SHPFeatureLines.SHPFeatureLinesCollection.Count));
             }
         }
 

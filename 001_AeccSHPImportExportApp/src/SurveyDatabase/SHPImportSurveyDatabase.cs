@@ -263,8 +263,9 @@ namespace AeccSHPImportExportApp.SurveyDatabase
                 CogoPoint newSrvyPoint = newPtId.GetObject(OpenMode.ForWrite, false, true) as CogoPoint;
                 newSrvyPoint.RawDescription = srvyPt.Description;
                 // Keep the survey number when it is free. Otherwise step according to the chosen
-                // option until the number is unused.
-                if (!civDoc.CogoPoints.Contains((uint)srvyPt.Number))
+                // option until the number is unused. The number the new point was given on
+                // creation counts as free.
+                if (newSrvyPoint.PointNumber == (uint)srvyPt.Number || !civDoc.CogoPoints.Contains((uint)srvyPt.Number))
                 {
                     newSrvyPoint.PointNumber = (uint)srvyPt.Number;
                 }
@@ -273,7 +274,7 @@ namespace AeccSHPImportExportApp.SurveyDatabase
                     int stepNumber = srvyPt.Number;
                     bool first = true;
 
-                    while (civDoc.CogoPoints.Contains((uint)stepNumber))
+                    while (newSrvyPoint.PointNumber != (uint)stepNumber && civDoc.CogoPoints.Contains((uint)stepNumber))
                     {
                         switch (SurveyDbImportSttings.DupIdResolutionSettings.PointNumberOption)
                         {
@@ -324,7 +325,10 @@ namespace AeccSHPImportExportApp.SurveyDatabase
                     );
                 SurveyDbImportSttings.DupIdResolutionSettings.PointNameOffsetFrom = from;
                 SurveyDbImportSttings.DupIdResolutionSettings.PointNameSequenceFrom = sequence;
-                ptNames.Add(newSrvyPoint.PointName);
+                if (!string.IsNullOrEmpty(newSrvyPoint.PointName))
+                {
+                    ptNames.Add(newSrvyPoint.PointName);
+                }
                 // Description keys are applied after the raw description is set, because they are
                 // driven by it.
                 newSrvyPoint.ApplyDescriptionKeys();
