@@ -96,6 +96,7 @@ namespace Tests
                 "PointStyle 10 name=Tree", "LabelStyle 11 name=Elevation", "LayerTableRecord 12 name=Trees", "LayerTableRecord 13 name=Edges",
                 "FeatureLineStyle 14 name=Curb", "Site 15 name=Roads",
                 "CogoPoint 20 number=7 name=T7 location=5,5,1 raw=TREE style=10 labelstyle=11 layer=Trees",
+                "CogoPoint 23 number=9 name=T9 location=6,6,1 raw=TREE style=10 layer=Trees",
                 "FeatureLine 21 name=EP site=15 style=14 layer=Edges vertices=0,0,1;10,0,2",
                 "Polyline 22 vertices=20,0,0;30,0,0;30,10,0 closed=True layer=Edges"
             });
@@ -103,7 +104,7 @@ namespace Tests
             File.WriteAllLines(host, new[] { "CogoPoint 30 number=7 name=Host location=0,0,0", "BlockTableRecord 40 owner=2 name=Site path=site.txt", "BlockReference 41 block=40 position=0,0,0" });
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Open(host);
             // Two nested picks (xref reference 41, then the object in the xref drawing), then Enter.
-            Drawing.Answer("41/20", "41/21", "41/22", "");
+            Drawing.Answer("41/20", "41/21", "41/22", "41/23", "");
             new XrefCopy().XrefCopyCommand();
 
             using (doc.TransactionManager.StartTransaction())
@@ -113,6 +114,8 @@ namespace Tests
                 Assert.Equal("(5,5,1)", tree.Location.ToString());
                 Assert.Equal("Tree", ((StyleBase)tree.StyleId.GetObject(OpenMode.ForRead)).Name);
                 Assert.Equal("Trees", tree.Layer);
+                // A point with no label style is copied whole too.
+                Assert.Equal("Trees", ShpTrimTests.All<CogoPoint>(doc).Single(p => p.PointName == "T9").Layer);
                 FeatureLine ep = ShpTrimTests.All<FeatureLine>(doc).Single();
                 Assert.Equal(new[] { "EP", "Curb", "Edges", "0,0,1;10,0,2" }, new[] { ep.Name, ep.StyleName, ep.Layer, ShpTrimTests.Points(ep) });
                 Assert.Equal("Roads", ((Site)ep.SiteId.GetObject(OpenMode.ForRead)).Name);

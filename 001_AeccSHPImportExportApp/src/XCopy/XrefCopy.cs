@@ -521,17 +521,19 @@ namespace AeccSHPImportExportApp.XCopy
                 using (Transaction tr = acDoc.TransactionManager.StartTransaction())
                 {
                     StyleBase pointStyle = tr.GetObject(sourcePt.StyleId, OpenMode.ForRead) as StyleBase;
-                    StyleBase pointLabelStyle = tr.GetObject(sourcePt.LabelStyleId, OpenMode.ForRead) as StyleBase;
+                    // A point with no label style has a null label style id, and no label style
+                    // is exported or matched for it.
+                    StyleBase pointLabelStyle = sourcePt.LabelStyleId.IsNull ? null : tr.GetObject(sourcePt.LabelStyleId, OpenMode.ForRead) as StyleBase;
                     string styleName = pointStyle.Name;
                     ObjectId flsty = ObjectId.Null;
                     // The styles are exported from the xref file only when one of the two names is
                     // missing; names that already exist in the host are reused, even when their
                     // settings differ.
                     if (!civDocHost.Styles.PointStyles.Contains(styleName) ||
-                        !civDocHost.Styles.LabelStyles.PointLabelStyles.LabelStyles.Contains(pointLabelStyle.Name)
+                        (pointLabelStyle != null && !civDocHost.Styles.LabelStyles.PointLabelStyles.LabelStyles.Contains(pointLabelStyle.Name))
                         )
                     {
-                        CloneStyle(dbXref, pointStyle.Handle, pointLabelStyle.Handle);
+                        CloneStyle(dbXref, pointStyle.Handle, pointLabelStyle?.Handle ?? new Handle(0));
                     }
                     PointStyleCollection pstyls = civDocHost.Styles.PointStyles;
                     // Styles are matched by name because the ids from the xref database mean
@@ -552,7 +554,7 @@ namespace AeccSHPImportExportApp.XCopy
                     {
                         ObjectId plsty = plstyls[i];
                         LabelStyle pointLabelStyle1 = tr.GetObject(plsty, OpenMode.ForRead) as LabelStyle;
-                        if (pointLabelStyle1.Name == pointLabelStyle.Name)
+                        if (pointLabelStyle1.Name == pointLabelStyle?.Name)
                         {
                             copiedPt.LabelStyleId = plsty;
                             break;
