@@ -305,9 +305,9 @@ namespace AeccSHPImportExportApp.XCopy
                 copiedFLine.LineWeight = fLine.LineWeight;
                 copiedFLine.Material = fLine.Material;
                 //
-                if (Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("PSTYLEMODE").ToString().Equals("1"))
+                if (Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("PSTYLEMODE").ToString().Equals("0"))
                 {
-                    // if PSTYLEMODE is 1 then set the name of the plot style
+                    // if PSTYLEMODE is 0 then set the name of the plot style
                     try
                     {
                         copiedFLine.PlotStyleName = fLine.PlotStyleName;
