@@ -311,7 +311,13 @@ namespace AeccSHPImportExportApp.Export
                 if (!string.IsNullOrEmpty(prjStr))
                 {
                     string shpFileName = Path.GetFileNameWithoutExtension(exportInfo.ExportPathAndFile);
-                    File.WriteAllText(Path.GetDirectoryName(exportInfo.ExportPathAndFile) + @"\" + shpFileName + ".prj", prjStr);
+                    // A path without a folder means the active drawing's folder, as for the .shp.
+                    string shpDir = Path.GetDirectoryName(exportInfo.ExportPathAndFile);
+                    if (string.IsNullOrEmpty(shpDir))
+                    {
+                        shpDir = new FileInfo(Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Name).DirectoryName;
+                    }
+                    File.WriteAllText(shpDir + @"\" + shpFileName + ".prj", prjStr);
                 }
             }
             catch (Exception e)
