@@ -44,7 +44,14 @@ namespace Tests
         [Fact]
         public void DeletingEveryRowOfAQuerySelectsAll()
         {
-            var holder = new QueryItemHolder("(NAME = \"A\") OR (NAME = \"B\")", null);
+            var holder = new QueryItemHolder("(NAME = \"A\") OR (NAME = \"B\") OR (NAME = \"C\")", null);
+            // Deleting the first row leaves the next one unlinked; ticking All (*) filters nothing.
+            holder.Queries[0].IsSelected = true;
+            holder.DeleteRow.Execute(null);
+            Assert.Equal(" ( NAME = \"B\" ) OR  ( NAME = \"C\" )", holder.GetSHPQuery());
+            holder.UseAll = true;
+            Assert.Equal("", holder.GetSHPQuery());
+
             foreach (QueryItem row in holder.Queries)
             {
                 row.IsSelected = true;

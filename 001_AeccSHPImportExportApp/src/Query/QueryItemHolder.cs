@@ -95,6 +95,9 @@ namespace AeccSHPImportExportApp.Query
                 {
                     Queries.Remove(q);
                 }
+                // The row now first has no row before it to link to.
+                if (Queries.Count > 0)
+                    Queries[0].PreOperator = Operator.None;
 
                 // Removing every row falls back to selecting all.
                 if (Queries.Count == 0)
@@ -167,6 +170,8 @@ namespace AeccSHPImportExportApp.Query
         public string GetSHPQuery()
         {
             var query = "";
+            // Select-all filters nothing, whatever rows are still held.
+            if (UseAll) return query;
 
             foreach (var qI in Queries)
             {
