@@ -285,7 +285,8 @@ namespace Tests
         {
             var doc = Drawing.Open("CogoPoint 100 number=7 name=P7 location=1,2,3 raw=TREE", "CogoPoint 101 number=8 name=P8 location=4,5,6 raw=POLE",
                 "PropertySetDefinition 300 name=Survey appliesToAll=False filter=AeccDbCogoPoint def=Crew:Text", "PropertySet object=100 definition=300 v.Crew=North",
-                "FeatureLine 200 name=Edge vertices=0,0,1;10,0,2;10,10,3");
+                "FeatureLine 200 name=Edge vertices=0,0,1;10,0,2;10,10,3", "Polyline 201 vertices=0,20,0;10,20,0;10,30,0 closed=True",
+                "Polyline3d 202 vertices=0,40,1;10,40,2;10,50,3 closed=True");
             SHPExportInformation Gather(bool isPoint, int[] handles, params string[] ticked)
             {
                 var info = new SHPExportInformation(isPoint) { ObjIdsToExport = handles.Select(h => doc.Database.GetObjectId(false, new Handle(h), 0)).ToList() };
@@ -304,11 +305,14 @@ namespace Tests
                 Assert.Equal(new[] { "P7", "North" }, points.ExportObjs[0].AttributesToExport.Select(a => a.AttributeValue));
                 Assert.Equal(new[] { "P8" }, points.ExportObjs[1].AttributesToExport.Select(a => a.AttributeValue));
 
-                var lines = Gather(false, new[] { 0x200 }, Resources.Feature_Line_Name);
-                SHPIExportObject edge = Assert.Single(lines.ExportObjs);
+                var lines = Gather(false, new[] { 0x200, 0x201, 0x202 }, Resources.Feature_Line_Name);
+                SHPIExportObject edge = lines.ExportObjs[0];
                 Assert.Equal(new[] { 0.0, 10.0, 10.0 }, edge.xCoordinates);
                 Assert.Equal(new[] { 1.0, 2.0, 3.0 }, edge.zCoordinates);
                 Assert.Equal("Edge", Assert.Single(edge.AttributesToExport).AttributeValue);
+                // A closed polyline or 3D polyline ends back at its first vertex.
+                Assert.Equal(new[] { 0.0, 10.0, 10.0, 0.0 }, lines.ExportObjs[1].xCoordinates);
+                Assert.Equal(new[] { 1.0, 2.0, 3.0, 1.0 }, lines.ExportObjs[2].zCoordinates);
             }
         }
     }

@@ -13,7 +13,8 @@ namespace AeccSHPImportExportApp.Extensions
         /// <summary>
         /// Fills three parallel arrays of the same length, one entry per exported vertex in order
         /// along the curve. Arc segments of polylines and feature lines are split into chords,
-        /// while 3D polyline vertices are copied as they stand.
+        /// while 3D polyline vertices are copied as they stand. A closed polyline or 3D polyline
+        /// ends with its first vertex again.
         /// </summary>
         public static void GetVerticesAsArrayLists(this Curve curve, Export.SHPExportInformation exportInfo, out double[] xCoords, out double[] yCoords, out double[] zCoords)
         {
@@ -56,6 +57,13 @@ namespace AeccSHPImportExportApp.Extensions
                     xCoordList.Add(vertex.Position.X);
                     yCoordList.Add(vertex.Position.Y);
                     zCoordList.Add(vertex.Position.Z);
+                }
+                // A closed 3D polyline ends back at its first vertex.
+                if (pline3d.Closed && xCoordList.Count > 0)
+                {
+                    xCoordList.Add(xCoordList[0]);
+                    yCoordList.Add(yCoordList[0]);
+                    zCoordList.Add(zCoordList[0]);
                 }
             }
             //----- else if this is another curve type....
@@ -139,8 +147,8 @@ namespace AeccSHPImportExportApp.Extensions
         private static Dictionary<double, Point3d> GetPolylinePointParams(Polyline lwpolyline, Export.SHPExportInformation exportInfo, List<double> xCoordList, List<double> yCoordList, List<double> zCoordList)
         {
             // The dictionary is keyed by curve parameter, so a vertex shared by two adjacent
-            // segments is stored once. Keys must match exactly as doubles to count as the same
-            // vertex.
+            // segments is stored once. Segment i runs from parameter i to i + 1, so the closing
+            // vertex of a closed polyline is kept under its own key.
             Dictionary<double, Point3d> paramDict = new Dictionary<double, Point3d>();
             for (int i = 0; i < lwpolyline.NumberOfVertices; i++)
             {
@@ -151,13 +159,13 @@ namespace AeccSHPImportExportApp.Extensions
                         break;
                     case SegmentType.Line:
                         LineSegment3d line = lwpolyline.GetLineSegmentAt(i);
-                        double paramStart = lwpolyline.GetParameterAtPoint(line.StartPoint);
+                        double paramStart = i;
                         if (!paramDict.Keys.Contains(paramStart))
                         {
                             Point3d pt = lwpolyline.GetPointAtParameter(paramStart);
                             paramDict.Add(paramStart, pt);
                         }
-                        double paramEnd = lwpolyline.GetParameterAtPoint(line.EndPoint);
+                        double paramEnd = i + 1;
                         if (!paramDict.Keys.Contains(paramEnd))
                         {
                             Point3d pt = lwpolyline.GetPointAtParameter(paramEnd);
