@@ -25,10 +25,11 @@ namespace AeccSHPImportExportApp.UI.UserControls
         /// </summary>
         private void RadioButton_Checked(object sender, RoutedEventArgs e)
         {
+            // The alignment controls are enabled only while the alignment option is chosen.
+            this.gridAlignStaInfo.IsEnabled = this.radioButtonFromAlign.IsChecked.Value;
             if (this.radioButtonFromAlign.IsChecked.Value)
             {
                 AllSettings sets = this.DataContext as AllSettings;
-                this.gridAlignStaInfo.IsEnabled = this.radioButtonFromAlign.IsChecked.Value;
                 // The first time this mode is chosen it selects the first alignment so the station
                 // fields are filled.
                 if (this.comboBoxAlign.SelectedIndex == -1)
