@@ -158,7 +158,6 @@ namespace AeccSHPImportExportApp.Extensions
                         ProcessPolylineArcSegment(lwpolyline, exportInfo, xCoordList, yCoordList, zCoordList, paramDict, i);
                         break;
                     case SegmentType.Line:
-                        LineSegment3d line = lwpolyline.GetLineSegmentAt(i);
                         double paramStart = i;
                         if (!paramDict.Keys.Contains(paramStart))
                         {

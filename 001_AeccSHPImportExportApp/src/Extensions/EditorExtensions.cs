@@ -176,7 +176,7 @@ namespace AeccSHPImportExportApp.Extensions
                 points.Add(new Point3d(xVertice, yVertices[pointsIndex], 0).ToUCS());
                 pointsIndex++;
                 }
-            if (sourceEntity.Closed)
+            if (sourceEntity.Closed && points[points.Count - 1] != points[0])
                 {
                 points.Add(points[0]);
                 }
